@@ -1,0 +1,26 @@
+using Aurora.Diagnostics;
+using UnityEngine;
+
+namespace Aurora.LocalisationSystem.Unity
+{
+    public static class LanguageLoader
+    {
+        /// <summary>
+        /// Runs once when the runtime starts. It loads every TextAsset under Resources/Language in
+        /// turn. A later file with the same code replaces an earlier one.
+        /// </summary>
+        [ RuntimeInitializeOnLoadMethod ]
+        private static void LoadLanguages()
+        {
+            TextAsset[] languageFiles = Resources.LoadAll<TextAsset>( "Language/" );
+            
+            for(int i = 0; i < languageFiles.Length; i++)
+            {
+                string languageFile = languageFiles[i].text;
+                
+                Localisation.LoadLanguage( languageFile );
+            }
+            
+        }
+    }
+}

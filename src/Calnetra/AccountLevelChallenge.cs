@@ -1,0 +1,37 @@
+using PlayFab.ClientModels;
+using UnityEngine;
+
+namespace Calnetra
+{
+    /// <summary>
+    /// Progress is a percentage of the TotalScore needed for requiredAccountLevel; completion needs
+    /// a score strictly above it.
+    /// </summary>
+    public class AccountLevelChallenge : MacroChallenge 
+    {
+        [SerializeField, Range(0, 9)]
+        private int requiredAccountLevel;
+
+        public override bool CheckCompletion()
+        {
+            return PlayFabStatManager.GetStatValue(TrackedStat.TotalScore) > AccountLevelController.GetRequiredTotalScore(requiredAccountLevel);
+        }
+
+        public override int CheckProgress()
+        {
+            // 1500 of 2000 gives 75. The result is not clamped and can exceed 100, and a required
+            // score of 0 divides by zero.
+            return (int)(((float)PlayFabStatManager.GetStatValue(TrackedStat.TotalScore) / (float)AccountLevelController.GetRequiredTotalScore(requiredAccountLevel)) * 100);
+        }
+
+        public override int MaximumProgress()
+        {
+            return 100;
+        }
+
+        public override bool ReportsProgress()
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using System;
+using UnityEngine;
+
+namespace Calnetra
+{
+    public class NotificationBox : MonoBehaviour
+    {
+        [SerializeField]
+        private Animator animator;
+
+        [SerializeField]
+        private TMPro.TextMeshProUGUI highScoreText;
+        [SerializeField]
+        private TMPro.TextMeshProUGUI achievementText;
+        [SerializeField]
+        private TMPro.TextMeshProUGUI friendScoreBeatText;
+        [SerializeField]
+        private TMPro.TextMeshProUGUI friendText;
+
+        [SerializeField]
+        private TMPro.TextMeshProUGUI recordTextDescription;
+
+        [SerializeField]
+        private GameObject beatFriendObject;
+        [SerializeField]
+        private GameObject highScoreObject;
+        [SerializeField]
+        private GameObject beatRecordObject;
+        [SerializeField]
+        private GameObject achievementObject;
+
+        [SerializeField]
+        private StatDisplayDataManifest statDisplayData;
+
+        [SerializeField]
+        private float minimumTimeBeforeRecords = 60;
+        
+       void Awake()
+        {         
+            MacroChallengeManager.OnChallengeComplete += MacroChallengeManager_OnChallengeComplete;
+            EventRecorder.Instance.OnEventRecorded += Instance_OnEventRecorded;           
+        }
+
+        private void Instance_OnEventRecorded(RecordedEvent obj)
+        {
+            if (obj.EventType == RecordedEvent.EventFlags.GameStart)
+            {
+                // Handlers are wired on each game start, so every start adds another set of them.
+                HookupChange();
+            }          
+        }
+
+        private void HookupChange()
+        {
+            var timePlayedStat = PlayFabStatManager.GetStat(TrackedStat.TimePlayed);
+            foreach (int t in Enum.GetValues(typeof(TrackedStat)))
+            {
+                // Only stats numbered 1000-1999 or 3000-3999 trigger record pop-ups.
+                if ((t >= 3000 && t <= 3999) || (t >= 1000 && t <= 1999))
+                {
+                    TrackedStat stat = (TrackedStat)t;
+                    string statName = statDisplayData.GetStatDisplayData(stat).DescriptiveName;
+                    if (stat == TrackedStat.Highscore)
+                    {
+                        // The high score uses its own heading instead of the stat's descriptive
+                        // name.
+                        statName = "NEW HIGH SCORE!";
+                    }
+
+                    var tracker = PlayFabStatManager.GetStat(stat);
+                    // Limits each stat to one pop-up per game; reset by the next game start event.
+                    bool performedThisGame = false;
+
+                    EventRecorder.Instance.OnEventRecorded += (x) =>
+                    {
+                        if (x.EventType == RecordedEvent.EventFlags.GameStart)
+                        {
+                            performedThisGame = false;
+                        }
+                    };
+
+                    if (stat == TrackedStat.Highscore)
+                    {
+                        tracker.OnChanged += (x) =>
+                        {
+                            if (!performedThisGame)
+                            { 
+                                // Time played is compared in milliseconds: with 60 seconds the
+                                // limit is 60000, so records in a game's first minute stay silent
+                                // while still counting as shown.
+                                if (timePlayedStat.Value > minimumTimeBeforeRecords * 1000)
+                                {
+                                    ShowHighScoreNotification(statName);
+                                }
+
+                                performedThisGame = true;
+                            }
+                        };
+                    }
+                    else
+                    {
+                        tracker.OnChanged += (x) =>
+                        {
+                            if (!performedThisGame)
+                            { 
+                                if (timePlayedStat.Value > minimumTimeBeforeRecords * 1000)
+                                {
+                                    ShowRecordNotification(statName);
+                                }
+
+                                performedThisGame = true;
+                            }
+                        };
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only one panel is visible at a time; each show method hides the others before triggering
+        /// the animation.
+        /// </summary>
+        private void ShowRecordNotification(string text)
+        {
+            achievementObject.SetActive(false);
+            beatFriendObject.SetActive(false);
+            highScoreObject.SetActive(false);
+
+            beatRecordObject.SetActive(true);
+
+            recordTextDescription.text = text;
+            animator.SetTrigger("Appear");
+        }
+
+        private void ShowHighScoreNotification(string text)
+        {                  
+            achievementObject.SetActive(false);
+            beatFriendObject.SetActive(false);
+            highScoreObject.SetActive(true);
+            beatRecordObject.SetActive(false);
+
+            highScoreText.text = text;
+            animator.SetTrigger("Appear");
+        }
+
+        private void ShowMacroChallengeNotification(string text)
+        {
+            achievementObject.SetActive(true);
+            beatFriendObject.SetActive(false);
+            highScoreObject.SetActive(false);
+            beatRecordObject.SetActive(false);
+
+            achievementText.text = text;
+            animator.SetTrigger("Appear");
+        }
+
+        private void MacroChallengeManager_OnChallengeComplete(MacroChallenge challenge)
+        {
+            if (challenge is BeatFriendMacroChallenge)
+            {
+                // The friend panel is switched on here without hiding the achievement panel or
+                // firing the Appear trigger.
+                beatFriendObject.SetActive(true);
+                highScoreObject.SetActive(false);
+                beatRecordObject.SetActive(false);
+                friendScoreBeatText.text = "Beat a friend!";
+                friendText.text = (challenge as BeatFriendMacroChallenge).FriendName;
+            }
+            else
+            {
+                ShowMacroChallengeNotification(challenge.ChallengeDescription);
+            }
+        }
+
+      
+    }
+}
