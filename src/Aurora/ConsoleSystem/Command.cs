@@ -39,6 +39,9 @@ namespace Aurora.ConsoleSystem
         /// </summary>
         public static bool IsArgumentConversionValid(string argument, Type parameterType)
         {
+            // Object parameters take the raw argument string.
+            if (parameterType == typeof(object))
+                return true;
             TypeConverter converter = TypeDescriptor.GetConverter(parameterType);
 
             try

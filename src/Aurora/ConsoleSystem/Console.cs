@@ -20,9 +20,9 @@ namespace Aurora.ConsoleSystem
         public static DebugInfoLevel DebugInfoLevel
         {
             get => debugInfoLevel;
-            // Out-of-range casts are clamped into NoInfo..FullInfo rather than rejected, so a
-            // numeric argument such as 99 becomes FullInfo.
-            set => debugInfoLevel = (DebugInfoLevel)Math.Clamp((int)value, (int)DebugInfoLevel.NoInfo, (int)DebugInfoLevel.FullInfo);
+            // Out-of-range casts are clamped into NoOutput..AllStackTrace rather than rejected, so a
+            // numeric argument such as 99 becomes AllStackTrace.
+            set => debugInfoLevel = (DebugInfoLevel)Math.Clamp((int)value, (int)DebugInfoLevel.NoOutput, (int)DebugInfoLevel.AllStackTrace);
         }
 
         [CommandSafetyLevel(CommandSafetyLevel.PlayerExposed)]
@@ -36,10 +36,7 @@ namespace Aurora.ConsoleSystem
                 if (value < CommandSafetyLevel.PlayerSafe)
                     PrintError("CommandSafetyLevel cannot be lowered below PlayerSafe in a release build!");
 
-                value = (CommandSafetyLevel)Math.Clamp((int)value, (int)CommandSafetyLevel.PlayerSafe, (int)CommandSafetyLevel.Unsafe);
-                // The second clamp raises the floor to Developer, so any value below Developer
-                // ends up stored as Developer even though the first clamp allowed PlayerSafe.
-                commandSafetyLevel = (CommandSafetyLevel)Math.Clamp((int)value, (int)CommandSafetyLevel.Developer, (int)CommandSafetyLevel.Unsafe);
+                commandSafetyLevel = (CommandSafetyLevel)Math.Clamp((int)value, (int)CommandSafetyLevel.Unsafe, (int)CommandSafetyLevel.PlayerExposed);
             }
         }
 

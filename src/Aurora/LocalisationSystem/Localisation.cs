@@ -43,9 +43,18 @@ namespace Aurora.LocalisationSystem
             return GetLanguageString( stringKey, ActiveLangauge );
         }
 
-        public static string GetLanguageName( string stringKey )
+        public static string GetLanguageName( string languageCode )
         {
-            return GetLanguageString( stringKey, ActiveLangauge );
+            return languageNames[ languageCode ];
+        }
+
+        public static void SetActiveLanguage( string languageCode )
+        {
+            if ( ActiveLangauge != languageCode )
+            {
+                ActiveLangauge = languageCode;
+                OnActiveLanguageChanged?.Invoke( languageCode );
+            }
         }
 
         /// <summary>

@@ -132,7 +132,7 @@ namespace Aurora.Unity
 
         private void Update()
         {
-            if (updateType != UpdateType.Regular)
+            if (updateType != UpdateType.Rendering)
             {
                 return;
             }

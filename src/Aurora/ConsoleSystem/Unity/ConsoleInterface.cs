@@ -25,7 +25,7 @@ namespace Aurora.ConsoleSystem.Unity
 		/// </summary>
 		private static void UnityLogMessageReceived(string condition, string stackTrace, LogType type)
 		{
-			if (Console.DebugInfoLevel > DebugInfoLevel.None)
+			if (Console.DebugInfoLevel > DebugInfoLevel.NoOutput)
 			{
 				string text = string.Empty;
 				bool isError = type == LogType.Assert || type == LogType.Error || type == LogType.Exception;

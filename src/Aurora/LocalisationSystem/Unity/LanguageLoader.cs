@@ -6,10 +6,11 @@ namespace Aurora.LocalisationSystem.Unity
     public static class LanguageLoader
     {
         /// <summary>
-        /// Runs once when the runtime starts. It loads every TextAsset under Resources/Language in
-        /// turn. A later file with the same code replaces an earlier one.
+        /// Runs once when the runtime starts, before the first scene's Awake. It loads every
+        /// TextAsset under Resources/Language in turn. A later file with the same code replaces an
+        /// earlier one.
         /// </summary>
-        [ RuntimeInitializeOnLoadMethod ]
+        [ RuntimeInitializeOnLoadMethod( RuntimeInitializeLoadType.BeforeSceneLoad ) ]
         private static void LoadLanguages()
         {
             TextAsset[] languageFiles = Resources.LoadAll<TextAsset>( "Language/" );

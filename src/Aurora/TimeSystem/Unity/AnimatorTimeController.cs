@@ -54,7 +54,7 @@ namespace Aurora.TimeSystem.Unity
                     {
                         animatorSpeedCache = animator.speed;
                     }
-                    animator.Update( ( float ) Time );
+                    animator.Update( ( float ) DeltaTime );
                     animator.speed = 0.0f;
                 }
             }

@@ -45,7 +45,7 @@ namespace Aurora.TimeSystem.Unity
                 // Uses the previous step's scale to get back the unscaled velocity and mass before
                 // applying the new scale.
                 rigidbodyMass           = ( float )( rigidbody.mass * lastFixedTimeScale );
-                rigidbody.velocity      = rigidbodyVelocity * ( float ) TimeScale;
+                rigidbody.velocity      = rigidbodyVelocity * ( float ) FixedTimeScale;
                 rigidbody.mass          = ( float )( rigidbodyMass / FixedTimeScale );
                 lastFixedTimeScale = FixedTimeScale;
 

@@ -1,0 +1,92 @@
+// One run of the game on the stand-in engine: load, typed commands, screen printing, quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public sealed class Session
+	{
+		public const float FrameTime = 1f / 60f;
+		readonly TextWriter output;
+		readonly Dictionary<Component, string> shownLabels = new Dictionary<Component, string>();
+
+		public Session(string dataFolder, TextWriter output)
+		{
+			this.output = output;
+			Application.dataPath = dataFolder;
+		}
+
+		public void Start()
+		{
+			Engine.Load(new[] { typeof(Aurora.ConsoleSystem.Console).Assembly }, Scene.Build);
+			Frames(1);
+		}
+
+		public void Quit() => Engine.Quit();
+
+		public void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+				Engine.Step(FrameTime);
+			PrintChanges();
+		}
+
+		/// <summary>Runs one typed command: wait, press, hold, click, set or type.</summary>
+		public void Run(string line)
+		{
+			string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				return;
+			string rest = words.Length > 1 ? words[1] : "";
+			switch (words[0])
+			{
+				case "wait":
+					Frames(Math.Max(1, (int)Math.Round(float.Parse(rest, CultureInfo.InvariantCulture) / FrameTime)));
+					return;
+				case "press":
+					Input.Press(rest);
+					break;
+				case "hold":
+					int split = rest.LastIndexOf(' ');
+					Input.Hold(rest.Substring(0, split), float.Parse(rest.Substring(split + 1), CultureInfo.InvariantCulture));
+					break;
+				case "type":
+					GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+					InputField field = selected != null ? selected.GetComponent<InputField>() : null;
+					if (field == null)
+					{
+						output.WriteLine("no input field is selected");
+						return;
+					}
+					field.Type(rest);
+					break;
+				default:
+					output.WriteLine("unknown command: " + words[0]);
+					return;
+			}
+			Frames(1);
+		}
+
+		// Prints every label on an active object whose text changed since it was last shown; a
+		// label that only grew shows what was added.
+		void PrintChanges()
+		{
+			foreach (Text label in UnityEngine.Object.FindObjectsOfType<Text>())
+			{
+				string text = label.text;
+				shownLabels.TryGetValue(label, out string old);
+				if (text == old)
+					continue;
+				shownLabels[label] = text;
+				string shown = old != null && old.Length > 0 && text.StartsWith(old) ? "+ " + text.Substring(old.Length).TrimStart('\r', '\n') : text;
+				output.WriteLine("[" + label.name + "] " + shown);
+			}
+		}
+	}
+}

@@ -1,0 +1,85 @@
+// Stand-in for UnityEngine's AnimationCurve/Keyframe: only the members src calls.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time { get; set; }
+        public float value { get; set; }
+        public float inTangent { get; set; }
+        public float outTangent { get; set; }
+
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        private Keyframe[] m_Keys = new Keyframe[0];
+
+        public AnimationCurve() { }
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        // Returns a copy, as Unity does; setting sorts the keys by time.
+        public Keyframe[] keys
+        {
+            get => (Keyframe[])m_Keys.Clone();
+            set
+            {
+                var sorted = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
+                Array.Sort(sorted, (a, b) => a.time.CompareTo(b.time));
+                m_Keys = sorted;
+            }
+        }
+
+        public int length => m_Keys.Length;
+
+        public Keyframe this[int index] => m_Keys[index];
+
+        // Inserts in time order; returns -1 when a key already sits at that time.
+        public int AddKey(Keyframe key)
+        {
+            int index = 0;
+            while (index < m_Keys.Length && m_Keys[index].time < key.time) index++;
+            if (index < m_Keys.Length && m_Keys[index].time == key.time) return -1;
+            var newKeys = new Keyframe[m_Keys.Length + 1];
+            Array.Copy(m_Keys, 0, newKeys, 0, index);
+            newKeys[index] = key;
+            Array.Copy(m_Keys, index, newKeys, index + 1, m_Keys.Length - index);
+            m_Keys = newKeys;
+            return index;
+        }
+
+        // Cubic Hermite between the surrounding keys, clamped to the first/last key's value
+        // outside the key range; an infinite tangent makes the segment stepped.
+        public float Evaluate(float time)
+        {
+            int n = m_Keys.Length;
+            if (n == 0) return 0f;
+            if (time <= m_Keys[0].time) return m_Keys[0].value;
+            if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+            int i = 1;
+            while (m_Keys[i].time < time) i++;
+            Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+            float dt = k1.time - k0.time;
+            if (dt <= 0f) return k1.value;
+            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+            float t = (time - k0.time) / dt;
+            float t2 = t * t, t3 = t2 * t;
+            float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
+            return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * m0
+                + (t3 - t2) * m1 + (-2f * t3 + 3f * t2) * k1.value;
+        }
+    }
+}
