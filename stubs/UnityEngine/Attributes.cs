@@ -42,3 +42,8 @@ namespace UnityEngine.Assertions
 {
 	public static class Assert { }
 }
+
+namespace UnityEngine
+{
+	public sealed class DelayedAttribute : PropertyAttribute { }
+}

@@ -141,6 +141,35 @@ namespace UnityEngine
 				}
 		}
 
+		// Nothing is drawn: each active camera's scripts get the render messages, then every script
+		// gets OnGUI.
+		static void Render()
+		{
+			foreach (Camera camera in components.OfType<Camera>().Where(c => !c.destroyed && c.isActiveAndEnabled).ToList())
+			{
+				var scripts = camera.gameObject.components.OfType<MonoBehaviour>().ToList();
+				foreach (string message in new[] { "OnPreCull", "OnPreRender", "OnRenderObject", "OnPostRender" })
+					foreach (MonoBehaviour b in scripts)
+						if (b.isActiveAndEnabled)
+							Send(b, message, null);
+				var image = new RenderTexture(Screen.width, Screen.height, 24);
+				foreach (MonoBehaviour b in scripts)
+				{
+					MethodInfo m = b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					try
+					{
+						if (m != null && b.isActiveAndEnabled)
+							m.Invoke(b, new object[] { image, camera.targetTexture });
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException);
+					}
+				}
+			}
+			Broadcast("OnGUI");
+		}
+
 		// --- Coroutines ---
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -315,6 +344,7 @@ namespace UnityEngine
 			Broadcast("Update");
 			ResumeCoroutines(w => w == null || w is Until u && Time.time >= u.time || w is Coroutine c && c.done);
 			Broadcast("LateUpdate");
+			Render();
 			ResumeCoroutines(w => w is WaitForEndOfFrame);
 			foreach (var entry in destroyQueue.ToList())
 				if (entry.time <= Time.time)

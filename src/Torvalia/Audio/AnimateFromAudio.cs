@@ -54,7 +54,7 @@ namespace Torvalia.Audio
                 if (sample > processedSample)
                     switch (smoothingInfo.IncreaseValueType)
                     {
-                        case AudioSpectrumValueType.Direct:
+                        case AudioSpectrumValueType.Forced:
                             processedSample = sample;
                             break;
                         case AudioSpectrumValueType.LinearCorrection:
@@ -67,7 +67,7 @@ namespace Torvalia.Audio
                 else if (sample < processedSample)
                     switch (smoothingInfo.DecreaseValueType)
                     {
-                        case AudioSpectrumValueType.Direct:
+                        case AudioSpectrumValueType.Forced:
                             processedSample = sample;
                             break;
                         case AudioSpectrumValueType.LinearCorrection:

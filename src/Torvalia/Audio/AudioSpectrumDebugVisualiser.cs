@@ -44,7 +44,7 @@ namespace Torvalia.Audio
             for (int i = minDataIdx; i < maxDataIdx; i++)
             {
                 fracPosition = i / (float) maxIndex;
-                xPosition = i * barWidth;
+                xPosition = (i - minDataIdx) * barWidth;
                 yPosition = Screen.height;
                 // The negative height makes each bar grow upward from the bottom edge.
                 barHeight = listener.Sample(fracPosition) * -maxScreenHeight;

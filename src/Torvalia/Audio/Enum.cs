@@ -38,7 +38,7 @@ namespace Torvalia.Audio
 		/// <summary>
 		/// 	<para>4096 bins.</para>
 		/// </summary>
-		Count_4096 = 2096,
+		Count_4096 = 4096,
 
 		/// <summary>
 		/// 	<para>8192 bins.</para>
