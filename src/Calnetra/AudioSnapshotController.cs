@@ -39,6 +39,8 @@ namespace Calnetra
             // Records the snapshot that matches the current state before any transition runs, so
             // the first blend starts from it rather than from null.
             lastSnapshot = GetCurrentSnapshot();
+            // The volume settings go to the same mixer as every snapshot blend.
+            AudioSettings.ApplyTo(pauseMixerState.audioMixer);
             // Applied here and again in Start. An empty mixerStates list or a state with no entry
             // means no transition starts.
             GameManager_OnGameStateChanged(GameManager.CurrentGameState);

@@ -31,6 +31,9 @@ namespace UnityEngine
 			finally { suspended--; }
 		}
 
+		/// <summary>Names a layer, as the project settings do.</summary>
+		public static void SetLayerName(int layer, string name) => LayerMask.names[layer] = name;
+
 		/// <summary>Marks a hierarchy built in code as an asset (a prefab): it is not in the scene,
 		/// gets no messages, and Instantiate makes live copies of it.</summary>
 		public static GameObject MakePrefab(GameObject root)
@@ -338,6 +341,7 @@ namespace UnityEngine
 				Time.BeginFixedStep();
 				Broadcast("FixedUpdate");
 				Physics.Step(Time.fixedDeltaTime);
+				Physics2D.Step(Time.fixedDeltaTime);
 				ResumeCoroutines(w => w is WaitForFixedUpdate);
 				Time.EndFixedStep();
 			}

@@ -124,7 +124,6 @@ namespace UnityEngine
 					}
 			touching.Clear();
 			touching.UnionWith(now);
-			Physics2D.Step(dt);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = ~0)
@@ -157,10 +156,5 @@ namespace UnityEngine
 			if (ay <= az) return new Vector3(0, Mathf.Sign(q.y), 0);
 			return new Vector3(0, 0, Mathf.Sign(q.z));
 		}
-	}
-
-	public static class Physics2D
-	{
-		internal static void Step(float dt) { }
 	}
 }

@@ -68,6 +68,7 @@ namespace UnityEngine
 			other.floats.Clear();
 			foreach (var pair in floats)
 				other.floats[pair.Key] = pair.Value;
+			CopyColorsTo(other);
 		}
 	}
 

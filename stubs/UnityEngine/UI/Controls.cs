@@ -18,8 +18,10 @@ namespace UnityEngine.UI
 
 	public class Selectable : MonoBehaviour, ISelectHandler, IDeselectHandler
 	{
+		[SerializeField] Navigation m_Navigation = new Navigation { mode = Navigation.Mode.Automatic };
 		public bool interactable { get; set; } = true;
-		internal bool selected;
+		public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
+		[System.NonSerialized] internal bool selected;
 		public virtual void Select()
 		{
 			if (EventSystem.current != null)
@@ -34,7 +36,7 @@ namespace UnityEngine.UI
 		[System.Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
 		[SerializeField] string textValue = "";
-		bool active;
+		[System.NonSerialized] bool active;
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 		public string text
 		{
@@ -73,5 +75,9 @@ namespace UnityEngine.UI
 		[SerializeField] RectTransform contentField, viewportField;
 		public RectTransform content { get => contentField; set => contentField = value; }
 		public RectTransform viewport { get => viewportField; set => viewportField = value; }
+	}
+
+	public class Scrollbar : Selectable
+	{
 	}
 }

@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.UI.Navigation: a Selectable's neighbours for pad and keyboard moves,
+// kept as set (no input module moves the selection here).
+namespace UnityEngine.UI
+{
+	[System.Serializable]
+	public struct Navigation
+	{
+		[System.Flags]
+		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+
+		public Mode mode { get; set; }
+		public Selectable selectOnUp { get; set; }
+		public Selectable selectOnDown { get; set; }
+		public Selectable selectOnLeft { get; set; }
+		public Selectable selectOnRight { get; set; }
+	}
+}
