@@ -176,7 +176,7 @@ namespace Calnetra
                 }
             }
 
-            if (GameManager.CurrentGameState == GameManager.GameState.EndGame || GameManager.CurrentGameState == GameManager.GameState.Home)
+            if (GameManager.CurrentGameState == GameManager.GameState.EndGame || GameManager.CurrentGameState == GameManager.GameState.MainMenu)
             {
                 Destroy(this.gameObject);
             }

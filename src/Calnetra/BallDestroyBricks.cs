@@ -41,7 +41,7 @@ namespace Calnetra
         /// </summary>
         private int GetDestroyedBrickCount()
         {
-            if (combinationLogic == LogicComparison.AnyIndivual)
+            if (combinationLogic == LogicComparison.AnySingular)
             {
                 return bestEvent.Data & 0b1111111111111111;
             }
@@ -78,7 +78,7 @@ namespace Calnetra
             // cleared in the same call.
             if ((obj.EventType & paddleHitEvent) == paddleHitEvent)
             {
-                if (combinationLogic == LogicComparison.AnyIndivual)
+                if (combinationLogic == LogicComparison.AnySingular)
                 {
                     // The ball ID comes from the masked bits of Data shifted right by 16. The
                     // mask's top set bit is 27, so only 12 ID bits survive the shift.
@@ -93,7 +93,7 @@ namespace Calnetra
             }
             if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
-                if (combinationLogic == LogicComparison.AnyIndivual)
+                if (combinationLogic == LogicComparison.AnySingular)
                 {
                     int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
@@ -158,7 +158,7 @@ namespace Calnetra
             {
                 sb.Append("balls, without any of them");
             }
-            else if (combinationLogic == LogicComparison.AnyIndivual)
+            else if (combinationLogic == LogicComparison.AnySingular)
             {
                 sb.Append("any single ball, without it");
             }

@@ -37,7 +37,7 @@ namespace Calnetra
         /// </summary>
         private int GetDestroyedBrickCount()
         {
-            if (combinationLogic == LogicComparison.AnyIndivual)
+            if (combinationLogic == LogicComparison.AnySingular)
             {
                 return bestEvent.Data & 0b1111111111111111;
             }
@@ -74,7 +74,7 @@ namespace Calnetra
             // not pass the check above.
             if ((obj.EventType & paddleHitEvent) == paddleHitEvent)
             {
-                if (combinationLogic == LogicComparison.AnyIndivual)
+                if (combinationLogic == LogicComparison.AnySingular)
                 {
                     // The ball ID is bits 16 to 27 of Data.
                     int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
@@ -88,7 +88,7 @@ namespace Calnetra
             }
             if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
-                if (combinationLogic == LogicComparison.AnyIndivual)
+                if (combinationLogic == LogicComparison.AnySingular)
                 {
                     int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
@@ -152,7 +152,7 @@ namespace Calnetra
             {
                 sb.Append("balls, without any of them");
             }
-            else if (combinationLogic == LogicComparison.AnyIndivual)
+            else if (combinationLogic == LogicComparison.AnySingular)
             {
                 sb.Append("any single ball, without it");
             }

@@ -36,7 +36,7 @@ namespace Calnetra
         /// </summary>
         private int GetDestroyedBrickCount()
         {
-            if (combinationLogic == LogicComparison.AnyIndivual)
+            if (combinationLogic == LogicComparison.AnySingular)
             {
                 return bestEvent.Data & 0b1111111111111111;
             }
@@ -70,7 +70,7 @@ namespace Calnetra
             // Wall and paddle flag sets differ, so one event normally triggers only one branch.
             if ((obj.EventType & paddleHitEvent) == paddleHitEvent)
             {
-                if (combinationLogic == LogicComparison.AnyIndivual)
+                if (combinationLogic == LogicComparison.AnySingular)
                 {
                     // The ball ID is bits 16 to 27 of Data.
                     int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
@@ -86,7 +86,7 @@ namespace Calnetra
             // balls keep theirs.
             if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
-                if (combinationLogic == LogicComparison.AnyIndivual)
+                if (combinationLogic == LogicComparison.AnySingular)
                 {
                     int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
@@ -150,7 +150,7 @@ namespace Calnetra
             {
                 sb.Append("balls, without any of them");
             }
-            else if (combinationLogic == LogicComparison.AnyIndivual)
+            else if (combinationLogic == LogicComparison.AnySingular)
             {
                 sb.Append("any single ball, without it");
             }

@@ -34,6 +34,9 @@ namespace Calnetra
             FriendScoreboardDetail = 7,
             WorldRankingDetail = 8,
             AccountLevelDetail = 9,
+
+            // No state: a sentinel for "none yet".
+            Invalid = -1,
         }
 
         private const float pregameCountdownTime = 2f; //The game takes this long to start after the first press
@@ -218,7 +221,7 @@ namespace Calnetra
             // timestamp.
             for (int i=0; i<20; ++i)
             {
-                int value = PlayFabStatManager.GetStatValue((TrackedStat)(TrackedStat.TopTwentyScoreTimestamps + i));
+                int value = PlayFabStatManager.GetStatValue((TrackedStat)(TrackedStat.AverageScoreHistoricalTimeStamp + i));
 
                 if (value < lowestOfTopTwentyScores)
                 {
@@ -228,8 +231,8 @@ namespace Calnetra
             }
 
             // Each rolling slot stores the new running average, not the score of this game.
-            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.RollingTopTwentyScores + lowestOfTopTwentyIndex), newAverage);
-            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.TopTwentyScoreTimestamps + lowestOfTopTwentyIndex), (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistorical + lowestOfTopTwentyIndex), newAverage);
+            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistoricalTimeStamp + lowestOfTopTwentyIndex), (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             // Also record to the total average score.
             if (PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreGameCount) < 100)

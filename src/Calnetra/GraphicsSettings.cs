@@ -181,11 +181,12 @@ namespace Calnetra
             }
         }
 
+        private static List<Resolution> availableResolutions = new List<Resolution>();
         /// <summary>
         /// Read-only view over availableResolutions, so it follows every rebuild of that list
         /// without being reassigned.
         /// </summary>
-        public static ReadOnlyCollection<Resolution> AvailableResolutions { get; private set; }
+        public static ReadOnlyCollection<Resolution> AvailableResolutions { get; private set; } = availableResolutions.AsReadOnly();
 
         public static event Action OnResolutionListChanged;
         public static event Action<Int2> OnResolutionChanged;
@@ -207,7 +208,6 @@ namespace Calnetra
         private static bool fullscreen = true;
         private static bool colourBlind = false;
         private static bool isWindowFocused = true;
-        private static List<Resolution> availableResolutions = new List<Resolution>();
 
         private void Awake()
         {

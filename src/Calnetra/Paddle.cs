@@ -182,7 +182,7 @@ namespace Calnetra
 
                 if (!pointsToAttract.Contains(point))
                 {
-                    if (point.CurrentState != Points.State.ReadyForPickup)
+                    if (point.CurrentState != Points.State.Collectable)
                         continue;
 
                     if ((point.transform.position - transform.position).sqrMagnitude < (dropAttractDistance * dropAttractDistance))

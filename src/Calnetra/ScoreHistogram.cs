@@ -49,8 +49,8 @@ namespace Calnetra
             // positive.
             for (int i = 0; i < 20; i++)
             {
-                int scoreTime = PlayFabStatManager.GetStatValue(TrackedStat.LatestScoreSetTime + i);
-                int score = PlayFabStatManager.GetStatValue(TrackedStat.LatestScore + i);
+                int scoreTime = PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreHistoricalTimeStamp + i);
+                int score = PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreHistorical + i);
                 if (scoreTime > 0 && score > 0)
                 {
                     HistogramPoint newDataPoint = Instantiate(dataPointTemplate);

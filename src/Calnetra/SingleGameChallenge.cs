@@ -117,8 +117,8 @@ namespace Calnetra
 			if (!achieved)
 			{
 				achieved = true;
-				// The points are added without going to the score counter.
-				GameManager.AddPoints(scoreWhenAchieved, addToScoreCounter: false);
+				// The points are added without going to the combo's score counter.
+				GameManager.AddPoints(scoreWhenAchieved, getsComboBonus: false);
 			}
 		}
 

@@ -35,7 +35,7 @@ namespace Calnetra
             {
                 sb.Append(" or more ball");
             }
-            else if (compareType == ValueComparison.LessThanOrEqualTo)
+            else if (compareType == ValueComparison.LessThenOrEqualTo)
             {
                 sb.Append(" or less ball");
             }
@@ -62,7 +62,7 @@ namespace Calnetra
             {
                 challengeActive = Ball.allBalls.Count >= ballCount;
             }
-            else if(compareType == ValueComparison.LessThanOrEqualTo)
+            else if(compareType == ValueComparison.LessThenOrEqualTo)
             {
                 challengeActive = Ball.allBalls.Count <= ballCount;
             }

@@ -42,7 +42,11 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
 		public static void LogError(object message) => Write(message, LogType.Error);
 		public static void LogError(object message, Object context) => Write(message, LogType.Error);
-		public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? "");
+		public static void LogException(Exception exception)
+		{
+			string stackTrace = exception.StackTrace ?? "";
+			Write(exception.GetType().Name + ": " + exception.Message + " " + stackTrace.Split('\n')[0].Trim(), LogType.Exception, stackTrace);
+		}
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 	}
 }

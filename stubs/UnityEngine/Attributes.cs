@@ -28,7 +28,21 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-	public sealed class CreateAssetMenuAttribute : System.Attribute { }
+	public sealed class CreateAssetMenuAttribute : System.Attribute
+	{
+		public string menuName { get; set; }
+		public string fileName { get; set; }
+	}
+	public sealed class SpaceAttribute : PropertyAttribute
+	{
+		public SpaceAttribute() { }
+		public SpaceAttribute(float height) { }
+	}
+	public sealed class TextAreaAttribute : PropertyAttribute
+	{
+		public TextAreaAttribute() { }
+		public TextAreaAttribute(int minLines, int maxLines) { }
+	}
 
 }
 

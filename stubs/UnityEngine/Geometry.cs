@@ -22,6 +22,7 @@ namespace UnityEngine
         public float width => m_Width;
         public float height => m_Height;
         public float yMin => Math.Min(m_YMin, m_YMin + m_Height);
+        public float yMax => Math.Max(m_YMin, m_YMin + m_Height);
         public Vector2 min => new Vector2(Math.Min(m_XMin, m_XMin + m_Width), yMin);
         public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
     }

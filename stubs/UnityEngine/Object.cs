@@ -132,7 +132,16 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerialisedFields(from.GetType()))
 			{
 				object value = CopyValue(f.GetValue(from), map, depth);
-				if (value != Skip)
+				if (value == Skip)
+					continue;
+				// A list the new object already made is filled in place, as Unity's deserialiser does.
+				if (value is IList list && !(value is Array) && f.GetValue(to) is IList existing && existing != f.GetValue(from) && existing.GetType() == list.GetType())
+				{
+					existing.Clear();
+					foreach (object element in list)
+						existing.Add(element);
+				}
+				else
 					f.SetValue(to, value);
 			}
 		}

@@ -40,7 +40,7 @@ namespace Calnetra.Challenges
             {
                 AddBallReflect(newEvent);
             }
-            if (newEvent.EventType == ballDestroyEvent && logicComparison == LogicComparison.AnyIndivual)
+            if (newEvent.EventType == ballDestroyEvent && logicComparison == LogicComparison.AnySingular)
             {
                 // A lost ball's timer is dropped so it cannot satisfy individual mode.
                 RemoveBallReflects((newEvent.Data & 0b1111111111111111000000000000) >> 16);
@@ -60,7 +60,7 @@ namespace Calnetra.Challenges
             {
                 return "Do not hit any balls with the paddle for " + timePeriod + " seconds.";
             }
-            else if (logicComparison == LogicComparison.AnyIndivual)
+            else if (logicComparison == LogicComparison.AnySingular)
             {
                 return "Have a ball not hit the paddle for " + timePeriod + " seconds.";
             }
@@ -110,7 +110,7 @@ namespace Calnetra.Challenges
                 // Takes the last entry. This assumes the list is in time order.
                 if (lastBallHits.Count == 0) return Time.time - timeStarted;
                 return Time.time - lastBallHits[lastBallHits.Count - 1].TimeOccured;
-            }else if(logicComparison == LogicComparison.AnyIndivual)
+            }else if(logicComparison == LogicComparison.AnySingular)
             {
                 // Starts at 0, so an empty list reports no elapsed time in individual mode.
                 float max = 0;

@@ -39,7 +39,7 @@ namespace Calnetra.Challenges
             {
                 sb.Append(" or more");
             }
-            else if (valueComparison == ValueComparison.LessThanOrEqualTo)
+            else if (valueComparison == ValueComparison.LessThenOrEqualTo)
             {
                 sb.Append(" or less");
             }
@@ -60,7 +60,7 @@ namespace Calnetra.Challenges
             {
                 // Min keeps the start of an ongoing run, and the first event in a new run sets it.
                 timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, obj.TimeOccured);
-            }else if(valueComparison == ValueComparison.LessThanOrEqualTo && Ball.allBalls.Count <= ballsToJuggle)
+            }else if(valueComparison == ValueComparison.LessThenOrEqualTo && Ball.allBalls.Count <= ballsToJuggle)
             {
                 timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, obj.TimeOccured);
             }
