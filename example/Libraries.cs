@@ -111,15 +111,23 @@ namespace Example
 			Console.WriteLine($"MaterialPropertyValue: _Value = {block.GetFloat("_Value"):0.00} after 0.5 s");
 			Console.WriteLine($"RandomAnimationParameter: Variant = {parameterAnimator.GetFloat("Variant"):0.00}");
 
-			// IndependentWorldRotation, DestroyAfterTime.
+			// IndependentWorldRotation, DestroyAfterTime, ThreadingTheNeedleVariation.
 			var parent = new GameObject("Spinning Parent");
 			parent.transform.rotation = Quaternion.Euler(0, 0, 45);
 			var child = new GameObject("Upright Child");
 			child.transform.SetParent(parent.transform);
 			child.AddComponent<Pelleria.IndependentWorldRotation>();
 			var doomed = new GameObject("Doomed");
+			doomed.SetActive(false);
 			doomed.AddComponent<DestroyAfterTime>().timeUntilDestroy = 0.2f;
+			doomed.SetActive(true);
+			var needles = new GameObject("Needles");
+			needles.SetActive(false);
+			var objects = new[] { new GameObject("Needle 0"), new GameObject("Needle 1"), new GameObject("Needle 2") };
+			Set(needles.AddComponent<ThreadingTheNeedleVariation>(), "objects", objects);
+			needles.SetActive(true);
 			Frames(20);
+			Console.WriteLine($"ThreadingTheNeedleVariation: needles at x {objects[0].transform.position.x}, {objects[1].transform.position.x}, {objects[2].transform.position.x}");
 			Console.WriteLine($"IndependentWorldRotation: child world rotation {child.transform.rotation.eulerAngles} under a parent at 45");
 			Console.WriteLine($"DestroyAfterTime: gone after 0.33 s: {doomed == null}");
 		}

@@ -15,6 +15,8 @@ namespace Host
 		public const float FrameTime = 1f / 60f;
 		readonly TextWriter output;
 		readonly Dictionary<Component, string> shownLabels = new Dictionary<Component, string>();
+		Calnetra.GameManager.GameState shownState = Calnetra.GameManager.GameState.Invalid;
+		int shownScore = -1;
 
 		public Session(string dataFolder, TextWriter output)
 		{
@@ -58,13 +60,43 @@ namespace Host
 					break;
 				case "type":
 					GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
-					InputField field = selected != null ? selected.GetComponent<InputField>() : null;
-					if (field == null)
+					if (selected != null && selected.GetComponent<InputField>() is InputField field)
+						field.Type(rest);
+					else if (selected != null && selected.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField tmpField)
+						tmpField.Type(rest);
+					else
 					{
 						output.WriteLine("no input field is selected");
 						return;
 					}
-					field.Type(rest);
+					break;
+				case "click":
+					GameObject clicked = GameObject.Find(rest);
+					if (clicked == null)
+					{
+						output.WriteLine("no active control named " + rest);
+						return;
+					}
+					foreach (IPointerClickHandler handler in clicked.GetComponents<IPointerClickHandler>())
+						handler.OnPointerClick(new PointerEventData(EventSystem.current));
+					break;
+				case "set":
+					int at = rest.LastIndexOf(' ');
+					GameObject control = at > 0 ? GameObject.Find(rest.Substring(0, at)) : null;
+					string value = at > 0 ? rest.Substring(at + 1) : "";
+					if (control == null)
+					{
+						output.WriteLine("no active control named " + rest);
+						return;
+					}
+					if (control.GetComponent<Slider>() is Slider slider)
+						slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+					else if (control.GetComponent<TMPro.TMP_Dropdown>() is TMPro.TMP_Dropdown dropdown)
+						dropdown.value = int.Parse(value);
+					else if (control.GetComponent<Toggle>() is Toggle toggle)
+						toggle.isOn = bool.Parse(value);
+					else if (control.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField input)
+						input.text = value;
 					break;
 				default:
 					output.WriteLine("unknown command: " + words[0]);
@@ -77,9 +109,13 @@ namespace Host
 		// label that only grew shows what was added.
 		void PrintChanges()
 		{
-			foreach (Text label in UnityEngine.Object.FindObjectsOfType<Text>())
+			if (Calnetra.GameManager.CurrentGameState != shownState)
+				output.WriteLine("state: " + (shownState = Calnetra.GameManager.CurrentGameState));
+			if (Calnetra.GameManager.CurrentScore != shownScore)
+				output.WriteLine("score: " + (shownScore = Calnetra.GameManager.CurrentScore));
+			foreach (Component label in UnityEngine.Object.FindObjectsOfType<Component>().Where(c => c is Text || c is TMPro.TMP_Text))
 			{
-				string text = label.text;
+				string text = label is Text t ? t.text : ((TMPro.TMP_Text)label).text;
 				shownLabels.TryGetValue(label, out string old);
 				if (text == old)
 					continue;

@@ -15,9 +15,25 @@ namespace Tests
 
 		public Run()
 		{
+			// The game ends its own process on quit unless it runs in the editor.
+			Application.isEditor = true;
 			Engine.Reset();
 			Session = new Session(Path.Combine(Path.GetTempPath(), "calnetra-tests"), screen);
 			Session.Start();
+		}
+
+		/// <summary>A fresh game scene at the main menu. The game keeps static state between scenes,
+		/// as it does in one run of the player, so a scene loaded after another starts from the
+		/// menu the way the player returns to it.</summary>
+		public static Run Game()
+		{
+			var run = new Run();
+			if (Calnetra.GameManager.CurrentGameState == Calnetra.GameManager.GameState.PreCredits)
+				run.Type("press A_1", "wait 0.1", "press A_1", "wait 0.1");
+			else
+				Calnetra.GameManager.Instance.ReturnToMainMenu();
+			run.Type("wait 0.1");
+			return run;
 		}
 
 		/// <summary>Runs typed lines and returns what the host printed for them.</summary>

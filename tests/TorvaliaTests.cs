@@ -183,6 +183,8 @@ namespace Tests
 			child.transform.SetParent(go.transform);
 			child.AddComponent<Pelleria.IndependentWorldRotation>();
 			child.AddComponent<DestroyAfterTime>().timeUntilDestroy = 0.2f;
+			var needles = new[] { new GameObject("Needle 0"), new GameObject("Needle 1"), new GameObject("Needle 2") };
+			Set(go.AddComponent<ThreadingTheNeedleVariation>(), "objects", needles);
 			go.SetActive(true);
 			Frames(30);
 
@@ -192,6 +194,7 @@ namespace Tests
 			Assert.InRange(block.GetFloat("_Value"), 0.4f, 0.6f);
 			Assert.InRange(animator.GetInteger("Pick"), 0, 2);
 			Assert.True(child == null);
+			Assert.Contains((needles[0].transform.position.x, needles[1].transform.position.x, needles[2].transform.position.x), new[] { (0f, 0f, 0f), (-1.5f, 1.5f, 0f), (1.5f, 0f, -1.5f) });
 		}
 
 		[Fact]

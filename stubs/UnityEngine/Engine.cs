@@ -368,8 +368,8 @@ namespace UnityEngine
 					Send(b, "OnApplicationQuit", null);
 		}
 
-		/// <summary>For tests: unloads the scene (what DontDestroyOnLoad kept stays) and starts the
-		/// clock again.</summary>
+		/// <summary>For tests: unloads the scene (what DontDestroyOnLoad kept stays); the clocks run
+		/// on, the time scale and fixed step go back to their defaults.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in gameObjects.ToList())

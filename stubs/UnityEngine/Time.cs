@@ -31,12 +31,12 @@ namespace UnityEngine
 		}
 		internal static void EndFixedStep() => inFixedStep = false;
 
+		// A new scene keeps the clocks running, as Unity's do; the scale and step go back to their
+		// defaults.
 		internal static void Reset()
 		{
-			frameTime = frameDelta = unscaledTime = unscaledDeltaTime = fixedTime = 0;
 			fixedDelta = 0.02f;
 			timeScale = 1f;
-			frameCount = 0;
 			inFixedStep = false;
 		}
 	}

@@ -19,6 +19,12 @@ namespace Aurora.TimeSystem.Unity
         /// </summary>
         public void Initialise( Animator animator )
         {
+            // Every time component on the object initialises the controller; only the first call
+            // sees the animator's own speed.
+            if ( this.animator == animator )
+            {
+                return;
+            }
             this.animator           = animator;
             animatorSpeedCache      = animator.speed;
             animator.speed          = 0.0f;

@@ -1,0 +1,9 @@
+namespace Host
+{
+	public static class MenuScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

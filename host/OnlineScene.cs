@@ -1,0 +1,9 @@
+namespace Host
+{
+	public static class OnlineScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Host
+{
+	public static class StatsScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}
