@@ -95,6 +95,15 @@ namespace Calnetra {
             return targetEnums;
         }
 
+        /// <summary>
+        /// The PlayerPrefs key a stat is read from: its name, or for a historical slot the name
+        /// GetPlayerValueEnumNames gives it.
+        /// </summary>
+        static string GetPrefsKey(TrackedStat stat) {
+            int index = GetPlayerValueEnums().IndexOf(stat);
+            return index >= 0 ? GetPlayerValueEnumNames()[index] : stat.ToString();
+        }
+
         static void PullLeaderboardStats() {
             List<string> targetStrings = new List<string>();
             TrackedStat[] targetEnums = GetLeaderboardEnums();
@@ -295,18 +304,18 @@ namespace Calnetra {
                 throw new ArgumentOutOfRangeException(string.Format("Argument \"{0}\" is less than zero!", nameof(increment)));
             }
             statValues[targetStat].Value += increment;
-            PlayerPrefs.SetInt(targetStat.ToString(), statValues[targetStat].Value);
+            PlayerPrefs.SetInt(GetPrefsKey(targetStat), statValues[targetStat].Value);
             if (OnStatsUpdated != null) OnStatsUpdated();
         }
         public static void TrySetMaxStat(TrackedStat targetStat, int value) {
             // Keeps the larger of the current and offered value, for best-of stats.
             statValues[targetStat].Value = Math.Max(value, statValues[targetStat].Value);
-            PlayerPrefs.SetInt(targetStat.ToString(), statValues[targetStat].Value);
+            PlayerPrefs.SetInt(GetPrefsKey(targetStat), statValues[targetStat].Value);
             if (OnStatsUpdated != null) OnStatsUpdated();
         }
         public static void SetStat(TrackedStat targetStat, int newValue) {
             statValues[targetStat].Value = newValue;
-            PlayerPrefs.SetInt(targetStat.ToString(), statValues[targetStat].Value);
+            PlayerPrefs.SetInt(GetPrefsKey(targetStat), statValues[targetStat].Value);
             if (OnStatsUpdated != null) OnStatsUpdated();
         }
         #endregion
