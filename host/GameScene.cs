@@ -197,6 +197,8 @@ namespace Host
 			Set(GameManager, "fastForwardAnimator", Anim(Obj("Fast Forward"), ("Active", AnimatorControllerParameterType.Bool), ("Progress", AnimatorControllerParameterType.Float)));
 			Set(GameManager, "brickSpawnHeightMarker", spawnMarker);
 			Set(GameManager, "brickGroupSpawnSettings", spawnSettings);
+			foreach (var (field, value) in new[] { ("initialBrickDescendSpeed", 0.1f), ("maximumBrickDescendSpeed", 0.3f), ("timeUntilMaxBrickDescendSpeed", 60f), ("brickSpeedUpSpeedIncrease", 1.5f) })
+				Set(GameManager, field, value);
 			manager.SetActive(true);
 
 			GameObject combo = Obj("Combo");

@@ -17,6 +17,7 @@ namespace Host
 		readonly Dictionary<Component, string> shownLabels = new Dictionary<Component, string>();
 		Calnetra.GameManager.GameState shownState = Calnetra.GameManager.GameState.Invalid;
 		int shownScore = -1;
+		string shownPlayfield;
 
 		public Session(string dataFolder, TextWriter output)
 		{
@@ -113,6 +114,15 @@ namespace Host
 				output.WriteLine("state: " + (shownState = Calnetra.GameManager.CurrentGameState));
 			if (Calnetra.GameManager.CurrentScore != shownScore)
 				output.WriteLine("score: " + (shownScore = Calnetra.GameManager.CurrentScore));
+			// The playfield as the screen would show it: bricks, balls, the combo bar, danger warnings,
+			// fast-forward, slow motion, pause.
+			Animator combo = GameObject.Find("Combo")?.GetComponent<Animator>();
+			int warnings = UnityEngine.Object.FindObjectsOfType<Calnetra.BrickWarning>().Length;
+			string playfield = $"bricks {UnityEngine.Object.FindObjectsOfType<Calnetra.Brick>().Length}, balls {Calnetra.Ball.allBalls.Count}, combo {(combo != null ? combo.GetFloat("Progress") / 10 : 0):0}%"
+				+ (warnings > 0 ? $", {warnings} warnings" : "") + (Calnetra.GameManager.IsFastForwarding ? ", fast-forward" : "")
+				+ (Calnetra.CameraController.FocusAmount > 0 ? ", slow motion" : "") + (Calnetra.GameManager.Paused ? ", paused" : "");
+			if (playfield != shownPlayfield)
+				output.WriteLine("playfield: " + (shownPlayfield = playfield));
 			foreach (Component label in UnityEngine.Object.FindObjectsOfType<Component>().Where(c => c is Text || c is TMPro.TMP_Text))
 			{
 				string text = label is Text t ? t.text : ((TMPro.TMP_Text)label).text;

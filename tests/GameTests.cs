@@ -1,19 +1,199 @@
+using System.Linq;
 using Calnetra;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
 	public class GameTests
 	{
+		static int Stat(TrackedStat stat) => PlayFabStatManager.GetStatValue(stat);
+
+		static int HistoryEntries() => Enumerable.Range(0, 20).Count(i => Stat(TrackedStat.AverageScoreHistoricalTimeStamp + i) > 0);
+
+		/// <summary>A round in Pregame with its board spawned, or launched into Ingame.</summary>
+		static Run Round(bool launch)
+		{
+			var run = Run.Game();
+			run.Type("click Start", "wait 0.5");
+			if (launch)
+				run.Type("press A_1", "wait 0.1");
+			return run;
+		}
+
 		[Fact]
 		public void IntroIsSkippedToTheMainMenuAndStartLeadsToPregame()
 		{
-			var run = Run.Game();
-			GameManager.Instance.ChangeState(GameManager.GameState.PreCredits);
-			run.Type("wait 0.1");
+			var run = new Run();
+			if (GameManager.CurrentGameState != GameManager.GameState.PreCredits)
+			{
+				GameManager.Instance.ReturnToMainMenu();
+				run.Type("wait 0.1");
+				GameManager.Instance.ChangeState(GameManager.GameState.PreCredits);
+			}
 			string screen = run.Type("wait 0.1", "press A_1", "wait 0.1", "press A_1", "wait 0.1");
 			Assert.Contains("state: MainMenu", screen);
 			Assert.Contains("state: Pregame", run.Type("click Start"));
+		}
+
+		[Fact]
+		public void RoundIsPlayedToGameOverAndRecorded()
+		{
+			var run = Round(launch: false);
+			int games = Stat(TrackedStat.GamesPlayed), total = Stat(TrackedStat.TotalScore), broken = Stat(TrackedStat.BricksBroken), history = HistoryEntries();
+			string screen = run.Type("press A_1", "hold Mouse X 0.05", "wait 1", "hold Mouse X -0.05", "wait 1", "hold Mouse X 0", "wait 60");
+			Assert.Contains("state: PostGame", screen);
+			Assert.Contains("playfield: bricks 0, balls 0", screen);
+			int score = GameManager.CurrentScore;
+			Assert.True(score > 0);
+			Assert.True(Stat(TrackedStat.BricksBroken) > broken);
+			Assert.Equal(games + 1, Stat(TrackedStat.GamesPlayed));
+			Assert.Equal(total + score, Stat(TrackedStat.TotalScore));
+			Assert.True(Stat(TrackedStat.Highscore) >= score);
+			Assert.Equal(System.Math.Min(20, history + 1), HistoryEntries());
+			Assert.Contains("state: MainMenu", run.Type("press Start_1", "wait 0.1"));
+		}
+
+		[Fact]
+		public void EndGameCountsTheRoundOnce()
+		{
+			var run = Round(launch: true);
+			int count = Stat(TrackedStat.AverageScoreGameCount), average = Stat(TrackedStat.AverageScore);
+			GameManager.EndGame();
+			int afterFirst = Stat(TrackedStat.AverageScoreGameCount);
+			GameManager.EndGame();
+			run.Type("wait 0.1");
+			GameManager.EndGame();
+			Assert.Equal(System.Math.Min(100, count + 1), afterFirst);
+			Assert.Equal(afterFirst, Stat(TrackedStat.AverageScoreGameCount));
+			Assert.Equal((average * System.Math.Min(100, count) + GameManager.CurrentScore) / System.Math.Min(100, count + 1), Stat(TrackedStat.AverageScore), 1f);
+		}
+
+		[Fact]
+		public void BricksBreakForPointsAndExplosionsSpareTheirOwnBrick()
+		{
+			var run = Round(launch: false);
+			Brick[] bricks = Object.FindObjectsOfType<Brick>();
+			Brick brick = bricks[0];
+			brick.CurrentBrickType = Brick.BrickType.Normal;
+			brick.SetHitsToDestroy(2);
+			int score = GameManager.CurrentScore;
+			Assert.False(brick.Damage());
+			Assert.Equal(score, GameManager.CurrentScore);
+			Assert.True(brick.Damage());
+			Assert.Equal(score + 2 * 115, GameManager.CurrentScore);
+
+			foreach (Brick other in bricks)
+				other.CurrentBrickType = Brick.BrickType.Normal;
+			Brick bomb = bricks.First(b => b != brick);
+			Brick neighbour = bricks.Where(b => b != brick && b != bomb).OrderBy(b => (b.transform.position - bomb.transform.position).sqrMagnitude).First();
+			Assert.True((neighbour.transform.position - bomb.transform.position).magnitude < 1);
+			bomb.CurrentBrickType = Brick.BrickType.Explosive;
+			bomb.SetHitsToDestroy(1);
+			neighbour.SetHitsToDestroy(3);
+			Assert.True(bomb.Damage());
+			Assert.Equal(0, bomb.GetHitsToDestroy());
+			Assert.Equal(2, neighbour.GetHitsToDestroy());
+		}
+
+		[Fact]
+		public void ComboAddsABonusThatGrowsWithTheStreak()
+		{
+			var run = Round(launch: false);
+			int score = GameManager.CurrentScore;
+			GameManager.AddPoints(1000);
+			Assert.Equal(score + 1000, GameManager.CurrentScore);
+			// 1000 of the 1500 needed: 1 + 1000 / 1500 * (1.5 - 1).
+			GameManager.AddPoints(300);
+			Assert.Equal(score + 1000 + 300 + 100, GameManager.CurrentScore);
+			GameManager.AddPoints(300, getsComboBonus: false);
+			Assert.Equal(score + 1700, GameManager.CurrentScore);
+		}
+
+		[Fact]
+		public void BricksDescendAndFastForwardWhileTheBoardIsThin()
+		{
+			var run = Round(launch: true);
+			Transform parent = Object.FindObjectOfType<BrickGroup>().transform.parent;
+			float start = parent.position.y;
+			// Before the ball reaches the rows.
+			run.Type("wait 0.3");
+			Assert.True(start - parent.position.y >= 0.02f);
+
+			// An emptied board runs forward at the speed-up rate (1.5 per second in the scene) while
+			// the new rows come in from the top.
+			GameManager.Instance.KillAllBricks();
+			run.Type("wait 0.1");
+			Assert.True(GameManager.IsFastForwarding);
+			start = parent.position.y;
+			float fastTime = GameManager.TotalFastFowardTimeThisRound;
+			run.Type("wait 0.3");
+			Assert.Equal(1.5f * (GameManager.TotalFastFowardTimeThisRound - fastTime), start - parent.position.y, 1);
+			Assert.NotEmpty(Object.FindObjectsOfType<Brick>());
+		}
+
+		[Fact]
+		public void PauseAndSubmenusKeepTheGameTimer()
+		{
+			var run = Round(launch: true);
+			run.Type("wait 0.5", "press Start_1", "wait 0.1");
+			Assert.True(GameManager.Paused);
+			float paused = GameManager.GameTimer;
+			run.Type("wait 1");
+			Assert.Equal(paused, GameManager.GameTimer);
+			run.Type("press Start_1", "wait 0.5");
+			Assert.False(GameManager.Paused);
+			Assert.True(GameManager.GameTimer > paused);
+
+			float before = GameManager.GameTimer;
+			run.Type("click Settings", "wait 0.1", "click Back", "wait 0.1");
+			Assert.Equal(GameManager.GameState.Ingame, GameManager.CurrentGameState);
+			Assert.True(GameManager.GameTimer >= before);
+		}
+
+		[Fact]
+		public void SecondHighScoreKeepsThePreviousRecord()
+		{
+			var run = Round(launch: true);
+			int start = GameManager.CurrentScore;
+			PlayFabStatManager.SetStat(TrackedStat.Highscore, start + 100);
+			PlayFabStatManager.SetStat(TrackedStat.SecondHighScore, start + 50);
+			GameManager.AddPoints(80, true, false);
+			Assert.Equal(start + 80, Stat(TrackedStat.SecondHighScore));
+			GameManager.AddPoints(40, true, false);
+			GameManager.AddPoints(30, true, false);
+			Assert.Equal(start + 150, Stat(TrackedStat.Highscore));
+			Assert.Equal(start + 100, Stat(TrackedStat.SecondHighScore));
+		}
+
+		[Fact]
+		public void KeyboardAndPadSteerByTheirOwnSensitivity()
+		{
+			var run = Round(launch: false);
+			float keyboard = ControlSettings.KeyboardSensitivity, pad = ControlSettings.ControllerSensitivity;
+			Transform paddle = GameObject.Find("Paddle(Clone)").transform;
+			ControlSettings.KeyboardSensitivity = 0;
+			run.Type("hold XAxis_Keyboard 1", "wait 0.5", "hold XAxis_Keyboard 0", "wait 0.5");
+			Assert.Equal(0f, paddle.position.x, 3);
+			run.Type("hold XAxis_Controller 1", "wait 0.5", "hold XAxis_Controller 0", "wait 0.5");
+			Assert.True(paddle.position.x > 1, $"x {paddle.position.x} ts {Time.timeScale} state {GameManager.CurrentGameState} paused {GameManager.Paused} pad {ControlSettings.ControllerSensitivity}");
+			ControlSettings.KeyboardSensitivity = keyboard;
+			ControlSettings.ControllerSensitivity = pad;
+		}
+
+		[Fact]
+		public void RestartAfterGameOverBuildsOneFreshBoard()
+		{
+			var run = Round(launch: true);
+			GameManager.EndGame();
+			run.Type("wait 1.5");
+			Assert.Equal(GameManager.GameState.PostGame, GameManager.CurrentGameState);
+			GameManager.Instance.RestartGame();
+			run.Type("wait 0.2");
+			Assert.Equal(GameManager.GameState.Pregame, GameManager.CurrentGameState);
+			Assert.Equal(0, GameManager.CurrentScore);
+			Assert.Single(Object.FindObjectsOfType<Paddle>());
+			Assert.Single(Ball.allBalls);
 		}
 	}
 }

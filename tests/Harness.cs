@@ -28,10 +28,15 @@ namespace Tests
 		public static Run Game()
 		{
 			var run = new Run();
-			if (Calnetra.GameManager.CurrentGameState == Calnetra.GameManager.GameState.PreCredits)
-				run.Type("press A_1", "wait 0.1", "press A_1", "wait 0.1");
-			else
+			if (Calnetra.GameManager.CurrentGameState != Calnetra.GameManager.GameState.PreCredits)
+			{
+				// The intro plays once, at the player's start; a later scene has seen it.
+				UnityEngine.Object.FindObjectOfType<Calnetra.IntroCreditsController>().enabled = false;
 				Calnetra.GameManager.Instance.ReturnToMainMenu();
+			}
+			// Any key skips each logo of the intro.
+			for (int i = 0; i < 10 && Calnetra.GameManager.CurrentGameState == Calnetra.GameManager.GameState.PreCredits; i++)
+				run.Type("press A_1", "wait 0.1");
 			run.Type("wait 0.1");
 			return run;
 		}

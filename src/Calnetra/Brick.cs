@@ -97,6 +97,10 @@ namespace Calnetra
         /// </summary>
         public bool Damage(Explosion explosionSource = null)
         {
+            // A brick broken this frame is still found by explosions until it is destroyed at
+            // the end of the frame; it takes no more damage.
+            if (destroyed) return false;
+
             hitsToDestroy--;
             timesHit++;
 

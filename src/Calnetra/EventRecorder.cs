@@ -207,14 +207,17 @@ namespace Calnetra
 			}
 
 			// Checked after every event: a score between the two records raises the second, and a
-			// score beyond the high score moves the old high score down before replacing it.
+			// score beyond the high score replaces it.
 			if (gameData.score > PlayFabStatManager.GetStatValue(TrackedStat.SecondHighScore) && gameData.score < PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
 			{
 				PlayFabStatManager.TrySetMaxStat(TrackedStat.SecondHighScore, gameData.score);
 			}
 			else if (gameData.score > PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
 			{
-				PlayFabStatManager.TrySetMaxStat(TrackedStat.SecondHighScore, PlayFabStatManager.GetStatValue(TrackedStat.Highscore));
+				// Only the previous record moves down, when this game first passes it; after that
+				// the high score is this game's own running total.
+				if (gameData.score - (scoreChanged ? targetEvent.Data : 0) < PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
+					PlayFabStatManager.TrySetMaxStat(TrackedStat.SecondHighScore, PlayFabStatManager.GetStatValue(TrackedStat.Highscore));
 				PlayFabStatManager.TrySetMaxStat(TrackedStat.Highscore, gameData.score);
 			}
 

@@ -202,6 +202,12 @@ namespace Calnetra
         /// </summary>
         public static void EndGame()
         {
+            // Only a round in play ends; later calls (a brick still below the line) change nothing.
+            if (gameState != GameState.Ingame)
+            {
+                return;
+            }
+
             ScreenShake.DeathShake();
 
             int oldAverage = PlayFabStatManager.GetStatValue(TrackedStat.AverageScore);
@@ -346,7 +352,7 @@ namespace Calnetra
             gameState = newGameState;
             stateTimer = 0f;
 
-            if (newGameState == GameState.Ingame)
+            if (newGameState == GameState.Ingame && oldGameState == GameState.Pregame)
             {
                 gameTimer = 0f;
             }
@@ -484,11 +490,12 @@ namespace Calnetra
             else
             {
                 gameStarted = false;
+                // The board was reset above, with new challenges, so entering Pregame must not
+                // reset it again.
+                inGame = true;
                 lastStateChangeFrame = 0;
                 ChangeState(GameState.Pregame);
             }
-
-            GameChallengeManager.NewChallenges();
         }
 
         public void ReturnToMainMenu()

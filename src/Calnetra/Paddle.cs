@@ -266,7 +266,7 @@ namespace Calnetra
 
                         // Uses unscaled time so stick and key steering keep the same speed during
                         // slow motion.
-                        targetPosition.x += (axisY_Controller + axisY_Keyboard) * nonMouseSensitivity * ControlSettings.ControllerSensitivity * Time.unscaledDeltaTime;
+                        targetPosition.x += (axisY_Controller * ControlSettings.ControllerSensitivity + axisY_Keyboard * ControlSettings.KeyboardSensitivity) * nonMouseSensitivity * Time.unscaledDeltaTime;
                     }
                     else
                     {
@@ -404,6 +404,7 @@ namespace Calnetra
 
                         float v1 = Mathf.Sign(distance) * dt * acceleration;
                         v1 = Mathf.Sign(v1) * Mathf.Min(Mathf.Abs(v1), maxMoveSpeed);
+                        currentVelocity.x = v1;
                         newPos = transform.position.x + v1 * 0.5f * dt;
 
                         if (Mathf.Sign(newPos - x1) != Mathf.Sign(transform.position.x - x1))

@@ -7,7 +7,7 @@ namespace Calnetra
         /// <summary>
         /// Static so every bar shares the target taken at game start.
         /// </summary>
-        static int highscoreAtStart = 0;
+        static int highscoreAtStart = 100000;
 
         [SerializeField]
         private Animator animator = null;

@@ -78,14 +78,15 @@ namespace Calnetra
             float targetProgress;
             // While the remaining score equals the high score, progress is measured against the
             // second best, giving a value above 1.
-            if (GameManager.CurrentScore * (1 - drainPercentage) == PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
+            if (GameManager.CurrentScore * (1 - drainPercentage) == PlayFabStatManager.GetStatValue(TrackedStat.Highscore) && GameManager.CurrentScore > 0)
             {
                 // Example: remaining 1000, second best 800 gives 2 - 0.8 = 1.2.
                 targetProgress = 2-PlayFabStatManager.GetStatValue(TrackedStat.SecondHighScore) / (GameManager.CurrentScore * (1 - drainPercentage));
             }
             else
             {
-                targetProgress = (GameManager.CurrentScore * (1 - drainPercentage)) / PlayFabStatManager.GetStatValue(TrackedStat.Highscore);
+                // No record yet (0) counts as 1, so a first game with no points drains to 0.
+                targetProgress = (GameManager.CurrentScore * (1 - drainPercentage)) / Mathf.Max(1, PlayFabStatManager.GetStatValue(TrackedStat.Highscore));
             }
 
             scorebar.SetFloat("Progress",targetProgress*1000);

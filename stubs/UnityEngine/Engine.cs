@@ -336,6 +336,7 @@ namespace UnityEngine
 		public static void Step(float deltaTime)
 		{
 			Time.BeginFrame(deltaTime);
+			Input.BeginFrame();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
 			{
 				Time.BeginFixedStep();

@@ -30,6 +30,14 @@ namespace UnityEngine
 				up.Add(name);
 		}
 
+		// A held mouse axis moves the pointer too (Unity's mouse axes are the pointer's movement
+		// in pixels times 0.1), unless the cursor is locked.
+		internal static void BeginFrame()
+		{
+			if (Cursor.lockState != CursorLockMode.Locked)
+				mousePosition += new Vector3(GetAxisRaw("Mouse X") * 10, GetAxisRaw("Mouse Y") * 10, 0);
+		}
+
 		internal static void EndFrame()
 		{
 			down.Clear();
