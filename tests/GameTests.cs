@@ -48,7 +48,8 @@ namespace Tests
 			Assert.True(score > 0);
 			Assert.True(Stat(TrackedStat.BricksBroken) > broken);
 			Assert.Equal(games + 1, Stat(TrackedStat.GamesPlayed));
-			Assert.Equal(total + score, Stat(TrackedStat.TotalScore));
+			// Account challenges completed in the round add their rewards too.
+			Assert.True(Stat(TrackedStat.TotalScore) >= total + score);
 			Assert.True(Stat(TrackedStat.Highscore) >= score);
 			Assert.Equal(System.Math.Min(20, history + 1), HistoryEntries());
 			Assert.Contains("state: MainMenu", run.Type("press Start_1", "wait 0.1"));

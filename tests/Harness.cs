@@ -1,5 +1,9 @@
 // Shared test harness: the host's session on a fresh scene, its printed screen captured.
+using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -11,15 +15,36 @@ namespace Tests
 	public sealed class Run
 	{
 		public readonly Session Session;
+		/// <summary>A data folder of this test run's own, so every run starts as a first start.</summary>
+		public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "calnetra-tests-" + Environment.ProcessId);
 		readonly StringWriter screen = new StringWriter();
+
+		// Before any test loads anything: the game ends its own process on quit unless it runs in
+		// the editor, and its data goes to this run's own folder.
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void Setup()
+		{
+			Application.isEditor = true;
+			Application.dataPath = DataFolder;
+		}
 
 		public Run()
 		{
-			// The game ends its own process on quit unless it runs in the editor.
-			Application.isEditor = true;
 			Engine.Reset();
-			Session = new Session(Path.Combine(Path.GetTempPath(), "calnetra-tests"), screen);
+			ForgetUnloadedScene();
+			Session = new Session(DataFolder, screen);
 			Session.Start();
+		}
+
+		// The player loads its one scene once; a test loading it again first drops what the game's
+		// statics still hold of the unloaded scene: handlers of destroyed objects, and the
+		// challenge flags each manager registers once.
+		static void ForgetUnloadedScene()
+		{
+			foreach (FieldInfo field in typeof(Calnetra.GameManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)))
+				if (!field.IsLiteral && !field.DeclaringType.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
+					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+			((IDictionary)typeof(Calnetra.MacroChallengeManager).GetField("macroChallengeFlags", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		}
 
 		/// <summary>A fresh game scene at the main menu. The game keeps static state between scenes,

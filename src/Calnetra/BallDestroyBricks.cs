@@ -70,9 +70,8 @@ namespace Calnetra
             if ((obj.EventType & brickDestroyEvent) == brickDestroyEvent)
             {
                 AddBallEvent(obj);
-                // The test is strictly greater, so the count must pass bricksToDestroy. For
-                // example, with a target of 10 the eleventh brick marks it achieved.
-                if (GetDestroyedBrickCount() > bricksToDestroy) MarkAsAcheived();
+                // Reaching bricksToDestroy marks it achieved, as progress then reads 1.
+                if (GetDestroyedBrickCount() >= bricksToDestroy) MarkAsAcheived();
             }
             // Runs after the add step, so one event matching both flag sets is counted and then
             // cleared in the same call.

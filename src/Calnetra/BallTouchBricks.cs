@@ -66,9 +66,8 @@ namespace Calnetra
             if ((obj.EventType & brickTouchEvent) == brickTouchEvent)
             {
                 AddBallEvent(obj);
-                // Needs a count strictly above bricksToTouch before it marks the challenge
-                // achieved.
-                if (GetDestroyedBrickCount() > bricksToTouch) MarkAsAcheived();
+                // Reaching bricksToTouch marks it achieved, as progress then reads 1.
+                if (GetDestroyedBrickCount() >= bricksToTouch) MarkAsAcheived();
             }
             // A paddle hit is itself Ball and Impacted, but it lacks the Brick flag, so it does
             // not pass the check above.

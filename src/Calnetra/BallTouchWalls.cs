@@ -64,8 +64,8 @@ namespace Calnetra
             if ((obj.EventType & wallTouchEvent) == wallTouchEvent)
             {
                 AddBallEvent(obj);
-                // Strictly greater than wallsToTouch is needed to mark the challenge achieved.
-                if (GetDestroyedBrickCount() > wallsToTouch) MarkAsAcheived();
+                // Reaching wallsToTouch marks it achieved, as progress then reads 1.
+                if (GetDestroyedBrickCount() >= wallsToTouch) MarkAsAcheived();
             }
             // Wall and paddle flag sets differ, so one event normally triggers only one branch.
             if ((obj.EventType & paddleHitEvent) == paddleHitEvent)

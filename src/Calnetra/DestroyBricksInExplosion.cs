@@ -48,8 +48,7 @@ namespace Calnetra
 
                 List<RecordedEvent> list = explosionDestructions[obj.Data];
                 list.Add(obj);
-                // Unlike the ball challenges this uses >=. For example, a target of 5 is met on
-                // the fifth brick.
+                // A target of 5 is met on the fifth brick.
                 if (list.Count >= bricksToDestroy)
                 {
                     MarkAsAcheived();

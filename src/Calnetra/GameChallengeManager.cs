@@ -60,9 +60,9 @@ namespace Calnetra
 
 		void OnValidate()
 		{
-			// Keeps the queue no larger than the pool, or ValidateQueue would draw from an empty
-			// list.
-			challangeQueueCount = Mathf.Min(singleGameChallenges.Length, challangeQueueCount);
+			// Keeps the queue smaller than the pool, as the current challenge is held outside both
+			// lists, or ValidateQueue would draw from an empty list.
+			challangeQueueCount = Mathf.Min(singleGameChallenges.Length - 1, challangeQueueCount);
 		}
 
 		void ValidateQueue()

@@ -82,7 +82,7 @@ namespace Calnetra
 
         private void GameManager_OnGameStateChanged(GameManager.GameState oldState)
         {
-            if (oldState == GameManager.GameState.Ingame && GameManager.CurrentGameState == GameManager.GameState.EndGame)
+            if (oldState == GameManager.GameState.Ingame && GameManager.CurrentGameState == GameManager.GameState.EndGame && challengesRetrived)
             {
                 CheckChallenges();
                 PushUserData();
@@ -104,9 +104,9 @@ namespace Calnetra
         {
             GetUserDataRequest request = new GetUserDataRequest();
             // The flag stops Update from sending a second request while one is pending. A failed
-            // request leaves it set, so no retry happens.
+            // request clears it, so Update retries.
             retreivingUserData = true;
-            PlayFabClientAPI.GetUserData(request, UserDataRetreived, PlayFabManager.UnhandledPlayFabError);
+            PlayFabClientAPI.GetUserData(request, UserDataRetreived, error => { retreivingUserData = false; PlayFabManager.UnhandledPlayFabError(error); });
         }
 
         private void UserDataRetreived(GetUserDataResult results)
@@ -275,7 +275,7 @@ namespace Calnetra
 
                         // Steam progress takes the highest of the current and stored values,
                         // capped at the maximum.
-                        float toSet = Math.Min(instance.challengeInstances[i].MaximumProgress(),
+                        int toSet = Math.Min(instance.challengeInstances[i].MaximumProgress(),
                             Math.Max(instance.challengeInstances[i].CheckProgress(), currentValue));
 
 

@@ -45,8 +45,9 @@ namespace Calnetra
         {
             if (obj.EventType == RecordedEvent.EventFlags.GameStart)
             {
-                // Handlers are wired on each game start, so every start adds another set of them.
+                // Handlers are wired once, on the first game start; each resets itself on later ones.
                 HookupChange();
+                EventRecorder.Instance.OnEventRecorded -= Instance_OnEventRecorded;
             }          
         }
 
@@ -158,13 +159,13 @@ namespace Calnetra
         {
             if (challenge is BeatFriendMacroChallenge)
             {
-                // The friend panel is switched on here without hiding the achievement panel or
-                // firing the Appear trigger.
+                achievementObject.SetActive(false);
                 beatFriendObject.SetActive(true);
                 highScoreObject.SetActive(false);
                 beatRecordObject.SetActive(false);
                 friendScoreBeatText.text = "Beat a friend!";
                 friendText.text = (challenge as BeatFriendMacroChallenge).FriendName;
+                animator.SetTrigger("Appear");
             }
             else
             {
