@@ -23,12 +23,11 @@ namespace Calnetra
                 var isPlayer = friendScores[i].PlayFabId == PlayFabManager.PlayFabID;
                 var notLastPlace = i != friendScores.Count - 1;
                 var haveRealScore = friendScores[i].StatValue != 0;
-                // Holds the name of the last entry examined, not necessarily the friend who was
-                // beaten.
-                FriendName = friendScores[i].DisplayName;
 
                 if (notLastPlace && isPlayer && haveRealScore)
                 {
+                    // The friend just below the player is the one beaten.
+                    FriendName = friendScores[i + 1].DisplayName;
                     return true;
                 }
             }
@@ -55,8 +54,7 @@ namespace Calnetra
 
                 if (notLastPlace && isPlayer && haveRealScore)
                 {
-                    // Returns 1 out of 100 once beaten, not 100.
-                    return 1;
+                    return MaximumProgress();
                 }
 
                 if (!isPlayer && haveRealScore)

@@ -16,6 +16,7 @@ namespace Calnetra
             // Shows the platform persona name as a default until a stored display name arrives.
             inputField.text = SteamFriends.GetPersonaName();
             PlayFabManager.ChangeDisplayName(SteamFriends.GetPersonaName());
+            PlayFabManager.DisplayNameDownloaded += name => inputField.text = name;
 
             if (!PlayFabManager.IsLoggedIn)
             {

@@ -140,7 +140,18 @@ namespace Calnetra
 
             PlayFabID = playfabID;
 
-            ChangeDisplayName(SteamFriends.GetPersonaName());
+            // The stored name is read back; only a player without one is given the Steam persona name.
+            PlayFabClientAPI.GetPlayerProfile(new GetPlayerProfileRequest() { PlayFabId = playfabID }, result =>
+            {
+                if (string.IsNullOrEmpty(result.PlayerProfile.DisplayName))
+                {
+                    ChangeDisplayName(SteamFriends.GetPersonaName());
+                    return;
+                }
+
+                displayName = result.PlayerProfile.DisplayName;
+                DisplayNameDownloaded?.Invoke(displayName);
+            }, UnhandledPlayFabError);
         }
 
         private static void ForceSteamLoginAndLink()

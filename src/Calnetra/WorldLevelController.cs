@@ -105,7 +105,7 @@ namespace Calnetra
                 // scored or not
                 if (totalPlayers == 1)
                 {
-                    if (scorePosition == 0)
+                    if (scoreboardPosition == 0)
                     {
                         // we are the first, therefore top of the world
                         return new RankData(6, 1);
@@ -187,7 +187,8 @@ namespace Calnetra
             request.MaxResultsCount = 1;
             request.StatisticName = "Highscore";
 
-            PlayFab.PlayFabClientAPI.GetLeaderboardAroundPlayer(request, ScorePositionRetrived, PlayFabManager.UnhandledPlayFabError);
+            // A failed request is over too, so the next update asks again.
+            PlayFab.PlayFabClientAPI.GetLeaderboardAroundPlayer(request, ScorePositionRetrived, error => { gettingScorePosition = false; PlayFabManager.UnhandledPlayFabError(error); });
         }
 
         private static void ScorePositionRetrived(PlayFab.ClientModels.GetLeaderboardAroundPlayerResult results)

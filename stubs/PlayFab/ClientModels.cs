@@ -58,6 +58,23 @@ namespace PlayFab.ClientModels
 
 	public class UpdateUserTitleDisplayNameResult : PlayFabResultCommon { }
 
+	public class GetPlayerProfileRequest
+	{
+		/// <summary>The player whose profile is wanted; the signed-in player when null.</summary>
+		public string PlayFabId;
+	}
+
+	public class PlayerProfileModel
+	{
+		/// <summary>Null while the player has none.</summary>
+		public string DisplayName;
+	}
+
+	public class GetPlayerProfileResult : PlayFabResultCommon
+	{
+		public PlayerProfileModel PlayerProfile;
+	}
+
 	// --- User data ---
 	public class GetUserDataRequest
 	{

@@ -1,6 +1,7 @@
 // Stand-in for the PlayFab client SDK's PlayFabClientAPI: each call is served at once by the
 // in-memory service (PlayFabStandIn), and its result or error callback is delivered on a later
-// frame by a hidden object's Update, never inside the call.
+// frame by a hidden object's Update, never inside the call. Sign-in, links and display names are
+// logged with their outcome, as the service's log shows them.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -31,7 +32,7 @@ namespace PlayFab
 				}
 				PlayFabStandIn.session = account;
 				return new LoginResult { PlayFabId = account.PlayFabId };
-			});
+			}, nameof(LoginWithCustomID));
 		}
 
 		public static void LoginWithSteam(LoginWithSteamRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
@@ -49,7 +50,7 @@ namespace PlayFab
 				}
 				PlayFabStandIn.session = account;
 				return new LoginResult { PlayFabId = account.PlayFabId };
-			});
+			}, nameof(LoginWithSteam));
 		}
 
 		public static void LinkSteamAccount(LinkSteamAccountRequest request, Action<LinkSteamAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
@@ -68,7 +69,7 @@ namespace PlayFab
 					holder.SteamId = 0;
 				self.SteamId = steamId;
 				return new LinkSteamAccountResult();
-			});
+			}, nameof(LinkSteamAccount));
 		}
 
 		public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
@@ -86,7 +87,7 @@ namespace PlayFab
 				}
 				self.CustomIds.Add(request.CustomId);
 				return new LinkCustomIDResult();
-			});
+			}, nameof(LinkCustomID));
 		}
 
 		// --- Display name ---
@@ -97,6 +98,16 @@ namespace PlayFab
 				Require(request.DisplayName, nameof(request.DisplayName));
 				PlayFabStandIn.session.DisplayName = request.DisplayName;
 				return new UpdateUserTitleDisplayNameResult();
+			}, nameof(UpdateUserTitleDisplayName) + " \"" + request?.DisplayName + "\"");
+		}
+
+		public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+		{
+			Serve(request, true, resultCallback, errorCallback, customData, () =>
+			{
+				PlayFabStandIn.Account account = request.PlayFabId == null ? PlayFabStandIn.session
+					: PlayFabStandIn.accounts.FirstOrDefault(a => a.PlayFabId == request.PlayFabId) ?? throw new Refusal(PlayFabErrorCode.AccountNotFound, "User not found");
+				return new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel { DisplayName = account.DisplayName } };
 			});
 		}
 
@@ -254,8 +265,10 @@ namespace PlayFab
 			return steamId;
 		}
 
-		/// <summary>Answers the call now and queues its callback for a later frame.</summary>
-		static void Serve<TResult>(object request, bool needsLogin, Action<TResult> resultCallback, Action<PlayFabError> errorCallback, object customData, Func<TResult> answer)
+		/// <summary>Answers the call now and queues its callback for a later frame. Calls given a
+		/// name to log (sign-in, links, the display name) are logged with their outcome, as the
+		/// service's own log would show them.</summary>
+		static void Serve<TResult>(object request, bool needsLogin, Action<TResult> resultCallback, Action<PlayFabError> errorCallback, object customData, Func<TResult> answer, string logAs = null)
 			where TResult : PlayFabResultCommon
 		{
 			TResult result = null;
@@ -275,6 +288,8 @@ namespace PlayFab
 				}
 			}
 
+			if (logAs != null)
+				Debug.Log("PlayFab " + logAs + ": " + (result != null ? "player " + PlayFabStandIn.session.PlayFabId : error.ToString()));
 			if (result != null)
 			{
 				result.CustomData = customData;
