@@ -188,12 +188,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutine(Coroutine co)
-		{
-			if (co != null)
-				co.done = true;
-		}
-
 		internal static void StopCoroutines(Object owner)
 		{
 			foreach (Coroutine co in coroutines)
@@ -222,7 +216,7 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator nested && !(top is CustomYieldInstruction))
+				if (y is IEnumerator nested)
 				{
 					co.stack.Push(nested);
 					continue;
@@ -343,7 +337,6 @@ namespace UnityEngine
 				Broadcast("FixedUpdate");
 				Physics.Step(Time.fixedDeltaTime);
 				Physics2D.Step(Time.fixedDeltaTime);
-				ResumeCoroutines(w => w is WaitForFixedUpdate);
 				Time.EndFixedStep();
 			}
 			Broadcast("Update");

@@ -8,7 +8,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
 		/// <summary>Presses a key (a KeyCode name) or named button for one frame.</summary>
@@ -26,8 +26,8 @@ namespace UnityEngine
 			axes[name] = value;
 			if (value != 0 && held.Add(name))
 				down.Add(name);
-			else if (value == 0 && held.Remove(name))
-				up.Add(name);
+			else if (value == 0)
+				held.Remove(name);
 		}
 
 		// A held mouse axis moves the pointer too (Unity's mouse axes are the pointer's movement
@@ -41,26 +41,19 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			down.Clear();
-			up.Clear();
-			foreach (string name in pressed)
-				if (held.Remove(name))
-					up.Add(name);
+			held.ExceptWith(pressed);
 			pressed.Clear();
 		}
 
 		internal static void Reset()
 		{
-			held.Clear(); down.Clear(); up.Clear(); axes.Clear(); pressed.Clear();
+			held.Clear(); down.Clear(); axes.Clear(); pressed.Clear();
 			mousePosition = default;
 		}
 
 		public static bool GetKey(KeyCode key) => held.Contains(key.ToString());
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key.ToString());
-		public static bool GetKeyUp(KeyCode key) => up.Contains(key.ToString());
-		public static bool GetButton(string name) => held.Contains(name);
 		public static bool GetButtonDown(string name) => down.Contains(name);
-		public static bool GetButtonUp(string name) => up.Contains(name);
-		public static float GetAxis(string name) => GetAxisRaw(name);
 		public static float GetAxisRaw(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
 		public static bool GetMouseButtonDown(int button) => down.Contains("Mouse" + button);
 		public static bool anyKeyDown => down.Count > 0;

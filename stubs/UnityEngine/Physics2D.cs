@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) => mask.value;
 		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 		public static int NameToLayer(string layerName) => System.Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => names[layer] ?? "";
 		public static int GetMask(params string[] layerNames) =>
 			layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | 1 << l);
 	}

@@ -36,8 +36,5 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) =>
 			values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JsonValueKind.String);
-		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteKey(string key) => values.Remove(key);
-		public static void DeleteAll() => values.Clear();
 	}
 }

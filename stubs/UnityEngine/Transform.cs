@@ -47,19 +47,17 @@ namespace UnityEngine
 		}
 
 		public Transform parent { get => parentField; set => SetParent(value, true); }
-		public Transform root => parentField == null ? this : parentField.root;
+		internal Transform root => parentField == null ? this : parentField.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 		public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetSiblingIndex(int index)
+		public void SetAsLastSibling()
 		{
 			if (parentField == null)
 				return;
 			parentField.children.Remove(this);
-			parentField.children.Insert(Mathf.Clamp(index, 0, parentField.children.Count), this);
+			parentField.children.Add(this);
 		}
 		public bool IsChildOf(Transform other)
 		{
@@ -68,6 +66,7 @@ namespace UnityEngine
 					return true;
 			return false;
 		}
+
 		public Transform Find(string childName)
 		{
 			foreach (Transform child in children)
@@ -139,7 +138,6 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
 		{
@@ -157,8 +155,6 @@ namespace UnityEngine
 				rotation = q * rotation;
 		}
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 	}
 
 	public sealed class RectTransform : Transform
