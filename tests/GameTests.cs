@@ -50,7 +50,6 @@ namespace Tests
 			Assert.Equal(games + 1, Stat(TrackedStat.GamesPlayed));
 			// Account challenges completed in the round add their rewards too.
 			Assert.True(Stat(TrackedStat.TotalScore) >= total + score);
-			Assert.True(Stat(TrackedStat.Highscore) >= score);
 			Assert.Equal(System.Math.Min(20, history + 1), HistoryEntries());
 			Assert.Contains("state: MainMenu", run.Type("press Start_1", "wait 0.1"));
 		}

@@ -30,6 +30,8 @@ namespace Tests
 
 		public Run()
 		{
+			// The same layouts and rolls at every run.
+			UnityEngine.Random.InitState(7);
 			Engine.Reset();
 			ForgetUnloadedScene();
 			Session = new Session(DataFolder, screen);
@@ -62,7 +64,10 @@ namespace Tests
 			// Any key skips each logo of the intro.
 			for (int i = 0; i < 10 && Calnetra.GameManager.CurrentGameState == Calnetra.GameManager.GameState.PreCredits; i++)
 				run.Type("press A_1", "wait 0.1");
-			run.Type("wait 0.1");
+			// Signed in, with the stats pulled, as the player is a moment after the start.
+			for (int i = 0; i < 50 && !Calnetra.PlayFabManager.IsLoggedIn; i++)
+				run.Type("wait 0.1");
+			run.Type("wait 0.3");
 			return run;
 		}
 

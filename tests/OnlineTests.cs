@@ -18,11 +18,7 @@ namespace Tests
 		/// <summary>A fresh scene, signed in.</summary>
 		static Run SignedIn()
 		{
-			var run = Run.Game();
-			for (int i = 0; i < 50 && !PlayFabManager.IsLoggedIn; i++)
-				run.Type("wait 0.1");
-			run.Type("wait 0.3");
-			return run;
+			return Run.Game();
 		}
 
 		/// <summary>The connection to the service drops, as its error reports; the game signs in
@@ -93,17 +89,22 @@ namespace Tests
 		[Fact]
 		public void RoundThatPassesOneFriendPutsThePlayerBetweenTheFriendsAndRanksThePlayer()
 		{
-			// The challenge is not yet complete on the server either.
-			if (PlayFabManager.IsLoggedIn)
-				PlayFabStandIn.SetUserData(PlayFabManager.PlayFabID, "BEAT_A_FRIEND", null);
+			// The challenge is not yet complete on the server either; the scene loaded after that
+			// reads the flags afresh.
+			SignedIn();
+			PlayFabStandIn.SetUserData(PlayFabManager.PlayFabID, "BEAT_A_FRIEND", null);
 			var run = SignedIn();
 			var beaten = new List<string>();
 			System.Action<MacroChallenge> completed = c => beaten.Add((c as BeatFriendMacroChallenge)?.FriendName);
 			MacroChallengeManager.OnChallengeComplete += completed;
-			run.Type("click Start", "wait 0.5", "press A_1");
-			for (int i = 0; i < 120 && GameManager.CurrentGameState != GameManager.GameState.PostGame; i++)
-				run.Type("wait 1");
-			run.Type("wait 0.2");
+			// The player's record starts below Ada's; the round scores past it and ends.
+			PlayFabStatManager.SetStat(TrackedStat.Highscore, 0);
+			run.Type("click Start", "wait 0.5", "press A_1", "wait 0.5");
+			GameManager.AddPoints(OnlineScene.Friends[0].highscore + 100);
+			GameManager.EndGame();
+			for (int i = 0; i < 10 && GameManager.CurrentGameState != GameManager.GameState.PostGame; i++)
+				run.Type("wait 0.5");
+			run.Type("wait 0.5");
 			int highscore = PlayFabStatManager.GetStatValue(TrackedStat.Highscore);
 			Assert.InRange(highscore, OnlineScene.Friends[0].highscore + 1, OnlineScene.Friends[1].highscore - 1);
 			Assert.Equal(highscore, PlayFabStandIn.GetStatistics(PlayFabManager.PlayFabID)["Highscore"]);

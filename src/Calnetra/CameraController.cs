@@ -41,7 +41,7 @@ namespace Calnetra
         private static Vector3 focusPosition;
 
         private static float focusAmount;
-        private float fieldOfViewVelocity;
+        private float[] fieldOfViewVelocity;
 
         private Vector3 cameraVelocity = Vector3.zero;
         private Vector3 parallaxVelocity = Vector3.zero;
@@ -218,6 +218,7 @@ namespace Calnetra
             if (childCameras == null)
             {
                 childCameras = GetComponentsInChildren<Camera>(true);
+                fieldOfViewVelocity = new float[childCameras.Length];
             }
 
             if (GameManager.CurrentGameState == GameManager.GameState.Ingame)
@@ -232,7 +233,7 @@ namespace Calnetra
 
                     // Clears the damping velocities so the return from focus starts from rest
                     // instead of a stale speed.
-                    fieldOfViewVelocity = 0f;
+                    System.Array.Clear(fieldOfViewVelocity, 0, fieldOfViewVelocity.Length);
                     cameraVelocity = Vector3.zero;
                     return;
                 }
@@ -246,7 +247,7 @@ namespace Calnetra
                     {
                         c.fieldOfView = Mathf.SmoothDamp(c.fieldOfView,
                             regularFieldOfView,
-                            ref fieldOfViewVelocity,
+                            ref fieldOfViewVelocity[System.Array.IndexOf(childCameras, c)],
                             returnToNormalCurve.Evaluate(stateTimer), Mathf.Infinity, Time.unscaledDeltaTime);
                     }
                 }
@@ -261,7 +262,7 @@ namespace Calnetra
                 {
                     c.fieldOfView = Mathf.SmoothDamp(c.fieldOfView,
                         regularFieldOfView,
-                        ref fieldOfViewVelocity,
+                        ref fieldOfViewVelocity[System.Array.IndexOf(childCameras, c)],
                         returnToNormalCurve.Evaluate(stateTimer), Mathf.Infinity, Time.unscaledDeltaTime);
                 }
             }

@@ -1,8 +1,9 @@
 // Stand-in for TMPro.TMP_Dropdown: options and a value whose setter raises onValueChanged only
 // on a change; a pointer click (or Show) opens the list, as TextMeshPro does, into the private
-// fields m_Dropdown (the list, with a ScrollRect and one Toggle item per option, under the
-// dropdown) and m_Blocker (a full-screen Button under the top canvas that closes it), which the
-// game reads by reflection. Clicking an item picks its option and closes the list.
+// fields m_Dropdown (the list, with a ScrollRect and one Toggle item per option, each item the
+// next one's neighbour up for pad navigation, under the dropdown) and m_Blocker (a full-screen
+// Button under the top canvas that closes it), which the game reads by reflection. Clicking an
+// item picks its option and closes the list.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -75,6 +76,7 @@ namespace TMPro
 			content.transform.SetParent(m_Dropdown.transform, false);
 			scroll.viewport = (RectTransform)m_Dropdown.transform;
 			scroll.content = (RectTransform)content.transform;
+			Toggle previous = null;
 			for (int i = 0; i < m_Options.Count; i++)
 			{
 				var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform));
@@ -90,6 +92,15 @@ namespace TMPro
 				toggle.onValueChanged.AddListener(x => OnSelectItem(toggle));
 				if (toggle.isOn)
 					toggle.Select();
+				if (previous != null)
+				{
+					Navigation down = previous.navigation;
+					down.mode = Navigation.Mode.Explicit;
+					down.selectOnDown = toggle;
+					previous.navigation = down;
+					toggle.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = previous };
+				}
+				previous = toggle;
 			}
 
 			Transform top = transform;

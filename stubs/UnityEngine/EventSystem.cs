@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.EventSystems: the current selection, with OnSelect and OnDeselect sent
 // to the objects' handlers; a plain UI raycast; pointer enter sent as the hovered control
-// changes. Clicks come from the host, which calls IPointerClickHandler.OnPointerClick.
+// changes. Clicks come from the host, which calls IPointerClickHandler.OnPointerClick. Also the
+// pad and keyboard part of StandaloneInputModule: navigation moves and submit.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -113,6 +114,42 @@ namespace UnityEngine.EventSystems
 			for (Transform t = target != null ? target.transform : null; t != null && !(old != null && old.transform.IsChildOf(t)); t = t.parent)
 				foreach (IPointerEnterHandler h in t.GetComponents<IPointerEnterHandler>())
 					h.OnPointerEnter(data);
+		}
+	}
+
+	/// <summary>The pad and keyboard part of Unity's StandaloneInputModule, on the EventSystem's
+	/// object: a navigation axis past the dead zone moves the selection to the selected control's
+	/// explicit neighbour in that direction (at once, again after half a second, then ten times a
+	/// second, in real time, Unity's defaults); automatic navigation, which needs a laid out screen,
+	/// is not done. The submit button does to the selected control what a click does.</summary>
+	public class StandaloneInputModule : MonoBehaviour
+	{
+		public string horizontalAxis { get; set; } = "Horizontal";
+		public string verticalAxis { get; set; } = "Vertical";
+		public string submitButton { get; set; } = "Submit";
+		[System.NonSerialized] float nextMoveTime;
+		[System.NonSerialized] int consecutiveMoves;
+
+		private void Update()
+		{
+			EventSystem system = EventSystem.current;
+			GameObject selected = system != null && system.gameObject == gameObject ? system.currentSelectedGameObject : null;
+			if (selected == null)
+				return;
+			var move = new Vector2(Input.GetAxisRaw(horizontalAxis), Input.GetAxisRaw(verticalAxis));
+			if (move.magnitude < 0.6f)
+				consecutiveMoves = 0;
+			else if (Input.GetButtonDown(horizontalAxis) || Input.GetButtonDown(verticalAxis) || Time.unscaledTime >= nextMoveTime)
+			{
+				nextMoveTime = Time.unscaledTime + (consecutiveMoves++ == 0 ? 0.5f : 0.1f);
+				Navigation nav = selected.GetComponent<Selectable>() is Selectable from ? from.navigation : default;
+				Selectable to = Mathf.Abs(move.x) > Mathf.Abs(move.y) ? (move.x > 0 ? nav.selectOnRight : nav.selectOnLeft) : move.y > 0 ? nav.selectOnUp : nav.selectOnDown;
+				if (to != null && to.isActiveAndEnabled)
+					system.SetSelectedGameObject(selected = to.gameObject);
+			}
+			if (Input.GetButtonDown(submitButton))
+				foreach (IPointerClickHandler h in selected.GetComponents<IPointerClickHandler>())
+					h.OnPointerClick(new PointerEventData(system));
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.Navigation: a Selectable's neighbours for pad and keyboard moves,
-// kept as set (no input module moves the selection here).
+// kept as set; the input module follows the explicit ones.
 namespace UnityEngine.UI
 {
 	[System.Serializable]
