@@ -10,8 +10,6 @@ namespace Tests
 		public void ConsoleWindowRunsTypedCommands()
 		{
 			var run = Run.Game();
-			// The game's name prompt keeps the focus until a name has been entered once.
-			UnityEngine.PlayerPrefs.SetInt("ModalShown", 1);
 			string screen = run.Type("press BackQuote", "type Aurora.ConsoleSystem.Console.GetCommandHelp Aurora.ConsoleSystem.Console.Alias", "press Return", "wait 0.1");
 			Assert.Contains("Full Identifier: Aurora.ConsoleSystem.Console.Alias", screen);
 
