@@ -32,7 +32,7 @@ namespace UnityEngine.Audio
 		bool TryGetSnapshotValue(string name, out float value)
 		{
 			bool hasFrom = from.TryGetValue(name, out float a), hasTo = to.TryGetValue(name, out float b);
-			float t = duration <= 0 ? 1 : Mathf.Clamp01((Time.realtimeSinceStartup - start) / duration);
+			float t = duration <= 0 ? 1 : Mathf.Clamp01((Time.unscaledTime - start) / duration);
 			value = hasFrom && hasTo ? Mathf.Lerp(a, b, t) : hasTo ? b : a;
 			return hasFrom || hasTo;
 		}
@@ -70,7 +70,7 @@ namespace UnityEngine.Audio
 				target[pair.Key] = totals[pair.Key] != 0 ? pair.Value / totals[pair.Key] : pair.Value;
 			from = now;
 			to = target;
-			start = Time.realtimeSinceStartup;
+			start = Time.unscaledTime;
 			duration = timeToReach;
 		}
 	}

@@ -39,13 +39,7 @@ namespace UnityEngine
 		public static GameObject MakePrefab(GameObject root)
 		{
 			root.isAsset = true;
-			foreach (Transform t in root.transform.SelfAndDescendants())
-				foreach (Behaviour b in t.gameObject.components.OfType<Behaviour>())
-					if (b.enableSent)
-					{
-						b.enableSent = false;
-						Send(b, "OnDisable", null);
-					}
+			Activate(root);
 			return root;
 		}
 
@@ -129,10 +123,10 @@ namespace UnityEngine
 					Send(b, name, arg);
 		}
 
-		static void Broadcast(string name, Func<MonoBehaviour, bool> when = null)
+		static void Broadcast(string name)
 		{
 			foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToList())
-				if (!b.destroyed && b.enableSent && (when == null || when(b)))
+				if (!b.destroyed && b.enableSent)
 				{
 					if (!b.started)
 					{

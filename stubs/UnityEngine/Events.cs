@@ -44,7 +44,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
 		public void RemoveListener(UnityAction call) => listeners?.Remove(call);
-		public void RemoveAllListeners() => listeners?.Clear();
 		public void Invoke()
 		{
 			InvokePersistent(new object[0]);
@@ -59,7 +58,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => (listeners ??= new List<UnityAction<T0>>()).Add(call);
 		public void RemoveListener(UnityAction<T0> call) => listeners?.Remove(call);
-		public void RemoveAllListeners() => listeners?.Clear();
 		public void Invoke(T0 arg0)
 		{
 			InvokePersistent(new object[] { arg0 });

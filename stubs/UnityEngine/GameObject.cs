@@ -31,8 +31,6 @@ namespace UnityEngine
 		public Transform transform => transformField;
 		public GameObject gameObject => this;
 		public int layer { get; set; }
-		public string tag { get; set; } = "Untagged";
-		public bool CompareTag(string t) => tag == t;
 		public bool activeSelf => activeSelfField;
 		public bool activeInHierarchy => activeSelfField && !isAsset && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -102,8 +100,6 @@ namespace UnityEngine
 		internal GameObject gameObjectField;
 		public GameObject gameObject => gameObjectField;
 		public Transform transform => gameObjectField.transform;
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-		public bool CompareTag(string t) => gameObject.CompareTag(t);
 		public override string name { get => gameObjectField != null ? gameObjectField.name : base.name; set { if (gameObjectField != null) gameObjectField.name = value; else base.name = value; } }
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);

@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
 		{
-			var copy = new GameObject(source.name) { layer = source.layer, tag = source.tag };
+			var copy = new GameObject(source.name) { layer = source.layer };
 			copy.activeSelfField = source.activeSelf;
 			map[source] = copy;
 			foreach (Component c in source.components)

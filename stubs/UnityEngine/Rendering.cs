@@ -18,15 +18,12 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		readonly Color[] pixels;
 		public Texture2D(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
-			pixels = new Color[width * height];
 		}
-		public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-		public Color GetPixel(int x, int y) => pixels[y * width + x];
+		public void SetPixel(int x, int y, Color color) { }
 		public void Apply() { }
 	}
 

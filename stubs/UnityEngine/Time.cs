@@ -11,7 +11,6 @@ namespace UnityEngine
 		public static float deltaTime => inFixedStep ? fixedDelta : frameDelta;
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup => unscaledTime;
 		public static float fixedTime { get; private set; }
 		public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = value; }
 		public static int frameCount { get; private set; }

@@ -48,8 +48,6 @@ namespace UnityEngine
 
 		public Transform parent { get => parentField; set => SetParent(value, true); }
 		internal Transform root => parentField == null ? this : parentField.root;
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 		public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
 		public void SetAsLastSibling()
@@ -121,7 +119,6 @@ namespace UnityEngine
 			set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 right => rotation * new Vector3(1, 0, 0);
 		public Vector3 up => rotation * new Vector3(0, 1, 0);
 		public Vector3 forward => rotation * new Vector3(0, 0, 1);
