@@ -413,6 +413,7 @@ namespace Calnetra
 
         public void QuitGame()
         {
+            SyncedPlayerPrefs.Save();
             if (!Application.isEditor)
             {
                 Process.GetCurrentProcess().Kill();
