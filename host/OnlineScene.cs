@@ -1,6 +1,7 @@
 // The scene's online parts, built in code as the engine would load them (art is left out): the
 // PlayFab manager, the friend scoreboard, the world rank screen and the name entry modal; and, once
-// per process, what the Steam client and the PlayFab service hold before the game starts.
+// per process, what the Steam client and the PlayFab service hold before the game starts: what they
+// kept in the data folder, else what they are seeded with.
 using System.Collections;
 using System.Collections.Generic;
 using Calnetra;
@@ -37,7 +38,8 @@ namespace Host
 			{
 				seeded = true;
 				SeedSteam();
-				SeedPlayFab();
+				if (!PlayFabStandIn.Load())
+					SeedPlayFab();
 			}
 
 			Transform canvas = GameScene.Canvas;
@@ -49,14 +51,16 @@ namespace Host
 			BuildNameEntry(canvas);
 		}
 
-		// The Steam client: the signed-in user, the friends, and an achievement and an int progress
-		// stat for every account challenge in the scene (the progress stat only where it reports
-		// progress).
+		// The Steam client: the signed-in user, the friends, and, where Steam's servers hold none yet,
+		// an achievement and an int progress stat for every account challenge in the scene (the
+		// progress stat only where it reports progress).
 		static void SeedSteam()
 		{
 			SteamStandIn.SetLocalUser(LocalSteamId, LocalPersonaName);
 			foreach (var friend in Friends)
 				SteamStandIn.AddFriend(friend.steamId, friend.name);
+			if (SteamStandIn.Load())
+				return;
 			foreach (MacroChallenge challenge in GetField<MacroChallenge[]>(Object.FindObjectOfType<MacroChallengeManager>(), "challenges"))
 			{
 				SteamStandIn.DefineAchievement(challenge.ChallengeAPIName);

@@ -1,5 +1,5 @@
 // Stand-in for the PlayFab client SDK's PlayFabClientAPI: each call is served at once by the
-// in-memory service (PlayFabStandIn), and its result or error callback is delivered on a later
+// service's stand-in (PlayFabStandIn), and its result or error callback is delivered on a later
 // frame by a hidden object's Update, never inside the call. Sign-in, links and display names are
 // logged with their outcome, as the service's log shows them.
 using System;
@@ -273,9 +273,7 @@ namespace PlayFab
 		{
 			TResult result = null;
 			PlayFabError error = null;
-			if (!PlayFabStandIn.Online)
-				error = new PlayFabError { Error = PlayFabErrorCode.ServiceUnavailable, ErrorMessage = "Cannot reach the PlayFab service" };
-			else if (request == null)
+			if (request == null)
 				error = new PlayFabError { Error = PlayFabErrorCode.InvalidParams, ErrorMessage = "The request is missing" };
 			else if (needsLogin && PlayFabStandIn.session == null)
 				error = new PlayFabError { Error = PlayFabErrorCode.NotAuthenticated, ErrorMessage = "Must be logged in to call this method" };
@@ -286,6 +284,7 @@ namespace PlayFab
 				{
 					error = new PlayFabError { Error = refusal.Code, ErrorMessage = refusal.Message, ErrorDetails = refusal.Details };
 				}
+				PlayFabStandIn.Save();
 			}
 
 			if (logAs != null)

@@ -1,10 +1,14 @@
 // Stand-in for the PlayFab service itself, for one title: the accounts (with the custom ids and
 // the Steam account that sign in to them), display names, user data, statistics, the title data,
-// and the session of the player signed in from this game. Not part of the real SDK: the host and
-// the tests seed and read the service through this class.
+// and the session of the player signed in from this game. What the service holds is kept between
+// starts in a file in the game's data folder, written whenever it changes. Not part of the real
+// SDK: the host and the tests load, seed and read the service through this class.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using UnityEngine;
 
 namespace PlayFab
 {
@@ -14,12 +18,12 @@ namespace PlayFab
 		{
 			public string PlayFabId;
 			/// <summary>An account may hold several custom ids (the game links two to one player).</summary>
-			public readonly HashSet<string> CustomIds = new HashSet<string>();
+			public HashSet<string> CustomIds = new HashSet<string>();
 			/// <summary>0 when no Steam account is linked.</summary>
 			public ulong SteamId;
 			public string DisplayName;
-			public readonly Dictionary<string, string> UserData = new Dictionary<string, string>();
-			public readonly Dictionary<string, Statistic> Statistics = new Dictionary<string, Statistic>();
+			public Dictionary<string, string> UserData = new Dictionary<string, string>();
+			public Dictionary<string, Statistic> Statistics = new Dictionary<string, Statistic>();
 		}
 
 		internal sealed class Statistic
@@ -29,14 +33,22 @@ namespace PlayFab
 			public long Stamp;
 		}
 
-		internal static readonly List<Account> accounts = new List<Account>();
-		internal static readonly Dictionary<string, string> titleData = new Dictionary<string, string>();
+		/// <summary>What the service keeps between starts.</summary>
+		sealed class Held
+		{
+			public List<Account> Accounts;
+			public Dictionary<string, string> TitleData;
+		}
+
+		internal static List<Account> accounts = new List<Account>();
+		internal static Dictionary<string, string> titleData = new Dictionary<string, string>();
 		internal static Account session;
 		static int lastId;
 		static long lastStamp;
+		static readonly JsonSerializerOptions fileFormat = new JsonSerializerOptions { IncludeFields = true };
+		static string written;
 
-		/// <summary>While false, every call is answered with ServiceUnavailable.</summary>
-		public static bool Online { get; set; } = true;
+		static string FilePath => Path.Combine(Application.persistentDataPath, "PlayFabService.json");
 
 		/// <summary>The player signed in from this game, or null.</summary>
 		public static string LoggedInPlayFabId => session?.PlayFabId;
@@ -57,6 +69,7 @@ namespace PlayFab
 			if (statistics != null)
 				foreach (var pair in statistics)
 					SetStatistic(account, pair.Key, pair.Value);
+			Save();
 			return account.PlayFabId;
 		}
 
@@ -67,9 +80,8 @@ namespace PlayFab
 				titleData.Remove(key);
 			else
 				titleData[key] = value;
+			Save();
 		}
-
-		public static void SetStatistic(string playFabId, string statisticName, int value) => SetStatistic(Find(playFabId), statisticName, value);
 
 		/// <summary>Sets a user data key; null removes it.</summary>
 		public static void SetUserData(string playFabId, string key, string value)
@@ -79,6 +91,7 @@ namespace PlayFab
 				account.UserData.Remove(key);
 			else
 				account.UserData[key] = value;
+			Save();
 		}
 
 		/// <summary>The PlayFabId of the player holding this custom id, or null.</summary>
@@ -103,7 +116,7 @@ namespace PlayFab
 			PlayFabClientAPI.DropPending();
 		}
 
-		/// <summary>Empties the service: no players, no title data, no session, online.</summary>
+		/// <summary>Empties the service: no players, no title data, no session.</summary>
 		public static void Reset()
 		{
 			EndSession();
@@ -111,7 +124,30 @@ namespace PlayFab
 			titleData.Clear();
 			lastId = 0;
 			lastStamp = 0;
-			Online = true;
+			Save();
+		}
+
+		/// <summary>Reads what the service held when the game last ran with this data folder;
+		/// returns false, with the service empty, where it held nothing.</summary>
+		public static bool Load()
+		{
+			EndSession();
+			Held held = File.Exists(FilePath) ? JsonSerializer.Deserialize<Held>(written = File.ReadAllText(FilePath), fileFormat) : new Held();
+			accounts = held.Accounts ?? new List<Account>();
+			titleData = held.TitleData ?? new Dictionary<string, string>();
+			lastId = accounts.Select(a => Convert.ToInt32(a.PlayFabId, 16)).DefaultIfEmpty().Max();
+			lastStamp = accounts.SelectMany(a => a.Statistics.Values).Select(s => s.Stamp).DefaultIfEmpty().Max();
+			return held.Accounts != null;
+		}
+
+		/// <summary>Writes what the service holds to the data folder, when it changed.</summary>
+		internal static void Save()
+		{
+			string text = JsonSerializer.Serialize(new Held { Accounts = accounts, TitleData = titleData }, fileFormat);
+			if (text == written)
+				return;
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllText(FilePath, written = text);
 		}
 
 		internal static Account Find(string playFabId) =>

@@ -65,6 +65,7 @@ namespace Steamworks
 				stat.Stored = stat.Current;
 			foreach (SteamStandIn.Achievement achievement in SteamStandIn.achievements.Values)
 				achievement.Stored = achievement.Current;
+			SteamStandIn.Save();
 			return true;
 		}
 
