@@ -1,5 +1,6 @@
 // The scene's online parts, built in code as the engine would load them (art is left out): the
-// PlayFab manager, the friend scoreboard, the world rank screen and the name entry modal; and, once
+// PlayFab manager, the friend scoreboard, the world rank and account level screens and the name
+// entry modal; and, once
 // per process, what the Steam client and the PlayFab service hold before the game starts: what they
 // kept in the data folder, else what they are seeded with.
 using System.Collections;
@@ -48,6 +49,7 @@ namespace Host
 			clips.menu = GetField<Animator>(GameScene.GameManager, "menuAnimator");
 			clips.scoreboard = BuildScoreboard(canvas);
 			clips.worldRank = BuildWorldRank(canvas);
+			clips.accountLevel = BuildAccountLevel(canvas);
 			BuildNameEntry(canvas);
 		}
 
@@ -143,6 +145,16 @@ namespace Host
 			return screen;
 		}
 
+		// The level's chevron and the level with its progress.
+		static GameObject BuildAccountLevel(Transform canvas)
+		{
+			GameObject screen = Child("Account Level Screen", canvas, active: false);
+			var controller = screen.AddComponent<AccountLevelController>();
+			Set(controller, "targetAnimator", Anim(Child("Account Level Chevron", screen.transform), ("Level", AnimatorControllerParameterType.Int), ("Progress", AnimatorControllerParameterType.Float)));
+			Set(controller, "levelText", GameScene.Label("Account Level Progress", screen.transform));
+			return screen;
+		}
+
 		// The modal over everything, with its prompt and the name's input field.
 		static void BuildNameEntry(Transform canvas)
 		{
@@ -156,10 +168,11 @@ namespace Host
 		}
 
 		/// <summary>The menu animation's part for the online screens: the friend scoreboard is shown
-		/// on the stats screen and in its own detail state, the world rank in its detail state.</summary>
+		/// on the stats screen and in its own detail state, the world rank and the account level each
+		/// in its detail state.</summary>
 		sealed class OnlineScreenClips : MonoBehaviour
 		{
-			public GameObject scoreboard, worldRank;
+			public GameObject scoreboard, worldRank, accountLevel;
 			public Animator menu;
 
 			void Update()
@@ -167,6 +180,7 @@ namespace Host
 				int state = menu.GetInteger("GameState");
 				scoreboard.SetActive(state == (int)GameManager.GameState.Stats || state == (int)GameManager.GameState.FriendScoreboardDetail);
 				worldRank.SetActive(state == (int)GameManager.GameState.WorldRankingDetail);
+				accountLevel.SetActive(state == (int)GameManager.GameState.AccountLevelDetail);
 			}
 		}
 	}

@@ -72,6 +72,9 @@ namespace Tests
 			run.Type("type Ada's Rival", "press Return", "wait 0.2");
 			Assert.Equal("Ada's Rival", PlayFabStandIn.GetDisplayName(PlayFabManager.PlayFabID));
 			Assert.Null(GameObject.Find("Name Entry Modal"));
+			// The scoreboard shown fetches the rows again, with the name.
+			Assert.Contains("[Self Name] Ada's Rival", run.Type("click Stats", "wait 0.2"));
+			run.Type("click Back");
 
 			SignInAgain(run);
 			Assert.Equal("Ada's Rival", PlayFabStandIn.GetDisplayName(PlayFabManager.PlayFabID));
@@ -97,31 +100,44 @@ namespace Tests
 			var beaten = new List<string>();
 			System.Action<MacroChallenge> completed = c => beaten.Add((c as BeatFriendMacroChallenge)?.FriendName);
 			MacroChallengeManager.OnChallengeComplete += completed;
-			// The player's record starts below Ada's; the round scores past it and ends.
+			// The player's record starts below Ada's, the last on the scoreboard shown; the round
+			// scores past it and ends.
 			PlayFabStatManager.SetStat(TrackedStat.Highscore, 0);
+			PlayFabStandIn.SetStatistic(PlayFabManager.PlayFabID, "Highscore", 0);
+			run.Type("click Stats", "wait 0.2", "click Back", "wait 0.2");
 			run.Type("click Start", "wait 0.5", "press A_1", "wait 0.5");
 			GameManager.AddPoints(OnlineScene.Friends[0].highscore + 100);
 			GameManager.EndGame();
+			string postGame = "";
 			for (int i = 0; i < 10 && GameManager.CurrentGameState != GameManager.GameState.PostGame; i++)
-				run.Type("wait 0.5");
-			run.Type("wait 0.5");
+				postGame += run.Type("wait 0.5");
+			postGame += run.Type("wait 0.5");
+			Assert.Contains("[Celebration] You got a new high score, and beat a friend's high score too!", postGame);
 			int highscore = PlayFabStatManager.GetStatValue(TrackedStat.Highscore);
 			Assert.InRange(highscore, OnlineScene.Friends[0].highscore + 1, OnlineScene.Friends[1].highscore - 1);
 			Assert.Equal(highscore, PlayFabStandIn.GetStatistics(PlayFabManager.PlayFabID)["Highscore"]);
 
 			Assert.Equal(new[] { FriendId(1), PlayFabManager.PlayFabID, FriendId(0) }, Scoreboard.FriendScores.Select(e => e.PlayFabId));
-			Assert.Matches(@"\[Other Name\] Bram\n(.*\n)*\[Self Position\] 2 :\n(.*\n)*\[Other Name\] Ada", run.Type("click Stats", "wait 0.2"));
+			Assert.Contains("[Self Score] " + highscore.ToString("N0"), run.Type("click Stats", "wait 0.2"));
 			string screen = run.Type("click World Rank", "wait 0.2");
 			Assert.Contains("[World Rank Percent] You are in the top 50.0% of all players!", screen);
 			Assert.Contains("[World Rank Tier] WORLD RANKING\nSilver TIER", screen);
 
-			// The challenge is checked on the game's events: at the latest, the next round's first.
-			run.Type("click Main Menu", "click Start", "wait 0.5", "press A_1", "wait 0.5");
+			// The challenge is judged on the scores fetched when the round ended.
 			MacroChallengeManager.OnChallengeComplete -= completed;
 			var beatFriend = Enumerable.Range(0, MacroChallengeManager.ChallengeCount).Select(MacroChallengeManager.GetChallenge).OfType<BeatFriendMacroChallenge>().Single();
 			Assert.Contains("Ada", beaten);
 			Assert.Equal(100, beatFriend.CheckProgress());
 			Assert.True(SteamStandIn.IsAchievementStored(beatFriend.ChallengeAPIName));
+		}
+
+		[Fact]
+		public void AccountLevelScreenShowsTheLevelAndTheProgressFromTheTotalScore()
+		{
+			var run = SignedIn();
+			run.Type("click Stats", "wait 0.2", "click Account Level", "wait 0.2");
+			PlayFabStatManager.SetStat(TrackedStat.TotalScore, 30000);
+			Assert.Contains("[Account Level Progress] Account level 1, 10% of the way to level 2", run.Type("wait 0.1"));
 		}
 
 		[Fact]

@@ -231,8 +231,8 @@ namespace Tests
 				PlayFabStandIn.SetUserData(PlayFabStandIn.LoggedInPlayFabId, api, null);
 			SteamStandIn.DefineAchievement(api);
 			SteamStandIn.DefineStat(api + "_PROGRESS");
-			var run = Run.Game();
 			PlayFabStatManager.SetStat(TrackedStat.BallsReflected, 19);
+			var run = Run.Game();
 			int total = Stat(TrackedStat.TotalScore);
 			var achievementText = Scene.GetField<TextMeshProUGUI>(UnityEngine.Object.FindObjectOfType<NotificationBox>(), "achievementText");
 			var shown = new List<(MacroChallenge, string)>();

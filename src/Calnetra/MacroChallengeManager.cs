@@ -73,6 +73,9 @@ namespace Calnetra
             GameManager.OnGameStateChanged += GameManager_OnGameStateChanged;
 
             EventRecorder.Instance.OnEventRecorded += Instance_OnEventRecorded;
+
+            // The friend scores come back after the round has ended; they are judged when they do.
+            Scoreboard.OnFriendScoresUpdated += CheckChallenges;
         }
 
         private void Instance_OnEventRecorded(RecordedEvent obj)
@@ -93,6 +96,7 @@ namespace Calnetra
         {
             PlayFabManager.OnLoggedIn -= GetUserData;
             SteamManager.OnInitialised -= GetSteamData;
+            Scoreboard.OnFriendScoresUpdated -= CheckChallenges;
         }
 
         private void GetSteamData()

@@ -10,8 +10,9 @@ namespace Calnetra
 
     /// <summary>
     /// The friend scoreboard: the player and those Steam friends who have an account, by Highscore,
-    /// best first. The scores are fetched when the friends are known and after every game; the
-    /// component shows them as rows, with the message for the current mode.
+    /// best first. The scores are fetched when the friends are known, when a game ends (right after
+    /// its stats are pushed) and when a scoreboard is shown; the component shows them as rows, with
+    /// the message for the current mode.
     /// </summary>
     public class Scoreboard : MonoBehaviour
     {
@@ -36,7 +37,7 @@ namespace Calnetra
             PlayFabFriendsManager.OnFriendsRetrived += RefreshFriendScores;
             GameManager.OnGameStateChanged += oldState =>
             {
-                if (GameManager.CurrentGameState == GameManager.GameState.PostGame && PlayFabFriendsManager.FriendsRetrived)
+                if (GameManager.CurrentGameState == GameManager.GameState.EndGame && PlayFabFriendsManager.FriendsRetrived)
                     RefreshFriendScores();
             };
             if (PlayFabFriendsManager.FriendsRetrived)
@@ -76,6 +77,8 @@ namespace Calnetra
         private void OnEnable()
         {
             OnFriendScoresUpdated += Refresh;
+            if (PlayFabFriendsManager.FriendsRetrived)
+                RefreshFriendScores();
             Refresh();
         }
 

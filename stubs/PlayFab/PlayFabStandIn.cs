@@ -83,6 +83,12 @@ namespace PlayFab
 			Save();
 		}
 
+		public static void SetStatistic(string playFabId, string statisticName, int value)
+		{
+			SetStatistic(Find(playFabId), statisticName, value);
+			Save();
+		}
+
 		/// <summary>Sets a user data key; null removes it.</summary>
 		public static void SetUserData(string playFabId, string key, string value)
 		{
