@@ -45,8 +45,6 @@ namespace UnityEngine
 
         public int length => m_Keys.Length;
 
-        public Keyframe this[int index] => m_Keys[index];
-
         // Inserts in time order; returns -1 when a key already sits at that time.
         public int AddKey(Keyframe key)
         {

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static string persistentDataPath => dataPath;
 		public static bool isEditor { get; set; }
 		public static bool isPlaying => true;
-		public static void Quit() => Engine.Quit();
 		public static void CancelQuit() { }
 
 		internal static void Log(string condition, string stackTrace, LogType type)

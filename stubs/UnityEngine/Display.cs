@@ -18,8 +18,8 @@ namespace UnityEngine
 	{
 		public static bool fullScreen { get; set; } = true;
 
-		/// <summary>The monitor's modes; settable here (not in real Unity) so the host can pick them.</summary>
-		public static Resolution[] resolutions { get; set; } =
+		/// <summary>The monitor's modes.</summary>
+		public static Resolution[] resolutions { get; } =
 		{
 			new Resolution { width = 800, height = 600 },
 			new Resolution { width = 1024, height = 768 },
@@ -86,7 +86,6 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public void SetColor(string name, Color value) => colors[name] = value;
-		public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : default;
 
 		/// <summary>For Rendering.cs's CopyTo: copies the colours too.</summary>
 		internal void CopyColorsTo(MaterialPropertyBlock other)

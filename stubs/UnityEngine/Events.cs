@@ -43,7 +43,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
-		public void RemoveListener(UnityAction call) => listeners?.Remove(call);
 		public void Invoke()
 		{
 			InvokePersistent(new object[0]);

@@ -29,7 +29,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform => transformField;
-		public GameObject gameObject => this;
 		public int layer { get; set; }
 		public bool activeSelf => activeSelfField;
 		public bool activeInHierarchy => activeSelfField && !isAsset && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);

@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public Collider collider { get; set; }
 	}
 
 	public class Rigidbody : Component
@@ -137,7 +135,7 @@ namespace UnityEngine
 				{
 					best = dist;
 					found = true;
-					hitInfo = new RaycastHit { point = origin + d * dist, distance = dist, collider = c, normal = Normal(c, origin + d * dist) };
+					hitInfo = new RaycastHit { point = origin + d * dist, normal = Normal(c, origin + d * dist) };
 				}
 			return found;
 		}

@@ -39,9 +39,8 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		public bool isTrigger { get; set; }
-		public Vector2 offset { get; set; }
 		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-		internal Vector2 Center => transform.TransformPoint(offset);
+		internal Vector2 Center => transform.position;
 		public abstract Bounds bounds { get; }
 		// The point of this collider nearest to p, and whether p lies inside it.
 		internal abstract Vector2 Closest(Vector2 p, out bool inside);
@@ -126,11 +125,6 @@ namespace UnityEngine
 	{
 		internal ContactPoint2D contact;
 		public Collider2D collider => contact.collider;
-		public Collider2D otherCollider => contact.otherCollider;
-		public Rigidbody2D rigidbody => collider.attachedRigidbody;
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public int contactCount => 1;
 		public int GetContacts(ContactPoint2D[] contacts)
 		{
 			if (contacts.Length == 0)
@@ -144,10 +138,7 @@ namespace UnityEngine
 	{
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public float distance { get; internal set; }
 		public Collider2D collider { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public static class Physics2D
@@ -310,7 +301,7 @@ namespace UnityEngine
 				{
 					if (queriesStartInColliders && bestDistance >= 0)
 					{
-						best = new RaycastHit2D { point = origin, normal = -d, distance = 0, collider = c };
+						best = new RaycastHit2D { point = origin, normal = -d, collider = c };
 						bestDistance = 0;
 					}
 					continue;
@@ -318,7 +309,7 @@ namespace UnityEngine
 				if (c.Cast(origin, d, radius, out float at, out Vector2 normal) && at <= bestDistance)
 				{
 					bestDistance = at;
-					best = new RaycastHit2D { point = origin + d * at - normal * radius, normal = normal, distance = at, collider = c };
+					best = new RaycastHit2D { point = origin + d * at - normal * radius, normal = normal, collider = c };
 				}
 			}
 			return best;

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public partial class Camera : Behaviour
 	{
-		public static Camera main => Object.FindObjectOfType<Camera>();
 		public RenderTexture targetTexture { get; set; }
 	}
 

@@ -119,9 +119,7 @@ namespace UnityEngine
 			set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 right => rotation * new Vector3(1, 0, 0);
 		public Vector3 up => rotation * new Vector3(0, 1, 0);
-		public Vector3 forward => rotation * new Vector3(0, 0, 1);
 
 		public Vector3 TransformPoint(Vector3 p)
 		{

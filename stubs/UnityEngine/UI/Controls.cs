@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 {
 	public class Graphic : MonoBehaviour
 	{
-		public Color color { get; set; } = new Color(1, 1, 1, 1);
 	}
 
 	public class Text : Graphic
