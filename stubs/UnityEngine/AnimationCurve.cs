@@ -25,7 +25,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] m_Keys = new Keyframe[0];
+        private Keyframe[] sortedKeys = new Keyframe[0];
 
         public AnimationCurve() { }
 
@@ -34,28 +34,28 @@ namespace UnityEngine
         // Returns a copy, as Unity does; setting sorts the keys by time.
         public Keyframe[] keys
         {
-            get => (Keyframe[])m_Keys.Clone();
+            get => (Keyframe[])sortedKeys.Clone();
             set
             {
                 var sorted = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
                 Array.Sort(sorted, (a, b) => a.time.CompareTo(b.time));
-                m_Keys = sorted;
+                sortedKeys = sorted;
             }
         }
 
-        public int length => m_Keys.Length;
+        public int length => sortedKeys.Length;
 
         // Inserts in time order; returns -1 when a key already sits at that time.
         public int AddKey(Keyframe key)
         {
             int index = 0;
-            while (index < m_Keys.Length && m_Keys[index].time < key.time) index++;
-            if (index < m_Keys.Length && m_Keys[index].time == key.time) return -1;
-            var newKeys = new Keyframe[m_Keys.Length + 1];
-            Array.Copy(m_Keys, 0, newKeys, 0, index);
+            while (index < sortedKeys.Length && sortedKeys[index].time < key.time) index++;
+            if (index < sortedKeys.Length && sortedKeys[index].time == key.time) return -1;
+            var newKeys = new Keyframe[sortedKeys.Length + 1];
+            Array.Copy(sortedKeys, 0, newKeys, 0, index);
             newKeys[index] = key;
-            Array.Copy(m_Keys, index, newKeys, index + 1, m_Keys.Length - index);
-            m_Keys = newKeys;
+            Array.Copy(sortedKeys, index, newKeys, index + 1, sortedKeys.Length - index);
+            sortedKeys = newKeys;
             return index;
         }
 
@@ -63,13 +63,13 @@ namespace UnityEngine
         // outside the key range; an infinite tangent makes the segment stepped.
         public float Evaluate(float time)
         {
-            int n = m_Keys.Length;
+            int n = sortedKeys.Length;
             if (n == 0) return 0f;
-            if (time <= m_Keys[0].time) return m_Keys[0].value;
-            if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+            if (time <= sortedKeys[0].time) return sortedKeys[0].value;
+            if (time >= sortedKeys[n - 1].time) return sortedKeys[n - 1].value;
             int i = 1;
-            while (m_Keys[i].time < time) i++;
-            Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+            while (sortedKeys[i].time < time) i++;
+            Keyframe k0 = sortedKeys[i - 1], k1 = sortedKeys[i];
             float dt = k1.time - k0.time;
             if (dt <= 0f) return k1.value;
             if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;

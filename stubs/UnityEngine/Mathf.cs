@@ -7,8 +7,8 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float Deg2Rad = PI * 2f / 360f;
-        public const float Rad2Deg = 1f / Deg2Rad;
+        public const float Deg2Rad = (float)(Math.PI / 180.0);
+        public const float Rad2Deg = (float)(180.0 / Math.PI);
         public static readonly float Epsilon = float.Epsilon;
 
         public static float Abs(float f) => Math.Abs(f);
@@ -66,28 +66,27 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
+        // Below this a smoothing time is taken as this: the spring then settles within a frame.
+        internal const float ShortestSmoothTime = 1e-5f;
+
+        // The critically damped spring of Vector3.SmoothDamp, on one number.
         public static float SmoothDamp(float current, float target, ref float currentVelocity,
             float smoothTime, float maxSpeed, float deltaTime)
         {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            // Prevents overshooting the original target.
-            if (originalTo - current > 0f == output > originalTo)
+            float time = Math.Max(smoothTime, ShortestSmoothTime);
+            float rate = 2f / time;
+            float reach = maxSpeed * time;
+            float offset = Clamp(current - target, -reach, reach);
+            float pull = currentVelocity + offset * rate;
+            float decay = (float)Math.Exp(-rate * deltaTime);
+            float result = current - offset + (offset + pull * deltaTime) * decay;
+            currentVelocity = (currentVelocity - pull * (rate * deltaTime)) * decay;
+            if ((result - target) * (current - target) < 0f)
             {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
+                currentVelocity = 0f;
+                return target;
             }
-            return output;
+            return result;
         }
     }
 }

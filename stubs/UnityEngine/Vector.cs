@@ -7,8 +7,8 @@ namespace UnityEngine
     [Serializable]
     public struct Vector2 : IEquatable<Vector2>
     {
-        const float kEpsilon = 0.00001f;
-        const float kEpsilonNormalSqrt = 1e-15f;
+        // A vector whose squared length is below this counts as zero length.
+        const float NegligibleLengthSquared = 1e-12f;
 
         public float x;
         public float y;
@@ -20,21 +20,16 @@ namespace UnityEngine
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
 
-        public Vector2 normalized
-        {
-            get
-            {
-                float mag = magnitude;
-                return mag > kEpsilon ? this / mag : zero;
-            }
-        }
+        // Zero when the vector is too short to have a direction.
+        public Vector2 normalized => x * x + y * y < NegligibleLengthSquared ? zero : this / magnitude;
 
+        // Unsigned degrees between the two directions; 0 when either has no length.
         public static float Angle(Vector2 from, Vector2 to)
         {
-            float denominator = (float)Math.Sqrt((from.x * from.x + from.y * from.y) * (to.x * to.x + to.y * to.y));
-            if (denominator < kEpsilonNormalSqrt) return 0f;
-            float dot = Mathf.Clamp((from.x * to.x + from.y * to.y) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+            float lengths = from.magnitude * to.magnitude;
+            if (lengths <= 0f) return 0f;
+            float cosine = Mathf.Clamp((from.x * to.x + from.y * to.y) / lengths, -1f, 1f);
+            return (float)(Math.Acos(cosine) * (180.0 / Math.PI));
         }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
@@ -43,13 +38,14 @@ namespace UnityEngine
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
+        // Steps from current straight at target by maxDistanceDelta, landing on target when it is
+        // that close; a negative step moves away.
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
         {
-            float dx = target.x - current.x, dy = target.y - current.y;
-            float sqDist = dx * dx + dy * dy;
-            if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta)) return target;
-            float dist = (float)Math.Sqrt(sqDist);
-            return new Vector2(current.x + dx / dist * maxDistanceDelta, current.y + dy / dist * maxDistanceDelta);
+            Vector2 way = target - current;
+            float left = way.magnitude;
+            if (left == 0f || left <= maxDistanceDelta) return target;
+            return current + way * (maxDistanceDelta / left);
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
@@ -64,7 +60,7 @@ namespace UnityEngine
 
         public bool Equals(Vector2 other) => x == other.x && y == other.y;
         public override bool Equals(object other) => other is Vector2 v && Equals(v);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override int GetHashCode() => HashCode.Combine(x, y);
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
@@ -73,8 +69,9 @@ namespace UnityEngine
     [Serializable]
     public struct Vector3 : IEquatable<Vector3>
     {
-        const float kEpsilon = 0.00001f;
-        const float kEpsilonNormalSqrt = 1e-15f;
+        // A vector whose squared length is below this counts as zero length; == takes two
+        // vectors as the same when the squared length between them is below it.
+        const float NegligibleLengthSquared = 1e-12f;
 
         public float x;
         public float y;
@@ -92,14 +89,8 @@ namespace UnityEngine
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
-        public Vector3 normalized
-        {
-            get
-            {
-                float mag = magnitude;
-                return mag > kEpsilon ? this / mag : zero;
-            }
-        }
+        // Zero when the vector is too short to have a direction.
+        public Vector3 normalized => sqrMagnitude < NegligibleLengthSquared ? zero : this / magnitude;
 
         static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
@@ -110,23 +101,26 @@ namespace UnityEngine
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
+        // Unsigned degrees between the two directions; 0 when either has no length.
         public static float Angle(Vector3 from, Vector3 to)
         {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt) return 0f;
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+            float lengths = from.magnitude * to.magnitude;
+            if (lengths <= 0f) return 0f;
+            float cosine = Mathf.Clamp(Dot(from, to) / lengths, -1f, 1f);
+            return (float)(Math.Acos(cosine) * (180.0 / Math.PI));
         }
 
+        // The part of vector along onNormal; zero when onNormal has no length.
         public static Vector3 Project(Vector3 vector, Vector3 onNormal)
         {
-            float sqrMag = Dot(onNormal, onNormal);
-            if (sqrMag < Mathf.Epsilon) return zero;
-            return onNormal * (Dot(vector, onNormal) / sqrMag);
+            float normalLengthSquared = onNormal.sqrMagnitude;
+            if (normalLengthSquared < NegligibleLengthSquared) return zero;
+            return onNormal * (Dot(vector, onNormal) / normalLengthSquared);
         }
 
+        // Mirrors inDirection off the plane whose normal is inNormal (a unit vector).
         public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) =>
-            -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
+            inDirection - inNormal * (2f * Dot(inDirection, inNormal));
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
@@ -134,26 +128,31 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
+        // Steps from current straight at target by maxDistanceDelta, landing on target when it is
+        // that close; a negative step moves away.
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
-            Vector3 d = target - current;
-            float sqDist = d.sqrMagnitude;
-            if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta)) return target;
-            return current + d / (float)Math.Sqrt(sqDist) * maxDistanceDelta;
+            Vector3 way = target - current;
+            float left = way.magnitude;
+            if (left == 0f || left <= maxDistanceDelta) return target;
+            return current + way * (maxDistanceDelta / left);
         }
 
         // Rotates current toward target by at most maxRadiansDelta and moves its length toward
         // target's by at most maxMagnitudeDelta, as Unity's native implementation does.
         public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
         {
+            // How far from 1 the cosine may be for two directions to count as parallel.
+            const float ParallelSlack = 1e-6f;
+            if (current.sqrMagnitude < NegligibleLengthSquared || target.sqrMagnitude < NegligibleLengthSquared)
+                return MoveTowards(current, target, maxMagnitudeDelta);
             float lhsMag = current.magnitude, rhsMag = target.magnitude;
-            if (lhsMag <= kEpsilon || rhsMag <= kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
             Vector3 lhsNorm = current / lhsMag, rhsNorm = target / rhsMag;
             float dot = Dot(lhsNorm, rhsNorm);
-            if (dot > 1f - kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
+            if (dot > 1f - ParallelSlack) return MoveTowards(current, target, maxMagnitudeDelta);
             Vector3 axis;
             float angle;
-            if (dot < -1f + kEpsilon)
+            if (dot < ParallelSlack - 1f)
             {
                 // Opposite vectors: any axis perpendicular to current will do.
                 axis = Math.Abs(lhsNorm.z) > 0.7071f
@@ -176,30 +175,29 @@ namespace UnityEngine
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) =>
             SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
 
+        // A critically damped spring pulling current to target in about smoothTime, moved exactly
+        // over deltaTime: with rate r = 2 / smoothTime, offset p and velocity v, after t the offset
+        // is (p + (v + r p) t) e^(-rt) and the velocity (v - r (v + r p) t) e^(-rt). The offset is
+        // first cut to maxSpeed * smoothTime; a spring that would swing past target stops on it.
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity,
             float smoothTime, float maxSpeed, float deltaTime)
         {
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            float sqrMag = change.sqrMagnitude;
-            if (sqrMag > maxChange * maxChange)
-                change = change / (float)Math.Sqrt(sqrMag) * maxChange;
-            target = current - change;
-            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            // Prevents overshooting the original target.
-            if (Dot(originalTo - current, output - originalTo) > 0f)
+            float time = Math.Max(smoothTime, Mathf.ShortestSmoothTime);
+            float rate = 2f / time;
+            Vector3 offset = current - target;
+            float reach = maxSpeed * time;
+            if (offset.sqrMagnitude > reach * reach)
+                offset = offset.normalized * reach;
+            Vector3 pull = currentVelocity + offset * rate;
+            float decay = (float)Math.Exp(-rate * deltaTime);
+            Vector3 result = current - offset + (offset + pull * deltaTime) * decay;
+            currentVelocity = (currentVelocity - pull * (rate * deltaTime)) * decay;
+            if (Dot(result - target, current - target) < 0f)
             {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
+                currentVelocity = zero;
+                return target;
             }
-            return output;
+            return result;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -209,17 +207,14 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
-        public static bool operator ==(Vector3 lhs, Vector3 rhs)
-        {
-            float dx = lhs.x - rhs.x, dy = lhs.y - rhs.y, dz = lhs.z - rhs.z;
-            return dx * dx + dy * dy + dz * dz < kEpsilon * kEpsilon;
-        }
+        // Approximately equal: closer than the negligible length.
+        public static bool operator ==(Vector3 lhs, Vector3 rhs) => (lhs - rhs).sqrMagnitude < NegligibleLengthSquared;
 
         public static bool operator !=(Vector3 lhs, Vector3 rhs) => !(lhs == rhs);
 
         public bool Equals(Vector3 other) => x == other.x && y == other.y && z == other.z;
         public override bool Equals(object other) => other is Vector3 v && Equals(v);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
