@@ -186,22 +186,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LockPositionAndLockScaleHoldTheirLockedAxes()
+		public void LockComponentsHoldTheirLockedAxesAndRotation()
 		{
 			NewScene();
 			var parent = new GameObject("Parent");
 			parent.transform.position = new Vector3(10, 0, 0);
-			GameObject locked = Inactive(typeof(LockPosition), typeof(LockScale));
+			GameObject locked = Inactive(typeof(LockPosition), typeof(LockRotation), typeof(LockScale));
 			locked.transform.SetParent(parent.transform);
+			locked.transform.rotation = Quaternion.Euler(0, 30, 0);
 			Scene.Set(locked.GetComponent<LockPosition>(), "lockPosition", new Bool3 { x = true });
 			Scene.Set(locked.GetComponent<LockPosition>(), "position", new Vector3(1, 0, 0));
 			Scene.Set(locked.GetComponent<LockScale>(), "lockScale", new Bool3 { y = true });
 			Scene.Set(locked.GetComponent<LockScale>(), "scale", new Vector3(1, 2, 1));
 			locked.SetActive(true);
 			locked.transform.position = new Vector3(5, 5, 5);
+			locked.transform.rotation = Quaternion.Euler(0, 75, 0);
 			locked.transform.localScale = new Vector3(3, 3, 3);
 			Frames(1);
 			Assert.Equal(new Vector3(11, 5, 5).ToString(), locked.transform.position.ToString());
+			Assert.Equal(30f, locked.transform.eulerAngles.y, 3);
 			Assert.Equal(new Vector3(3, 2, 3).ToString(), locked.transform.localScale.ToString());
 		}
 

@@ -37,6 +37,7 @@ namespace Aurora.Unity
         private void Awake()
         {
             CalculateCustomLockSpace();
+            UpdateRotationValue();
         }
 
         private void CalculateCustomLockSpace()
@@ -78,9 +79,6 @@ namespace Aurora.Unity
 
         private void ResetRotation()
         {
-            // The rotation is re-captured just before it is written back.
-            UpdateRotationValue();
-
             transform.rotation = currentLockSpace == null ? 
                 rotation : rotation * currentLockSpace.rotation;
         }
