@@ -299,27 +299,26 @@ namespace Tests
 
 		// --- Pooling
 
-		public sealed class WithdrawCounter : MonoBehaviour, IEventReceiver<PoolWithdraw>
-		{
-			public int count;
-			public void Triggered(PoolWithdraw data) => count++;
-		}
-
 		[Fact]
-		public void PoolReusesDepositedObjectsAndTellsThemOfEachWithdrawal()
+		public void PoolReusesDepositedObjectsAndTellsOnlyThoseOfTheirWithdrawal()
 		{
 			NewScene();
-			var template = new GameObject("Pooled");
-			Scene.Child("Part", template.transform).AddComponent<WithdrawCounter>();
-			Engine.MakePrefab(template);
+			UnityEngine.Random.InitState(1);
+			GameObject template = Inactive();
+			GameObject part = Scene.Child("Part", template.transform);
+			part.AddComponent<Rigidbody>();
+			Scene.Set(part.AddComponent<RandomForce>(), "forceDirection", part.transform);
+			// An active template: a new instance wakes, and pushes itself, as it is made.
+			Engine.MakePrefab(template).SetActive(true);
 
 			GameObject first = GameObjectPool.Withdraw(template);
-			var counter = first.GetComponentInChildren<WithdrawCounter>(true);
-			Assert.Equal(1, counter.count);
+			var body = first.GetComponentInChildren<Rigidbody>(true);
+			Assert.InRange(body.velocity.magnitude, 0.4999f, 1.0001f);
 			GameObjectPool.Deposit(first);
 			Assert.False(first.activeSelf);
+			body.velocity = Vector3.zero;
 			Assert.Same(first, GameObjectPool.Withdraw(template));
-			Assert.Equal(2, counter.count);
+			Assert.InRange(body.velocity.magnitude, 0.4999f, 1.0001f);
 			GameObject second = GameObjectPool.Withdraw(template);
 			Assert.NotSame(first, second);
 

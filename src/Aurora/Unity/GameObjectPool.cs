@@ -5,7 +5,8 @@ namespace Aurora.Unity
 {
     /// <summary>
     /// Reuses instances of template objects. Withdrawn objects come back inactive, for the caller to
-    /// place and activate; their IEventReceiver&lt;PoolWithdraw&gt; components are told.
+    /// place and activate; the IEventReceiver&lt;PoolWithdraw&gt; components of those reused from the
+    /// pool are told, since Awake does not run again.
     /// </summary>
     public static class GameObjectPool
     {
@@ -33,7 +34,7 @@ namespace Aurora.Unity
             }
             if (instance == null)
             {
-                instance = Create(template);
+                return Create(template);
             }
 
             PoolWithdraw data = new PoolWithdraw();
