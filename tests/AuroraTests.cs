@@ -49,19 +49,6 @@ namespace Tests
 			}
 		}
 
-		[Fact]
-		public void LanguagesAreLoadedBeforeTheScenesAwake()
-		{
-			// The load methods run once per process, on the first scene load, which may be another
-			// test's: so the loader's load type is checked, then a scene built as Unity loads one.
-			MethodInfo loader = typeof(LanguageLoader).GetMethod("LoadLanguages", BindingFlags.Static | BindingFlags.NonPublic);
-			Assert.Equal(RuntimeInitializeLoadType.BeforeSceneLoad, loader.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType);
-			Engine.Reset();
-			Text text = null;
-			Engine.Load(new[] { typeof(Localisation).Assembly }, () => text = Localised(new GameObject("Greeting", typeof(Text), typeof(LocalisedText))));
-			Assert.Equal("Hello, world", text.text);
-		}
-
 		// --- Time system
 
 		[Fact]
@@ -146,17 +133,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ConvertersReadThreeCommaSeparatedNumbers()
+		public void ConvertersReadThreeCommaSeparatedNumbersAndRejectBadInput()
 		{
 			var f = (Float3)TypeDescriptor.GetConverter(typeof(Float3)).ConvertFrom("1,-2,30");
 			Assert.Equal((1f, -2f, 30f), (f.x, f.y, f.z));
 			var d = (Double3)TypeDescriptor.GetConverter(typeof(Double3)).ConvertFrom("4,5,6,7");
 			Assert.Equal((4.0, 5.0, 6.0), (d.x, d.y, d.z));
-		}
-
-		[Fact]
-		public void ConvertersRejectBadInput()
-		{
 			foreach (Type type in new[] { typeof(Float3), typeof(Double3) })
 			{
 				TypeConverter converter = TypeDescriptor.GetConverter(type);

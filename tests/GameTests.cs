@@ -176,7 +176,7 @@ namespace Tests
 			run.Type("hold XAxis_Keyboard 1", "wait 0.5", "hold XAxis_Keyboard 0", "wait 0.5");
 			Assert.Equal(0f, paddle.position.x, 3);
 			run.Type("hold XAxis_Controller 1", "wait 0.5", "hold XAxis_Controller 0", "wait 0.5");
-			Assert.True(paddle.position.x > 1, $"x {paddle.position.x} ts {Time.timeScale} state {GameManager.CurrentGameState} paused {GameManager.Paused} pad {ControlSettings.ControllerSensitivity}");
+			Assert.True(paddle.position.x > 1);
 			ControlSettings.KeyboardSensitivity = keyboard;
 			ControlSettings.ControllerSensitivity = pad;
 		}

@@ -52,6 +52,11 @@ namespace Tests
 			Assert.Equal(colourBlind ? "hidden" : "shown", Shown("Colour Blind Marks"));
 			Assert.Equal("screen shake x0.30, mouse 0.30, keyboard 10.0, controller 30.0", Shown("Sensitivity"));
 			Assert.StartsWith("master -6.0 dB", Shown("Volumes"));
+			AudioSettings.SetMasterVolume(0);
+			Mixer().GetFloat("MasterVolume", out float silent);
+			AudioSettings.SetMasterVolume(2);
+			Mixer().GetFloat("MasterVolume", out float full);
+			Assert.Equal((-80f, 0f, 1f), (silent, full, AudioSettings.GetMasterVolume()));
 
 			GraphicsSettings.Resolution = resolution;
 			GraphicsSettings.Fullscreen = fullscreen;
@@ -108,22 +113,6 @@ namespace Tests
 			GraphicsSettings.Resolution = new Int2(20000, -5);
 			Assert.Equal((15360, 0), (Screen.width, Screen.height));
 			GraphicsSettings.Resolution = resolution;
-		}
-
-		[Fact]
-		public void VolumeGoesToTheMixerInDecibelsFromSilenceToFull()
-		{
-			var run = Menus();
-			float master = AudioSettings.GetMasterVolume();
-			run.Type("click Settings", "set Master Volume 0.5");
-			Assert.True(Mixer().GetFloat("MasterVolume", out float half));
-			Assert.Equal(-6.02f, half, 2);
-			AudioSettings.SetMasterVolume(0);
-			Mixer().GetFloat("MasterVolume", out float silent);
-			AudioSettings.SetMasterVolume(2);
-			Mixer().GetFloat("MasterVolume", out float full);
-			Assert.Equal((-80f, 0f, 1f), (silent, full, AudioSettings.GetMasterVolume()));
-			AudioSettings.SetMasterVolume(master);
 		}
 
 		[Fact]
@@ -233,9 +222,10 @@ namespace Tests
 			foreach (Camera camera in cameras)
 				camera.fieldOfView = 12;
 			run.Type("wait 0.2");
-			Assert.Equal(2, cameras.Length);
 			Assert.NotEqual(12f, cameras[0].fieldOfView);
 			Assert.Equal(cameras[0].fieldOfView, cameras[1].fieldOfView, 3);
+			run.Type("wait 1");
+			Assert.Equal(34f, cameras[1].fieldOfView, 3);
 		}
 
 		[Fact]

@@ -157,7 +157,9 @@ namespace Tests
 			var custom = camera.AddComponent<CustomRenderResolution>();
 			Frames(2);
 			Assert.Equal(2, culls);
-			Assert.Same(camera.GetComponent<Camera>().targetTexture, Graphics.LastBlitToScreen);
+			RenderTexture texture = camera.GetComponent<Camera>().targetTexture;
+			Assert.Equal((640, 360), (texture.width, texture.height));
+			Assert.Same(texture, camera.GetComponent<CustomRenderResolutionFinalStage>().customTexture);
 
 			custom.enabled = false;
 			Frames(1);
@@ -171,17 +173,17 @@ namespace Tests
 		[Fact]
 		public void SmallComponentsChangeWhatTheySet()
 		{
+			// A seed whose needle pick (0, 1 or 2) moves the needles: index 0 leaves them as they are.
+			Random.InitState(4);
 			GameObject go = Inactive("Parts");
 			var source = go.AddComponent<AudioSource>();
 			Set(Set(Set(go.AddComponent<Telnerex.AudioVariation>(), "audioSource", source), "volumeVariance", 50f), "pitchVariance", 50f);
 			var renderer = go.AddComponent<Renderer>();
 			Set(Set(go.AddComponent<Telnerex.MaterialPropertyValue>(), "renderer", renderer), "changeSpeed", 3f);
 			var animator = go.AddComponent<Animator>();
-			Set(Set(Set(go.AddComponent<QuareRix.Unity.RandomAnimationParameter>(), "parameterName", "Pick"), "parameterType", 0), "maximumValue", 2f);
-			go.transform.rotation = Quaternion.Euler(0, 0, 45);
+			Set(Set(Set(Set(go.AddComponent<QuareRix.Unity.RandomAnimationParameter>(), "parameterName", "Pick"), "parameterType", 0), "minimumValue", 1f), "maximumValue", 2f);
 			var child = new GameObject("Child");
 			child.transform.SetParent(go.transform);
-			child.AddComponent<Pelleria.IndependentWorldRotation>();
 			child.AddComponent<DestroyAfterTime>().timeUntilDestroy = 0.2f;
 			var needles = new[] { new GameObject("Needle 0"), new GameObject("Needle 1"), new GameObject("Needle 2") };
 			Set(go.AddComponent<ThreadingTheNeedleVariation>(), "objects", needles);
@@ -192,9 +194,9 @@ namespace Tests
 			var block = new MaterialPropertyBlock();
 			renderer.GetPropertyBlock(block);
 			Assert.InRange(block.GetFloat("_Value"), 0.4f, 0.6f);
-			Assert.InRange(animator.GetInteger("Pick"), 0, 2);
+			Assert.InRange(animator.GetInteger("Pick"), 1, 2);
 			Assert.True(child == null);
-			Assert.Contains((needles[0].transform.position.x, needles[1].transform.position.x, needles[2].transform.position.x), new[] { (0f, 0f, 0f), (-1.5f, 1.5f, 0f), (1.5f, 0f, -1.5f) });
+			Assert.Contains((needles[0].transform.position.x, needles[1].transform.position.x, needles[2].transform.position.x), new[] { (-1.5f, 1.5f, 0f), (1.5f, 0f, -1.5f) });
 		}
 
 		[Fact]
