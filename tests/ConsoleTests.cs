@@ -1,5 +1,7 @@
 using System.Linq;
 using Aurora.ConsoleSystem;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -17,16 +19,27 @@ namespace Tests
 			Assert.Matches(@"TotalSteps</color>\s+\d+", screen);
 
 			Assert.Contains("does not match any known commands", run.Type("type No.Such.Command", "press Return", "wait 0.1"));
-			Console.CommandSafetyLevel = CommandSafetyLevel.PlayerExposed;
+			// A level above the highest is raised only to the highest.
+			run.Type("type Aurora.ConsoleSystem.Console.CommandSafetyLevel 9", "press Return");
+			Assert.Equal(CommandSafetyLevel.PlayerExposed, Console.CommandSafetyLevel);
 		}
 
 		[Fact]
-		public void SafetyLevelCanBeLoweredAndRaised()
+		public void ConsoleWindowPredictsCompletesRecallsAndClears()
 		{
-			Console.CommandSafetyLevel = CommandSafetyLevel.Unsafe;
-			Assert.Equal(CommandSafetyLevel.Unsafe, Console.CommandSafetyLevel);
-			Console.CommandSafetyLevel = (CommandSafetyLevel)9;
-			Assert.Equal(CommandSafetyLevel.PlayerExposed, Console.CommandSafetyLevel);
+			var run = Run.Game();
+			var input = GameObject.Find("Console").GetComponentInChildren<InputField>(true);
+			Assert.Contains("[Prediction Text] GetCommandHelp", run.Type("press BackQuote", "type Console.GetCommandH"));
+			run.Type("press Tab");
+			Assert.Equal("Aurora.ConsoleSystem.Console.GetCommandHelp", input.text);
+			run.Type("press Return", "type ClearConsole", "press Tab", "press Return", "wait 0.1");
+			Text[] log = GameObject.Find("Console Log").GetComponentsInChildren<Text>();
+			Assert.Equal(new[] { "<color=cyan>Aurora.ConsoleSystem.Unity.ConsoleInterface.ClearConsole</color>" }, log.Select(t => t.text));
+
+			run.Type("press UpArrow", "press UpArrow");
+			Assert.Equal("Aurora.ConsoleSystem.Console.GetCommandHelp", input.text);
+			run.Type("press DownArrow");
+			Assert.Equal("Aurora.ConsoleSystem.Unity.ConsoleInterface.ClearConsole", input.text);
 		}
 
 		[Fact]
