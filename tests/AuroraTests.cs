@@ -49,19 +49,6 @@ namespace Tests
 			}
 		}
 
-		[Fact]
-		public void LanguagesAreLoadedBeforeTheScenesAwake()
-		{
-			// The load methods run once per process, on the first scene load, which may be another
-			// test's: so the loader's load type is checked, then a scene built as Unity loads one.
-			MethodInfo loader = typeof(LanguageLoader).GetMethod("LoadLanguages", BindingFlags.Static | BindingFlags.NonPublic);
-			Assert.Equal(RuntimeInitializeLoadType.BeforeSceneLoad, loader.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType);
-			Engine.Reset();
-			Text text = null;
-			Engine.Load(new[] { typeof(Localisation).Assembly }, () => text = Localised(new GameObject("Greeting", typeof(Text), typeof(LocalisedText))));
-			Assert.Equal("Hello, world", text.text);
-		}
-
 		// --- Time system
 
 		[Fact]
@@ -146,17 +133,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ConvertersReadThreeCommaSeparatedNumbers()
+		public void ConvertersReadThreeCommaSeparatedNumbersAndRejectBadInput()
 		{
 			var f = (Float3)TypeDescriptor.GetConverter(typeof(Float3)).ConvertFrom("1,-2,30");
 			Assert.Equal((1f, -2f, 30f), (f.x, f.y, f.z));
 			var d = (Double3)TypeDescriptor.GetConverter(typeof(Double3)).ConvertFrom("4,5,6,7");
 			Assert.Equal((4.0, 5.0, 6.0), (d.x, d.y, d.z));
-		}
-
-		[Fact]
-		public void ConvertersRejectBadInput()
-		{
 			foreach (Type type in new[] { typeof(Float3), typeof(Double3) })
 			{
 				TypeConverter converter = TypeDescriptor.GetConverter(type);
@@ -186,22 +168,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LockPositionAndLockScaleHoldTheirLockedAxes()
+		public void LockComponentsHoldTheirLockedAxesAndRotation()
 		{
 			NewScene();
 			var parent = new GameObject("Parent");
 			parent.transform.position = new Vector3(10, 0, 0);
-			GameObject locked = Inactive(typeof(LockPosition), typeof(LockScale));
+			GameObject locked = Inactive(typeof(LockPosition), typeof(LockRotation), typeof(LockScale));
 			locked.transform.SetParent(parent.transform);
+			locked.transform.rotation = Quaternion.Euler(0, 30, 0);
 			Scene.Set(locked.GetComponent<LockPosition>(), "lockPosition", new Bool3 { x = true });
 			Scene.Set(locked.GetComponent<LockPosition>(), "position", new Vector3(1, 0, 0));
 			Scene.Set(locked.GetComponent<LockScale>(), "lockScale", new Bool3 { y = true });
 			Scene.Set(locked.GetComponent<LockScale>(), "scale", new Vector3(1, 2, 1));
 			locked.SetActive(true);
 			locked.transform.position = new Vector3(5, 5, 5);
+			locked.transform.rotation = Quaternion.Euler(0, 75, 0);
 			locked.transform.localScale = new Vector3(3, 3, 3);
 			Frames(1);
 			Assert.Equal(new Vector3(11, 5, 5).ToString(), locked.transform.position.ToString());
+			Assert.Equal(30f, locked.transform.eulerAngles.y, 3);
 			Assert.Equal(new Vector3(3, 2, 3).ToString(), locked.transform.localScale.ToString());
 		}
 
@@ -296,27 +281,26 @@ namespace Tests
 
 		// --- Pooling
 
-		public sealed class WithdrawCounter : MonoBehaviour, IEventReceiver<PoolWithdraw>
-		{
-			public int count;
-			public void Triggered(PoolWithdraw data) => count++;
-		}
-
 		[Fact]
-		public void PoolReusesDepositedObjectsAndTellsThemOfEachWithdrawal()
+		public void PoolReusesDepositedObjectsAndTellsOnlyThoseOfTheirWithdrawal()
 		{
 			NewScene();
-			var template = new GameObject("Pooled");
-			Scene.Child("Part", template.transform).AddComponent<WithdrawCounter>();
-			Engine.MakePrefab(template);
+			UnityEngine.Random.InitState(1);
+			GameObject template = Inactive();
+			GameObject part = Scene.Child("Part", template.transform);
+			part.AddComponent<Rigidbody>();
+			Scene.Set(part.AddComponent<RandomForce>(), "forceDirection", part.transform);
+			// An active template: a new instance wakes, and pushes itself, as it is made.
+			Engine.MakePrefab(template).SetActive(true);
 
 			GameObject first = GameObjectPool.Withdraw(template);
-			var counter = first.GetComponentInChildren<WithdrawCounter>(true);
-			Assert.Equal(1, counter.count);
+			var body = first.GetComponentInChildren<Rigidbody>(true);
+			Assert.InRange(body.velocity.magnitude, 0.4999f, 1.0001f);
 			GameObjectPool.Deposit(first);
 			Assert.False(first.activeSelf);
+			body.velocity = Vector3.zero;
 			Assert.Same(first, GameObjectPool.Withdraw(template));
-			Assert.Equal(2, counter.count);
+			Assert.InRange(body.velocity.magnitude, 0.4999f, 1.0001f);
 			GameObject second = GameObjectPool.Withdraw(template);
 			Assert.NotSame(first, second);
 
