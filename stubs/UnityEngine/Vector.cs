@@ -139,7 +139,7 @@ namespace UnityEngine
         }
 
         // Rotates current toward target by at most maxRadiansDelta and moves its length toward
-        // target's by at most maxMagnitudeDelta, as Unity's native implementation does.
+        // target's by at most maxMagnitudeDelta.
         public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
         {
             // How far from 1 the cosine may be for two directions to count as parallel.
