@@ -12,7 +12,8 @@ namespace Host
 	public static class GameScene
 	{
 		// The ball is on the built-in Ignore Raycast layer, so the probes it casts from inside
-		// itself find the surface it hit and not the ball.
+		// itself find the surface it hit and not the ball; the physics settings let balls pass
+		// through each other.
 		public const int BricksLayer = 8, BallLayer = 2;
 
 		public static GameManager GameManager { get; private set; }
@@ -78,6 +79,7 @@ namespace Host
 		public static void Build()
 		{
 			Engine.SetLayerName(BricksLayer, "Bricks");
+			Physics2D.IgnoreLayerCollision(BallLayer, BallLayer);
 
 			// EventRecorder first: other objects read its Instance in their Awake.
 			new GameObject("Event Recorder").AddComponent<EventRecorder>();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Calnetra;
 using UnityEngine;
@@ -154,16 +155,62 @@ namespace Tests
 		[Fact]
 		public void SecondHighScoreKeepsThePreviousRecord()
 		{
-			var run = Round(launch: true);
+			var run = Round(launch: false);
+			PlayFabStatManager.SetStat(TrackedStat.Highscore, 100);
+			PlayFabStatManager.SetStat(TrackedStat.SecondHighScore, 50);
+			run.Type("press A_1");
 			int start = GameManager.CurrentScore;
-			PlayFabStatManager.SetStat(TrackedStat.Highscore, start + 100);
-			PlayFabStatManager.SetStat(TrackedStat.SecondHighScore, start + 50);
-			GameManager.AddPoints(80, true, false);
-			Assert.Equal(start + 80, Stat(TrackedStat.SecondHighScore));
+			GameManager.AddPoints(80 - start, true, false);
+			Assert.Equal(80, Stat(TrackedStat.SecondHighScore));
 			GameManager.AddPoints(40, true, false);
 			GameManager.AddPoints(30, true, false);
-			Assert.Equal(start + 150, Stat(TrackedStat.Highscore));
-			Assert.Equal(start + 100, Stat(TrackedStat.SecondHighScore));
+			Assert.Equal(150, Stat(TrackedStat.Highscore));
+			Assert.Equal(100, Stat(TrackedStat.SecondHighScore));
+		}
+
+		[Fact]
+		public void SeededRoundsLeaveNoBallAtRestAndCountEachLostBallOnce()
+		{
+			// A multiball brick broken under another: the ball it spawns inside it gets out, into
+			// no other brick, and moves.
+			var run = Round(launch: true);
+			Brick[] bricks = Object.FindObjectsOfType<Brick>();
+			bool Above(Brick a, Brick b) => Mathf.Abs(a.transform.position.x - b.transform.position.x) < 0.01f && a.transform.position.y - b.transform.position.y is > 0 and < 0.6f;
+			Brick under = bricks.First(b => bricks.Any(a => Above(a, b)));
+			bricks.First(a => Above(a, under)).SetHitsToDestroy(99);
+			under.CurrentBrickType = Brick.BrickType.MultiBall;
+			under.Break();
+			Ball born = Ball.allBalls.Last();
+			for (int frame = 0, atRest = 0; frame < 30 && born != null; frame++)
+			{
+				run.Session.Frames(1);
+				Assert.DoesNotContain(Physics2D.OverlapCircleAll(born.transform.position, 0.07f, LayerMask.GetMask("Bricks")), c => c.GetComponent<Brick>() != under);
+				Assert.True((atRest = born.GetComponent<Rigidbody2D>().velocity.magnitude > 0 ? 0 : atRest + 1) < 10);
+			}
+
+			var lost = new List<int>();
+			System.Action<RecordedEvent> recorded = e => { if (e.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed)) lost.Add(e.Data); };
+			EventRecorder.Instance.OnEventRecorded += recorded;
+			for (int seed = 1; seed <= 5; seed++)
+			{
+				GameManager.Instance.ReturnToMainMenu();
+				run.Type("wait 0.2");
+				UnityEngine.Random.InitState(seed);
+				lost.Clear();
+				int ballsLost = Stat(TrackedStat.BallsLost);
+				run.Type("click Start", "wait 0.3", "press A_1", "hold Mouse X 0.05");
+				var atRest = new Dictionary<Ball, int>();
+				for (int frame = 0; frame < 3600 && GameManager.CurrentGameState == GameManager.GameState.Ingame; frame++)
+				{
+					run.Session.Frames(1);
+					foreach (Ball ball in Ball.allBalls)
+						Assert.True((atRest[ball] = ball.GetComponent<Rigidbody2D>().velocity.magnitude > 0 ? 0 : atRest.GetValueOrDefault(ball) + 1) < 10);
+				}
+				Assert.Equal(lost.Distinct().Count(), lost.Count);
+				Assert.Equal(ballsLost + lost.Count, Stat(TrackedStat.BallsLost));
+				run.Type("hold Mouse X 0", "wait 1.5");
+			}
+			EventRecorder.Instance.OnEventRecorded -= recorded;
 		}
 
 		[Fact]
@@ -182,9 +229,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RestartAfterGameOverBuildsOneFreshBoard()
+		public void RestartMidRoundAndAfterGameOverBuildsOneFreshBoard()
 		{
+			// The new ball of a restart mid-round is not recorded in the round it ends.
 			var run = Round(launch: true);
+			PlayFabStatManager.SetStat(TrackedStat.MostSimultaneousBalls, 1);
+			run.Type("wait 0.2");
+			GameManager.Instance.RestartGame();
+			run.Type("wait 0.1");
+			Assert.Equal(GameManager.GameState.Pregame, GameManager.CurrentGameState);
+			Assert.Equal(1, Stat(TrackedStat.MostSimultaneousBalls));
+
+			run.Type("press A_1", "wait 0.1");
 			GameManager.EndGame();
 			run.Type("wait 1.5");
 			Assert.Equal(GameManager.GameState.PostGame, GameManager.CurrentGameState);

@@ -23,8 +23,8 @@ namespace Tests
 
 		/// <summary>Plays a round from the menu to the post-game screen; the challenge that starts it is
 		/// redrawn while it needs walls, explosions or a volley of bricks, which a round of bouncing
-		/// may never give.</summary>
-		static string PlayRound(Run run, List<RecordedEvent> events, out int reward)
+		/// may never give. A head start is added as the ball is launched.</summary>
+		static string PlayRound(Run run, List<RecordedEvent> events, out int reward, int headStart = 0)
 		{
 			string screen = run.Type("click Start", "wait 0.2");
 			for (int i = 0; i < 20 && Regex.IsMatch(Text("Challenge"), "walls|explosion|using"); i++)
@@ -36,6 +36,8 @@ namespace Tests
 			if (events != null)
 				EventRecorder.Instance.OnEventRecorded += events.Add;
 			screen += run.Type("press A_1");
+			if (headStart > 0)
+				GameManager.AddPoints(headStart, silent: true, getsComboBonus: false);
 			for (int i = 0; i < 120 && GameManager.CurrentGameState != GameManager.GameState.PostGame; i++)
 				screen += run.Type("wait 1");
 			return screen;
@@ -59,6 +61,27 @@ namespace Tests
 			int completions = events.Count(e => e.EventType == F.ChallengeCompleted);
 			Assert.Equal(completed + completions, Stat(TrackedStat.ChallengesCompleted));
 			Assert.Equal(completions, Count(screen.Substring(screen.IndexOf("state: PostGame")), "Challenge Icon Art"));
+		}
+
+		[Fact]
+		public void SecondHighScoreIsTheEarlierGameBelowTheHighScore()
+		{
+			// The rewards of the challenges completed in a round are added while the event that
+			// completed them is handled.
+			var run = Run.Game();
+			PlayFabStatManager.SetStat(TrackedStat.Highscore, 0);
+			PlayFabStatManager.SetStat(TrackedStat.SecondHighScore, 0);
+			var events = new List<RecordedEvent>();
+			PlayRound(run, events, out _);
+			Assert.Contains(events, e => e.EventType == F.ChallengeCompleted);
+			int first = GameManager.CurrentScore;
+			Assert.Equal(0, Stat(TrackedStat.SecondHighScore));
+
+			run.Type("press Start_1", "wait 0.2");
+			events.Clear();
+			PlayRound(run, events, out _, headStart: first);
+			Assert.Contains(events, e => e.EventType == F.ChallengeCompleted);
+			Assert.Equal(first, Stat(TrackedStat.SecondHighScore));
 		}
 
 		static float Progress(SingleGameChallenge challenge, params (RecordedEvent.EventFlags flags, float ago, int data)[] stream)

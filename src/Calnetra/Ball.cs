@@ -382,6 +382,7 @@ namespace Calnetra
 
         private int layerMask;
         private bool reflectOnThisFrame = true;
+        private bool lost;
 
         private void OnTriggerEnter2D(Collider2D collider)
         {
@@ -429,6 +430,11 @@ namespace Calnetra
 
         private void DestroyBall()
         {
+            // The Destroy below waits for the end of the frame; a later physics step of the same
+            // frame must not lose the ball again.
+            if (lost) return;
+            lost = true;
+
             ScreenShake.BallLostShake();
             EventRecorder.Instance.RecordEvent(RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed, Time.time, (ballID & 0xFFF) << 16);
 

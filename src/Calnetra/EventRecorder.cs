@@ -38,6 +38,7 @@ namespace Calnetra
 		public void StartNewGame()
 		{
 			gameData = new GameData();
+			gameData.highscoreBefore = PlayFabStatManager.GetStatValue(TrackedStat.Highscore);
 			RecordEvent(RecordedEvent.EventFlags.GameStart, Time.time, 0);
 		}
 
@@ -206,18 +207,17 @@ namespace Calnetra
 				PlayFabStatManager.IncrementStat(TrackedStat.TotalScore, targetEvent.Data);
 			}
 
-			// Checked after every event: a score between the two records raises the second, and a
-			// score beyond the high score replaces it.
-			if (gameData.score > PlayFabStatManager.GetStatValue(TrackedStat.SecondHighScore) && gameData.score < PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
+			// Checked after every event, against the high score of the earlier games (points added
+			// while an event is handled raise the high score before their own event comes here): a
+			// score between the two records raises the second, and a score beyond that high score
+			// moves it down before replacing it.
+			if (gameData.score > PlayFabStatManager.GetStatValue(TrackedStat.SecondHighScore) && gameData.score < gameData.highscoreBefore)
 			{
 				PlayFabStatManager.TrySetMaxStat(TrackedStat.SecondHighScore, gameData.score);
 			}
-			else if (gameData.score > PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
+			else if (gameData.score > gameData.highscoreBefore)
 			{
-				// Only the previous record moves down, when this game first passes it; after that
-				// the high score is this game's own running total.
-				if (gameData.score - (scoreChanged ? targetEvent.Data : 0) < PlayFabStatManager.GetStatValue(TrackedStat.Highscore))
-					PlayFabStatManager.TrySetMaxStat(TrackedStat.SecondHighScore, PlayFabStatManager.GetStatValue(TrackedStat.Highscore));
+				PlayFabStatManager.TrySetMaxStat(TrackedStat.SecondHighScore, gameData.highscoreBefore);
 				PlayFabStatManager.TrySetMaxStat(TrackedStat.Highscore, gameData.score);
 			}
 
@@ -250,6 +250,10 @@ namespace Calnetra
 	public class GameData
 	{
 		public int score = 0;
+		/// <summary>
+		/// The high score when this game began.
+		/// </summary>
+		public int highscoreBefore = 0;
 
 		public int bricksDestroyed = 0;
 		public int explosiveBricksDestroyed = 0;

@@ -480,20 +480,20 @@ namespace Calnetra
         public void RestartGame()
         {
             UnPause();
-            ResetGame();
 
-            // If the state is already Pregame, ChangeState would return early, so only the frame
-            // stamp is refreshed here. ResetGame has already rebuilt the board.
+            // If the state is already Pregame, ChangeState would return early, so the board is
+            // rebuilt here and only the frame stamp is refreshed.
             if (gameState == GameState.Pregame)
             {
+                ResetGame();
                 lastStateChangeFrame = Time.frameCount;
             }
             else
             {
                 gameStarted = false;
-                // The board was reset above, with new challenges, so entering Pregame must not
-                // reset it again.
-                inGame = true;
+                // Entering Pregame ends the recording of the round that was in play, then rebuilds
+                // the board with new challenges, as a start from the menu does.
+                inGame = false;
                 lastStateChangeFrame = 0;
                 ChangeState(GameState.Pregame);
             }

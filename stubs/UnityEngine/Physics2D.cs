@@ -2,7 +2,8 @@
 // substeps, so fast bodies do not pass through thin colliders), a dynamic body is pushed out of
 // what it hits, circle and axis-aligned box contacts with points and normals, Enter/Stay/Exit
 // collision and trigger messages to both objects (the dynamic body's side first), ray, circle
-// and overlap queries, and layers by name.
+// and overlap queries, layers by name, and the layer pairs that do not collide (the project's
+// physics settings).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -150,6 +151,20 @@ namespace UnityEngine
 		const float ContactOffset = 0.01f;
 
 		static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+		static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+		/// <summary>Whether colliders on these two layers pass through each other, as the layer
+		/// collision matrix of the physics settings says.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			foreach (var pair in new[] { (layer1, layer2), (layer2, layer1) })
+				if (ignore)
+					ignoredLayers.Add(pair);
+				else
+					ignoredLayers.Remove(pair);
+		}
+
+		static bool Ignored(Collider2D a, Collider2D b) => ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer));
 
 		static bool Live(Collider2D c)
 		{
@@ -198,7 +213,7 @@ namespace UnityEngine
 		static bool Interact(Collider2D a, Collider2D b)
 		{
 			Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-			if (ra == rb || ra == null && rb == null)
+			if (ra == rb || ra == null && rb == null || Ignored(a, b))
 				return false;
 			return a.isTrigger || b.isTrigger || Dynamic(a) || Dynamic(b);
 		}
@@ -221,9 +236,13 @@ namespace UnityEngine
 						continue;
 					foreach (Collider2D mine in own)
 						foreach (Collider2D other in colliders)
-							if (!other.isTrigger && other.attachedRigidbody != body && Contact(mine, other, out ContactPoint2D c, out float depth) && depth > 0)
+							if (Solid(other, body, mine) && Contact(mine, other, out ContactPoint2D c, out float depth) && depth > 0)
 							{
-								body.position += c.normal * depth;
+								Vector2 push = PushOut(body, mine, other, c.normal * depth, colliders);
+								body.position += push;
+								// Pushed out another way: the contact is where it now touches.
+								if (!push.Equals(c.normal * depth))
+									Contact(mine, other, out c, out _);
 								float into = body.velocity.x * c.normal.x + body.velocity.y * c.normal.y;
 								if (into < 0)
 									body.velocity -= c.normal * into;
@@ -269,6 +288,33 @@ namespace UnityEngine
 					Deliver(pair.Item1, pair.Item2, pair.Item1.isTrigger || pair.Item2.isTrigger, "Exit", default);
 			touching.Clear();
 			touching.UnionWith(now);
+		}
+
+		static bool Solid(Collider2D other, Rigidbody2D body, Collider2D mine) =>
+			!other.isTrigger && other.attachedRigidbody != body && !Ignored(mine, other);
+
+		// How far a body is pushed out of another collider: along the contact's normal, unless that
+		// buries a circle in a third collider; then the shortest way out along an axis that leaves
+		// it clear of every collider, when there is one.
+		static Vector2 PushOut(Rigidbody2D body, Collider2D mine, Collider2D other, Vector2 push, List<Collider2D> colliders)
+		{
+			if (!(mine is CircleCollider2D circle))
+				return push;
+			Vector2 start = body.position, from = circle.Center;
+			float reach = (from - other.Center).magnitude + other.bounds.extents.magnitude + circle.WorldRadius + 1f;
+			var ways = new List<Vector2> { push };
+			foreach (Vector2 axis in new[] { new Vector2(0, 1), new Vector2(0, -1), new Vector2(-1, 0), new Vector2(1, 0) })
+				if (other.Cast(from + axis * reach, -axis, circle.WorldRadius, out float entry, out _))
+					ways.Add(axis * (reach - entry + 0.001f));
+			foreach (Vector2 way in ways.Take(1).Concat(ways.Skip(1).OrderBy(w => w.magnitude)))
+			{
+				body.position = start + way;
+				bool clear = colliders.All(x => x == other || !Solid(x, body, mine) || !Contact(mine, x, out _, out float depth) || depth <= 0);
+				body.position = start;
+				if (clear)
+					return way;
+			}
+			return push;
 		}
 
 		static void Deliver(Collider2D a, Collider2D b, bool trigger, string phase, ContactPoint2D contact)
