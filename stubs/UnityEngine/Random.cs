@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Random: only the members src calls.
+// Stand-in for UnityEngine's Random: only the members called here (src, host, example, tests).
 using System;
 
 namespace UnityEngine
