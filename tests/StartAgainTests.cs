@@ -8,7 +8,7 @@ namespace Tests
 {
 	/// <summary>Starts of the host as its own process on one data folder: what a start left there is
 	/// what the next start finds.</summary>
-	public class StartAgainTests
+	public class StartAgainTests : IDisposable
 	{
 		const string SkipIntro = "wait 0.2\npress A_1\nwait 0.2\npress A_1\nwait 0.5\n";
 		readonly string data = Path.Combine(Path.GetTempPath(), "calnetra-start-" + Guid.NewGuid());
@@ -33,6 +33,8 @@ namespace Tests
 			return screen;
 		}
 
+		public void Dispose() => Directory.Delete(data, true);
+
 		[Fact]
 		public void QuittingFromTheMenuSavesTheSettings()
 		{
@@ -43,7 +45,7 @@ namespace Tests
 		[Fact]
 		public void TheNextStartSignsInToTheSameAccount()
 		{
-			string round = Start(SkipIntro + "type Ivo\npress Return\nclick Start\npress A_1\nhold Mouse X 0.05\nwait 30\npress Start_1\nwait 0.3\nclick Quit\n");
+			string round = Start(SkipIntro + "type Ivo\npress Return\nclick Start\npress A_1\nhold Mouse X 0.05\nwait 60\npress Start_1\nwait 0.3\nclick Quit\n");
 			string score = Regex.Match(round, @"\[Final Score\] ([\d,]+)").Groups[1].Value;
 			string stats = Start(SkipIntro + "wait 1\nclick Stats\nwait 1\n");
 			Assert.Contains("[Stat Name] High Score\n[Stat Value] " + score + "\n", stats);
