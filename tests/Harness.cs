@@ -16,7 +16,7 @@ namespace Tests
 	{
 		public readonly Session Session;
 		/// <summary>A data folder of this test run's own, so every run starts as a first start.</summary>
-		public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "calnetra-tests-" + Environment.ProcessId);
+		public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "calnetra-tests-" + Guid.NewGuid());
 		readonly StringWriter screen = new StringWriter();
 
 		// Before any test loads anything: the game ends its own process on quit unless it runs in
