@@ -1,8 +1,7 @@
 // The scene's online parts, built in code as the engine would load them (art is left out): the
 // PlayFab manager, the friend scoreboard, the world rank and account level screens and the name
-// entry modal; and, once
-// per process, what the Steam client and the PlayFab service hold before the game starts: what they
-// kept in the data folder, else what they are seeded with.
+// entry modal; and, once per process, what the Steam client and the PlayFab service hold before the
+// game starts: what they kept in the data folder, else what they are seeded with.
 using System.Collections;
 using System.Collections.Generic;
 using Calnetra;

@@ -29,6 +29,7 @@ namespace PlayFab
 						throw new Refusal(PlayFabErrorCode.AccountNotFound, "User not found");
 					account = PlayFabStandIn.NewAccount();
 					account.CustomIds.Add(request.CustomId);
+					PlayFabStandIn.Save();
 				}
 				PlayFabStandIn.session = account;
 				return new LoginResult { PlayFabId = account.PlayFabId };
@@ -47,6 +48,7 @@ namespace PlayFab
 						throw new Refusal(PlayFabErrorCode.AccountNotFound, "User not found");
 					account = PlayFabStandIn.NewAccount();
 					account.SteamId = steamId;
+					PlayFabStandIn.Save();
 				}
 				PlayFabStandIn.session = account;
 				return new LoginResult { PlayFabId = account.PlayFabId };
@@ -68,6 +70,7 @@ namespace PlayFab
 				if (holder != null)
 					holder.SteamId = 0;
 				self.SteamId = steamId;
+				PlayFabStandIn.Save();
 				return new LinkSteamAccountResult();
 			}, nameof(LinkSteamAccount));
 		}
@@ -86,6 +89,7 @@ namespace PlayFab
 					holder.CustomIds.Remove(request.CustomId);
 				}
 				self.CustomIds.Add(request.CustomId);
+				PlayFabStandIn.Save();
 				return new LinkCustomIDResult();
 			}, nameof(LinkCustomID));
 		}
@@ -97,6 +101,7 @@ namespace PlayFab
 			{
 				Require(request.DisplayName, nameof(request.DisplayName));
 				PlayFabStandIn.session.DisplayName = request.DisplayName;
+				PlayFabStandIn.Save();
 				return new UpdateUserTitleDisplayNameResult();
 			}, nameof(UpdateUserTitleDisplayName) + " \"" + request?.DisplayName + "\"");
 		}
@@ -139,6 +144,7 @@ namespace PlayFab
 						userData.Remove(pair.Key);
 					else
 						userData[pair.Key] = pair.Value;
+				PlayFabStandIn.Save();
 				return new UpdateUserDataResult();
 			});
 		}
@@ -169,6 +175,7 @@ namespace PlayFab
 					Require(update?.StatisticName, nameof(StatisticUpdate.StatisticName));
 				foreach (StatisticUpdate update in request.Statistics)
 					PlayFabStandIn.SetStatistic(PlayFabStandIn.session, update.StatisticName, update.Value);
+				PlayFabStandIn.Save();
 				return new UpdatePlayerStatisticsResult();
 			});
 		}
@@ -284,7 +291,6 @@ namespace PlayFab
 				{
 					error = new PlayFabError { Error = refusal.Code, ErrorMessage = refusal.Message, ErrorDetails = refusal.Details };
 				}
-				PlayFabStandIn.Save();
 			}
 
 			if (logAs != null)

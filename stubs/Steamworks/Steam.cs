@@ -3,6 +3,7 @@
 // (empty name, no friends, id 0, false).
 using System;
 using System.Buffers.Binary;
+using System.Linq;
 
 namespace Steamworks
 {
@@ -38,7 +39,7 @@ namespace Steamworks
 	}
 
 	/// <summary>Stats and achievements work once RequestCurrentStats has been answered (by
-	/// SteamAPI.RunCallbacks); a stat is read and set only as the type it was defined with.</summary>
+	/// SteamAPI.RunCallbacks); stats are ints.</summary>
 	public static class SteamUserStats
 	{
 		public static bool RequestCurrentStats()
@@ -61,40 +62,35 @@ namespace Steamworks
 		{
 			if (!Ready())
 				return false;
+			// Steam's servers are written only when something set since the last store differs.
+			bool changed = SteamStandIn.stats.Values.Any(s => s.Stored != s.Current) || SteamStandIn.achievements.Values.Any(a => a.Stored != a.Current);
 			foreach (SteamStandIn.Stat stat in SteamStandIn.stats.Values)
 				stat.Stored = stat.Current;
 			foreach (SteamStandIn.Achievement achievement in SteamStandIn.achievements.Values)
 				achievement.Stored = achievement.Current;
-			SteamStandIn.Save();
+			if (changed)
+				SteamStandIn.Save();
 			return true;
 		}
 
 		public static bool GetStat(string pchName, out int pData)
 		{
-			SteamStandIn.Stat stat = Find(pchName, false);
+			SteamStandIn.Stat stat = Find(pchName);
 			pData = stat == null ? 0 : (int)stat.Current;
 			return stat != null;
 		}
 
 		public static bool SetStat(string pchName, int nData)
 		{
-			SteamStandIn.Stat stat = Find(pchName, false);
+			SteamStandIn.Stat stat = Find(pchName);
 			if (stat != null)
 				stat.Current = nData;
 			return stat != null;
 		}
 
-		public static bool SetStat(string pchName, float fData)
-		{
-			SteamStandIn.Stat stat = Find(pchName, true);
-			if (stat != null)
-				stat.Current = fData;
-			return stat != null;
-		}
-
 		static bool Ready() => SteamStandIn.initialised && SteamStandIn.statsReceived;
 
-		static SteamStandIn.Stat Find(string name, bool isFloat) =>
-			Ready() && name != null && SteamStandIn.stats.TryGetValue(name, out var stat) && stat.IsFloat == isFloat ? stat : null;
+		static SteamStandIn.Stat Find(string name) =>
+			Ready() && name != null && SteamStandIn.stats.TryGetValue(name, out var stat) ? stat : null;
 	}
 }

@@ -16,7 +16,6 @@ namespace Steamworks
 	{
 		internal sealed class Stat
 		{
-			public bool IsFloat;
 			public double Stored, Current;
 		}
 
@@ -33,11 +32,11 @@ namespace Steamworks
 		internal static bool initialised, statsRequested, statsReceived;
 		internal static uint lastTicket;
 
-		/// <summary>What Steam's servers keep between starts: each stat's type and stored value, and
-		/// whether each achievement is stored.</summary>
+		/// <summary>What Steam's servers keep between starts: each stat's stored value, and whether
+		/// each achievement is stored.</summary>
 		sealed class Held
 		{
-			public Dictionary<string, (bool isFloat, double value)> Stats;
+			public Dictionary<string, double> Stats;
 			public Dictionary<string, bool> Achievements;
 		}
 
@@ -70,13 +69,6 @@ namespace Steamworks
 			Save();
 		}
 
-		/// <summary>Defines a float stat for the app, with its stored value.</summary>
-		public static void DefineStat(string name, float value)
-		{
-			stats[name] = new Stat { IsFloat = true, Stored = value, Current = value };
-			Save();
-		}
-
 		/// <summary>Defines an achievement for the app, and whether the user already has it.</summary>
 		public static void DefineAchievement(string name, bool achieved = false)
 		{
@@ -95,7 +87,7 @@ namespace Steamworks
 		public static bool Load()
 		{
 			Held held = File.Exists(FilePath) ? JsonSerializer.Deserialize<Held>(written = File.ReadAllText(FilePath), fileFormat) : new Held();
-			stats = (held.Stats ?? new()).ToDictionary(p => p.Key, p => new Stat { IsFloat = p.Value.isFloat, Stored = p.Value.value, Current = p.Value.value });
+			stats = (held.Stats ?? new()).ToDictionary(p => p.Key, p => new Stat { Stored = p.Value, Current = p.Value });
 			achievements = (held.Achievements ?? new()).ToDictionary(p => p.Key, p => new Achievement { Stored = p.Value, Current = p.Value });
 			return held.Stats != null;
 		}
@@ -105,7 +97,7 @@ namespace Steamworks
 		{
 			string text = JsonSerializer.Serialize(new Held
 			{
-				Stats = stats.ToDictionary(p => p.Key, p => (p.Value.IsFloat, p.Value.Stored)),
+				Stats = stats.ToDictionary(p => p.Key, p => p.Value.Stored),
 				Achievements = achievements.ToDictionary(p => p.Key, p => p.Value.Stored)
 			}, fileFormat);
 			if (text == written)
