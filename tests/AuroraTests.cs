@@ -97,6 +97,24 @@ namespace Tests
 			Assert.Equal(1f, body.velocity.x, 4);
 		}
 
+		[Fact]
+		public void ClockKeepsAChildAddedBeforeItWokeAndAScaleSetWhilePaused()
+		{
+			NewScene();
+			GameObject clock = Inactive(typeof(FrameTimeTransformComponent));
+			var component = clock.GetComponent<FrameTimeTransformComponent>();
+			var child = new Aurora.TimeSystem.TimeTransform();
+			component.AddChild(child);
+			clock.SetActive(true);
+			component.TimeTransform.LocalTimeScale = 0;
+			child.TimeScale = 0.5;
+			Frames(1);
+			Assert.Equal(0, child.DeltaTime);
+			component.TimeTransform.LocalTimeScale = 1;
+			Frames(1);
+			Assert.Equal(component.DeltaTime * 0.5, child.DeltaTime, 1e-12);
+		}
+
 		// --- Collections and converters
 
 		[Fact]
@@ -248,6 +266,17 @@ namespace Tests
 				Assert.InRange(velocity.magnitude, 0.4999f, 1.0001f);
 				Assert.InRange(Vector3.Angle(Vector3.right, velocity), 0f, 45.01f);
 			}
+			// The widest spread pushes over the whole sphere, also backwards.
+			UnityEngine.Random.InitState(1);
+			var angles = new List<float>();
+			for (int i = 0; i < 20; i++)
+			{
+				GameObject pushed = Inactive(typeof(Rigidbody), typeof(RandomForce));
+				Scene.Set(Scene.Set(pushed.GetComponent<RandomForce>(), "forceDirection", pushed.transform), "spread", 1f);
+				pushed.SetActive(true);
+				angles.Add(Vector3.Angle(Vector3.forward, pushed.GetComponent<Rigidbody>().velocity));
+			}
+			Assert.Contains(angles, angle => angle > 90f);
 		}
 
 		[Fact]
@@ -263,6 +292,20 @@ namespace Tests
 			Vector3 scale = rock.transform.localScale;
 			Assert.InRange(scale.x, 1f, 2f);
 			Assert.Equal(scale.x, scale.z);
+
+			// Multiplying: each withdrawal from the pool multiplies the scale the object began with.
+			UnityEngine.Random.InitState(1);
+			GameObject template = Inactive(typeof(RandomInitialTransform));
+			var multiplied = template.GetComponent<RandomInitialTransform>();
+			Scene.Set(Scene.Set(multiplied, "randomScale", true), "scaleType", RandomInitialTransform.ScaleType.MultiplyOriginalValue);
+			Scene.Set(multiplied, "scaleDistribution", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 2)));
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject copy = GameObjectPool.Withdraw(template);
+				copy.SetActive(true);
+				Assert.InRange(copy.transform.localScale.x, 1f, 2f);
+				GameObjectPool.Deposit(copy);
+			}
 		}
 
 		[Fact]

@@ -50,6 +50,23 @@ namespace Tests
 			Console.DebugInfoLevel = DebugInfoLevel.FirstLineOnly;
 			UnityEngine.Debug.LogWarning("mirrored warning");
 			Assert.Contains("<color=orange>mirrored warning", run.Type("wait 0.05"));
+			// Every tag in a logged line is shown as text, also those past the line's first length.
+			UnityEngine.Debug.LogWarning("a<b>c<i>d");
+			Assert.Contains("<color=orange>a<<b></b>b>c<<b></b>i>d</color>", run.Type("wait 0.05"));
+		}
+
+		[Fact]
+		public void CompletingAnOvertypedWordKeepsTheRestOfTheLine()
+		{
+			var input = new CommandInput();
+			input.Text = "Console.PrintWarnin";
+			input.Text = "Console.PrintWarnin x";
+			// The first word over-typed with one of the same length.
+			input.Text = "Console.GetCommandH x";
+			Assert.Equal("Console.GetCommandH x", input.Text);
+			input.CaretIndex = 5;
+			input.SelectedContext.SelectionIndex = 1;
+			Assert.Equal("Aurora.ConsoleSystem.Console.GetCommandHelp x", input.Text);
 		}
 	}
 }

@@ -32,8 +32,8 @@ namespace Aurora.ConsoleSystem
             set
             {
                 // Assigning the same text does nothing, so contexts and the selection are not
-                // rebuilt needlessly.
-                if (Text != value)
+                // rebuilt needlessly; with no contexts yet (a new input) they are built.
+                if (Text != value || contexts.Count == 0)
                 {
                     text = value;
                     parsedCommands = CommandParser.ParseCommands(text);
@@ -121,8 +121,10 @@ namespace Aurora.ConsoleSystem
             for (int i = 0; i < contexts.Count; i++)
             {
                 // Stops once a kept prefix would reach the end of the text, because the
-                // next-character check needs a character to look at.
-                if (validStartCounter + contexts[i].CurrentText.Length >= text.Length)
+                // next-character check needs a character to look at, or at a context whose text
+                // the new text no longer holds at that position.
+                if (validStartCounter + contexts[i].CurrentText.Length >= text.Length
+                    || string.CompareOrdinal(text, validStartCounter, contexts[i].CurrentText, 0, contexts[i].CurrentText.Length) != 0)
                     break;
 
                 var startSeparator = contexts[i] is CommandInputContextSeparator;
@@ -174,16 +176,15 @@ namespace Aurora.ConsoleSystem
 
                 if (match.Success && match.Index == 0)
                 {
-                    // A separator context is one character; its stored position is match.Index,
-                    // which is always 0 here, not the absolute offset i.
-                    contexts.Add(new CommandInputContextSeparator(text[match.Index + i].ToString(), match.Index));
+                    // A separator context is one character, stored at its offset i in the text.
+                    contexts.Add(new CommandInputContextSeparator(text[match.Index + i].ToString(), match.Index + i));
                 }
                 else
                 {
                     int nextCharToCheck = 0;
                     if (match.Success)
                     {
-                        nextCharToCheck = match.Index + 1; //advance past the next space (theres a space between every argument
+                        nextCharToCheck = match.Index; //stop at the next separator, which gets its own context
                     }
                     else
                         nextCharToCheck = (endIndex + 1) - i; //just grab the whole thing

@@ -83,8 +83,8 @@ namespace Aurora.TimeSystem
             set
             {
                 // Stores the local scale that gives the requested effective scale under the
-                // current parent.
-                LocalTimeScale = Parent != null ? value / Parent.TimeScale : value;
+                // current parent; under a paused parent (scale 0) the value itself is stored.
+                LocalTimeScale = Parent != null && Parent.TimeScale != 0.0 ? value / Parent.TimeScale : value;
             }
         }
 
@@ -177,7 +177,8 @@ namespace Aurora.TimeSystem
 
         /// <summary>
         /// SetParent calls back into AddChild, so the second Contains check keeps the child from
-        /// being added twice. Null or self returns false, and an existing child returns true.
+        /// being added twice. Null, self or an ancestor (which SetParent refuses) returns false,
+        /// and an existing child returns true.
         /// </summary>
         public bool AddChild( TimeTransform child )
         {
@@ -198,7 +199,7 @@ namespace Aurora.TimeSystem
                 this.children.Add( child );
             }
 
-            return true;
+            return children.Contains( child );
         }
 
         /// <summary>

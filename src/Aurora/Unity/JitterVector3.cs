@@ -313,7 +313,12 @@ namespace Aurora.Unity
                 smoothOffset = -smoothingDistance + smoothLength;
             }
 
-            // Interpolation needs a segment, so the path must hold at least two points.
+            // Interpolation needs a segment, so the path must hold at least two points; a path
+            // that Reset cleared during play starts again inside the limit.
+            if (movementKeyframes.Count == 0)
+            {
+                AddInitialPosition();
+            }
             while (movementKeyframes.Count < 2)
             {
                 AddPosition();

@@ -89,7 +89,7 @@ namespace Aurora.Unity
             }
             else
             {
-                value = 2f - (1f - Mathf.Cos(spread * Mathf.PI));
+                value = 2f - (1f - Mathf.Cos((1f - spread) * Mathf.PI));
             }
 
             value *= 0.5f;

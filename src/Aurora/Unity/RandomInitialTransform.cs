@@ -50,6 +50,11 @@ namespace Aurora.Unity
         [Button(nameof(ApplyRandomTransform), "Apply Now")]
         private bool applyAtRuntime = true;
 
+        /// <summary>
+        /// The scale before the first random scale, which MultiplyOriginalValue multiplies.
+        /// </summary>
+        private Vector3? originalScale;
+
         private void Reset()
         {
             rotationSpace = transform;
@@ -113,8 +118,9 @@ namespace Aurora.Unity
             }
             else if (scaleType == ScaleType.MultiplyOriginalValue)
             {
-                // Repeated withdrawals of a pooled object multiply the scale again each time.
-                transform.localScale *= scaleMultiplier;
+                // Each withdrawal of a pooled object multiplies the original scale, not the last.
+                originalScale ??= transform.localScale;
+                transform.localScale = originalScale.Value * scaleMultiplier;
             }
             else
             {

@@ -76,9 +76,8 @@ namespace Aurora.Unity
 
         private void Update()
         {
-            // Application.isEditor is also true in play mode inside the editor, so onlyInEditor
-            // only stops snapping in built players.
-            if (Application.isEditor || !onlyInEditor)
+            // onlyInEditor snaps only outside play mode, while editing.
+            if (!Application.isPlaying || !onlyInEditor)
             {
                 Snap();
             }

@@ -385,7 +385,7 @@ namespace Aurora.ConsoleSystem.Unity
 			int index = 0;
 			do
 			{
-				if (index + 1 > originalText.Length)
+				if (index + 1 > builder.Length)
 					break;
 				index = builder.ToString().IndexOf('<', index);
 				if (index != -1)

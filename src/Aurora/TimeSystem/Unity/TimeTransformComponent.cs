@@ -39,7 +39,8 @@ namespace Aurora.TimeSystem.Unity
 
         /// <summary>
         /// Only in play mode. It also attaches time controllers to any Rigidbody or Animator on the
-        /// object.
+        /// object. A transform another script already made through TimeTransform is kept, with
+        /// its children.
         /// </summary>
         private void Awake()
         {
@@ -48,7 +49,10 @@ namespace Aurora.TimeSystem.Unity
                 return;
             }
 
-            InitialiseTimeTransform();
+            if ( timeTransform == null )
+            {
+                InitialiseTimeTransform();
+            }
 
             Rigidbody body = GetComponent<Rigidbody>();
             if ( body != null )
