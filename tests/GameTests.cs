@@ -59,8 +59,14 @@ namespace Tests
 		public void EndGameCountsTheRoundOnce()
 		{
 			var run = Round(launch: true);
+			// Games behind the player at a higher average, so the new average is not this game's score.
+			PlayFabStatManager.SetStat(TrackedStat.AverageScoreGameCount, System.Math.Max(1, Stat(TrackedStat.AverageScoreGameCount)));
+			PlayFabStatManager.SetStat(TrackedStat.AverageScore, Stat(TrackedStat.AverageScore) + 1000);
 			int count = Stat(TrackedStat.AverageScoreGameCount), average = Stat(TrackedStat.AverageScore);
+			// The history slot with the oldest time takes this game's own score.
+			int slot = Enumerable.Range(0, 20).OrderBy(i => Stat(TrackedStat.AverageScoreHistoricalTimeStamp + i)).First();
 			GameManager.EndGame();
+			Assert.Equal(GameManager.CurrentScore, Stat(TrackedStat.AverageScoreHistorical + slot));
 			int afterFirst = Stat(TrackedStat.AverageScoreGameCount);
 			GameManager.EndGame();
 			run.Type("wait 0.1");
@@ -122,7 +128,10 @@ namespace Tests
 			Assert.True(start - parent.position.y >= 0.02f);
 
 			// An emptied board runs forward at the speed-up rate (1.5 per second in the scene) while
-			// the new rows come in from the top.
+			// the new rows come in from the top, also once the round's spawn chances have worn to 0.
+			var spawnSettings = Host.Scene.GetField<BrickGroupSpawnSettings>(GameManager.Instance, "brickGroupSpawnSettingsInstance");
+			foreach (object group in Host.Scene.GetField<System.Array>(spawnSettings, "groups"))
+				Host.Scene.Set(group, "spawnChance", 0f);
 			GameManager.Instance.KillAllBricks();
 			run.Type("wait 0.1");
 			Assert.True(GameManager.IsFastForwarding);
@@ -211,6 +220,48 @@ namespace Tests
 				run.Type("hold Mouse X 0", "wait 1.5");
 			}
 			EventRecorder.Instance.OnEventRecorded -= recorded;
+		}
+
+		[Fact]
+		public void ABallAtACornerBouncesOffTheFaceNearestItsContactAndEndsClearOfIt()
+		{
+			// A wall block away from the board, its lower left corner at (50.1, -0.2); the ball comes
+			// up and right at it, a hair to the left of dead on, so its probes meet both faces.
+			var run = Round(launch: true);
+			var block = new GameObject("Block");
+			block.transform.position = new Vector3(50.8f, 0, 0);
+			block.AddComponent<BoxCollider2D>().size = new Vector2(1.4f, 0.4f);
+			block.AddComponent<Wall>();
+			Vector2 corner = new Vector2(50.1f, -0.2f), dir = new Vector2(0.6f, 0.8f);
+			Rigidbody2D body = Ball.allBalls[0].GetComponent<Rigidbody2D>();
+			body.position = corner - dir * 0.3f + new Vector2(-0.8f, 0.6f) * 0.0015f;
+			body.velocity = dir;
+			Vector2? hitAt = null;
+			System.Action<RecordedEvent> recorded = e => { if ((e.EventType & RecordedEvent.EventFlags.Wall) != 0) hitAt ??= body.position; };
+			EventRecorder.Instance.OnEventRecorded += recorded;
+			for (int frame = 0; frame < 30 && hitAt == null; frame++)
+				run.Session.Frames(1);
+			EventRecorder.Instance.OnEventRecorded -= recorded;
+
+			// The contact leans to the bottom face, so the ball goes back down, one radius below it.
+			Assert.NotNull(hitAt);
+			Assert.True(body.velocity.y < 0);
+			Assert.Equal(corner.y - 0.075f, hitAt.Value.y, 3);
+		}
+
+		[Fact]
+		public void ABallAboutToBeLostSlowsTimeThoughAnotherRises()
+		{
+			var run = Round(launch: true);
+			Ball falling = Ball.allBalls[0];
+			Ball rising = Object.Instantiate(falling.gameObject).GetComponent<Ball>();
+			rising.GetComponent<Rigidbody2D>().position = new Vector2(3, 0);
+			rising.GetComponent<Rigidbody2D>().velocity = Vector2.up;
+			falling.GetComponent<Rigidbody2D>().position = new Vector2(-3, -3);
+			falling.GetComponent<Rigidbody2D>().velocity = -Vector2.up;
+			run.Session.Frames(1);
+			Assert.True(CameraController.FocusAmount > 0);
+			Assert.True(Time.timeScale < 1);
 		}
 
 		[Fact]

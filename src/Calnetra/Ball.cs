@@ -267,7 +267,7 @@ namespace Calnetra
                     }
                     // Picks the probe hit whose normal is closest to the original contact normal,
                     // so a corner seam cannot produce a sideways normal.
-                    float ang = Vector2.Angle(contactPoints[i].normal, -contact.normal);
+                    float ang = Vector2.Angle(contactPoints[i].normal, contact.normal);
                     if (ang < minAngle)
                     {
                         minAngle = ang;
@@ -298,7 +298,7 @@ namespace Calnetra
                 // Pushes the ball out along the normal until its centre is one radius, 0.075, from
                 // the surface. This stops it from sinking into the collider.
                 Vector2 projectExtendedToBallCollider = projected.normalized * 0.075f;
-                Vector2 boostOfThePosition = projectExtendedToBallCollider - projected;
+                Vector2 boostOfThePosition = projected - projectExtendedToBallCollider;
 
                 rigidbody.position += boostOfThePosition;
                 reflectOnThisFrame = false;

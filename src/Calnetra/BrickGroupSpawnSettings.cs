@@ -50,13 +50,14 @@ namespace Calnetra
                 totalChance += group.SpawnChance;
             }
 
-            // Weighted pick: walking the cumulative sums, the first one above the roll wins.
+            // Weighted pick: walking the cumulative sums, the first one above the roll wins; a roll
+            // at the top (or every chance at 0) goes to the first one that reaches the total.
             float roll = UnityEngine.Random.Range(0, totalChance);
             float accumulatedProbability = 0;
             foreach (BrickGroupGroup group in viableGroupList)
             {
                 accumulatedProbability += group.SpawnChance;
-                if (accumulatedProbability > roll)
+                if (accumulatedProbability > roll || accumulatedProbability >= totalChance)
                 {
                     BrickGroup reference = group.BrickGroupPrefabs[UnityEngine.Random.Range(0, group.BrickGroupPrefabs.Count)];
                     spawnHistory.Insert(0, reference);

@@ -91,9 +91,9 @@ namespace Calnetra
             }
 
             Vector3 lowestPoint = Vector3.zero;
-            // Starts very low so the first ball always becomes the candidate; with no balls the
-            // brick loop can still only win if it beats -1000.
-            float lowestHeightOffset = -1000f;
+            // Starts at the value a safe ball gets, so a threat sooner than that becomes the
+            // candidate, also a brick group when there are no balls.
+            float lowestHeightOffset = 1000f;
 
             if (GameManager.CurrentGameState == GameManager.GameState.Ingame)
             {
@@ -117,10 +117,9 @@ namespace Calnetra
                         heightOffset = 1000f;
                     }
 
-                    // Uses >= so that the largest ball value wins among balls. This is the
-                    // opposite of the brick comparison below, so a single safe ball can mask a
-                    // falling one.
-                    if (heightOffset >= lowestHeightOffset)
+                    // Uses <= so that the smallest ball value wins among balls, and a safe ball
+                    // cannot mask a falling one.
+                    if (heightOffset <= lowestHeightOffset)
                     {
                         lowestHeightOffset = heightOffset;
                         lowestPoint = ballPos;

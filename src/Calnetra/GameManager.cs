@@ -236,8 +236,8 @@ namespace Calnetra
                 }
             }
 
-            // Each rolling slot stores the new running average, not the score of this game.
-            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistorical + lowestOfTopTwentyIndex), newAverage);
+            // Each rolling slot stores the score of this game.
+            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistorical + lowestOfTopTwentyIndex), currentScore);
             PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistoricalTimeStamp + lowestOfTopTwentyIndex), (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             // Also record to the total average score.
