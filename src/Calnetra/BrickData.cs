@@ -42,19 +42,11 @@ namespace Calnetra
             [SerializeField] Brick.BrickType brickType; public Brick.BrickType BrickType { get { return brickType; } }
             /// <summary>
             /// FormerlySerializedAs keeps asset data saved under the old field name.
+            /// The read-only views wrap the lists as they are when read, so the lists that Unity
+            /// deserializes in place of the ones made at construction show up.
             /// </summary>
-            [SerializeField, FormerlySerializedAs("createdOnDestruction")] List<GameObject> createdOnBallDestruction = new List<GameObject>(); public ReadOnlyCollection<GameObject> CreatedOnBallDestruction { get; private set; }
-            [SerializeField] List<GameObject> createdOnExplosiveDestruction = new List<GameObject>(); public ReadOnlyCollection<GameObject> CreatedOnExplosiveDestruction { get; private set; }
-
-            /// <summary>
-            /// The read-only views wrap the live lists, so entries that Unity deserializes into
-            /// them later still show up.
-            /// </summary>
-            private TypeSpecificData()
-            {
-                CreatedOnBallDestruction = createdOnBallDestruction.AsReadOnly();
-                CreatedOnExplosiveDestruction = createdOnExplosiveDestruction.AsReadOnly();
-            }
+            [SerializeField, FormerlySerializedAs("createdOnDestruction")] List<GameObject> createdOnBallDestruction = new List<GameObject>(); public ReadOnlyCollection<GameObject> CreatedOnBallDestruction { get { return createdOnBallDestruction.AsReadOnly(); } }
+            [SerializeField] List<GameObject> createdOnExplosiveDestruction = new List<GameObject>(); public ReadOnlyCollection<GameObject> CreatedOnExplosiveDestruction { get { return createdOnExplosiveDestruction.AsReadOnly(); } }
         }
     }
 }
