@@ -573,7 +573,8 @@ namespace Calnetra
         public void KillAllBricks(bool visibleOnly = false)
         {
             // This expects brickMovementParent to exist. A brick with hits set to 1 is destroyed
-            // by the single Damage call, while other bricks take only one hit.
+            // by the single Damage call; with visibleOnly, bricks not yet below the spawn marker
+            // are left alone.
             Brick[] bricks = brickMovementParent.GetComponentsInChildren<Brick>();
 
             foreach (Brick brick in bricks)
@@ -581,9 +582,8 @@ namespace Calnetra
                 if (visibleOnly == false || brick.GetLowestPoint().y < brickSpawnHeightMarker.transform.position.y)
                 {
                     brick.SetHitsToDestroy(1);
+                    brick.Damage(null);
                 }
-
-                brick.Damage(null);
             }
         }
 
@@ -750,7 +750,7 @@ namespace Calnetra
                 isFastForwarding = false;
             }
 
-            if (CurrentGameState == GameState.Stats || CurrentGameState == GameState.Settings || CurrentGameState == GameState.AccountLevelDetail || CurrentGameState == GameState.WorldRankingDetail)
+            if (CurrentGameState == GameState.Stats || CurrentGameState == GameState.Settings || CurrentGameState == GameState.FriendScoreboardDetail || CurrentGameState == GameState.AccountLevelDetail || CurrentGameState == GameState.WorldRankingDetail)
             {
                 // Go back to the main menu.
                 if (Input.GetButtonDown("Back_1") || Input.GetButtonDown("Start_1"))

@@ -289,7 +289,10 @@ namespace Calnetra
 
                     ProcessMovement();
 
-                    animator.SetBool("TimeSlow", CameraController.FocusAmount > 0);
+                    if (animator != null)
+                    {
+                        animator.SetBool("TimeSlow", CameraController.FocusAmount > 0);
+                    }
 
                     vortexMidLocation.position = Vector3.Lerp(vortexPaddleBaseLocation.position, vortexBaseLocation.position, 0.5f);
                 }
