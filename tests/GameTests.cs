@@ -223,30 +223,39 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ABallAtACornerBouncesOffTheFaceNearestItsContactAndEndsClearOfIt()
+		public void ABallNearACornerBouncesOffTheFaceNearestItsContactAndEndsClearOfIt()
 		{
-			// A wall block away from the board, its lower left corner at (50.1, -0.2); the ball comes
-			// up and right at it, a hair to the left of dead on, so its probes meet both faces.
+			// A wall block away from the board, its lower left corner at (50.1, -0.2), a roof above
+			// it; the ball comes up and right at the corner, a hair to the left of dead on (its probes
+			// meet both faces), then at the bottom face just right of the corner (a probe along the
+			// normal passes beside the block, up to the roof).
 			var run = Round(launch: true);
 			var block = new GameObject("Block");
 			block.transform.position = new Vector3(50.8f, 0, 0);
 			block.AddComponent<BoxCollider2D>().size = new Vector2(1.4f, 0.4f);
 			block.AddComponent<Wall>();
+			var roof = new GameObject("Roof");
+			roof.transform.position = new Vector3(50, 3, 0);
+			roof.AddComponent<BoxCollider2D>().size = new Vector2(4, 0.4f);
 			Vector2 corner = new Vector2(50.1f, -0.2f), dir = new Vector2(0.6f, 0.8f);
 			Rigidbody2D body = Ball.allBalls[0].GetComponent<Rigidbody2D>();
-			body.position = corner - dir * 0.3f + new Vector2(-0.8f, 0.6f) * 0.0015f;
-			body.velocity = dir;
 			Vector2? hitAt = null;
 			System.Action<RecordedEvent> recorded = e => { if ((e.EventType & RecordedEvent.EventFlags.Wall) != 0) hitAt ??= body.position; };
 			EventRecorder.Instance.OnEventRecorded += recorded;
-			for (int frame = 0; frame < 30 && hitAt == null; frame++)
-				run.Session.Frames(1);
-			EventRecorder.Instance.OnEventRecorded -= recorded;
+			foreach (Vector2 aim in new[] { corner + new Vector2(-0.8f, 0.6f) * 0.0015f, corner + new Vector2(0.01f, -0.075f) })
+			{
+				body.position = aim - dir * 0.3f;
+				body.velocity = dir;
+				hitAt = null;
+				for (int frame = 0; frame < 30 && hitAt == null; frame++)
+					run.Session.Frames(1);
 
-			// The contact leans to the bottom face, so the ball goes back down, one radius below it.
-			Assert.NotNull(hitAt);
-			Assert.True(body.velocity.y < 0);
-			Assert.Equal(corner.y - 0.075f, hitAt.Value.y, 3);
+				// The ball goes back down, one radius below the bottom face.
+				Assert.NotNull(hitAt);
+				Assert.True(body.velocity.y < 0);
+				Assert.Equal(corner.y - 0.075f, hitAt.Value.y, 3);
+			}
+			EventRecorder.Instance.OnEventRecorded -= recorded;
 		}
 
 		[Fact]

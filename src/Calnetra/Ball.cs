@@ -247,7 +247,10 @@ namespace Calnetra
                 // This finds a start point just before the actual surface.
                 Vector2 pos = contact.point - dir * 0.03f;
                 Vector2 norm = -contact.normal.normalized;
-                pos = Physics2D.Raycast(pos, norm).point - dir * 0.01f;
+                // Near a corner the probe can pass beside the collider and find some other surface
+                // further on, or none; then the contact point stands for the surface.
+                RaycastHit2D surface = Physics2D.Raycast(pos, norm);
+                pos = (surface.collider == collision.collider ? surface.point : contact.point) - dir * 0.01f;
                 RaycastHit2D[] contactPoints = new RaycastHit2D[3];
                 contactPoints[0] = Physics2D.Raycast(pos, dir, 0.03f, layerMask);
                 // The probes are three parallel rays offset sideways by 0 and ±0.002 from the
