@@ -48,9 +48,15 @@ namespace Tests
 			// A service where the device GUID signs in to one player and the Steam account to another.
 			PlayFabStandIn.Reset();
 			OnlineScene.SeedPlayFab();
-			string steamPlayer = PlayFabStandIn.AddPlayer(steamId: OnlineScene.LocalSteamId, statistics: new Dictionary<string, int> { { "Highscore", 1234 } });
 			PlayFabStandIn.AddPlayer(customId: guid);
+			string steamPlayer = PlayFabStandIn.AddPlayer(steamId: OnlineScene.LocalSteamId, statistics: new Dictionary<string, int> { { "Highscore", 1234 } });
+			var seen = new List<string>();
+			System.Action loggedIn = () => seen.Add(PlayFabManager.PlayFabID);
+			PlayFabManager.OnLoggedIn += loggedIn;
 			string log = SignInAgain(run);
+			PlayFabManager.OnLoggedIn -= loggedIn;
+			// Who listens to the sign-in finds the player signed in to.
+			Assert.Equal(new[] { steamPlayer }, seen);
 			Assert.Matches(@"LoginWithCustomID: AccountNotFound[^\n]*\n(.*\n)*PlayFab LoginWithCustomID: player[^\n]*\n(.*\n)*PlayFab LinkSteamAccount: LinkedAccountAlreadyClaimed(.*\n)*PlayFab LoginWithSteam: player " + steamPlayer, log);
 			Assert.Equal(steamPlayer, PlayFabManager.PlayFabID);
 			Assert.Equal(steamPlayer, PlayFabStandIn.FindByCustomId(machineId));
@@ -79,6 +85,10 @@ namespace Tests
 			SignInAgain(run);
 			Assert.Equal("Ada's Rival", PlayFabStandIn.GetDisplayName(PlayFabManager.PlayFabID));
 			Assert.Equal("Ada's Rival", Scene.GetField<TMP_InputField>(GameObject.Find("Name Entry").GetComponent<NameEntryModal>(), "targetInput").text);
+
+			// The scene loaded again wakes the name field while the name is known.
+			SignedIn();
+			Assert.Equal("Ada's Rival", PlayFabStandIn.GetDisplayName(PlayFabManager.PlayFabID));
 		}
 
 		[Fact]

@@ -13,9 +13,13 @@ namespace Calnetra
 
         void Awake()
         {
-            // Shows the platform persona name as a default until a stored display name arrives.
+            // Shows the platform persona name as a default until a stored display name arrives,
+            // and gives it as the display name only while none is known.
             inputField.text = SteamFriends.GetPersonaName();
-            PlayFabManager.ChangeDisplayName(SteamFriends.GetPersonaName());
+            if (string.IsNullOrEmpty(PlayFabManager.GetDisplayName()))
+            {
+                PlayFabManager.ChangeDisplayName(SteamFriends.GetPersonaName());
+            }
             PlayFabManager.DisplayNameDownloaded += name => inputField.text = name;
 
             if (!PlayFabManager.IsLoggedIn)

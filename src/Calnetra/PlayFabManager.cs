@@ -135,10 +135,9 @@ namespace Calnetra
             loggingIn = false;
             loggedIn = true;
 
-            // Listeners run before PlayFabID is assigned, so they see the previous value.
-            OnLoggedIn?.Invoke();
-
             PlayFabID = playfabID;
+
+            OnLoggedIn?.Invoke();
 
             // The stored name is read back; only a player without one is given the Steam persona name.
             PlayFabClientAPI.GetPlayerProfile(new GetPlayerProfileRequest() { PlayFabId = playfabID }, result =>
