@@ -287,5 +287,22 @@ namespace Tests
 			run.Type("wait 0.2");
 			Assert.Equal("True", PlayFabStandIn.GetUserData(player)["LONG_GAME"]);
 		}
+
+		[Fact]
+		public void AccountChallengesPushTheirFlagsAndProgressInRequestsOfAtMostTenKeys()
+		{
+			// A challenge without progress first puts one with progress on a request's tenth key.
+			var run = Run.Game();
+			var macros = new MacroChallenge[] { StatsScene.Macro<FirstVolley>("BATCH_0", "Test", "Volley.", 0) }.Concat(Enumerable.Range(1, 5)
+				.Select(i => StatsScene.Macro<StatMacroChallenge>("BATCH_" + i, "Test", "Reflect.", 0, ("targetStatistic", TrackedStat.BallsReflected), ("requiredValue", 1000000)))).ToArray();
+			var holder = new GameObject("Batch Challenge Manager");
+			holder.SetActive(false);
+			Scene.Set(holder.AddComponent<MacroChallengeManager>(), "challenges", macros);
+			holder.SetActive(true);
+			run.Type("wait 0.2");
+			var stored = PlayFabStandIn.GetUserData(PlayFabStandIn.LoggedInPlayFabId);
+			Assert.Equal("False", stored["BATCH_0"]);
+			Assert.Equal(Stat(TrackedStat.BallsReflected).ToString(), stored["BATCH_5_PROGRESS"]);
+		}
 	}
 }

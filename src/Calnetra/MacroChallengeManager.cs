@@ -97,6 +97,8 @@ namespace Calnetra
             PlayFabManager.OnLoggedIn -= GetUserData;
             SteamManager.OnInitialised -= GetSteamData;
             Scoreboard.OnFriendScoresUpdated -= CheckChallenges;
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+            EventRecorder.Instance.OnEventRecorded -= Instance_OnEventRecorded;
         }
 
         private void GetSteamData()
@@ -257,9 +259,10 @@ namespace Calnetra
                 UpdateUserDataRequest setRequest = new UpdateUserDataRequest();
                 setRequest.Data = new Dictionary<string, string>();
 
-                // j counts request entries; a progress entry uses a second slot, so a batch holds
+                // j counts request entries; a progress entry uses a second slot, so a challenge
+                // with one waits for the next batch when a single slot is left, and a batch holds
                 // at most 10 values.
-                for (int j = 0; j < 10 && i < instance.challengeInstances.Count; j++, i++)
+                for (int j = 0; j < 10 && i < instance.challengeInstances.Count && (j < 9 || !instance.challengeInstances[i].ReportsProgress()); j++, i++)
                 {
                     setRequest.Data.Add(instance.challengeInstances[i].ChallengeAPIName, macroChallengeFlags[instance.challengeInstances[i].ChallengeAPIName].ToString());
                     if (instance.challengeInstances[i].ReportsProgress())
