@@ -19,9 +19,8 @@ namespace Calnetra
 
         public override int CheckProgress()
         {
-            // 1500 of 2000 gives 75. The result is not clamped and can exceed 100, and a required
-            // score of 0 divides by zero.
-            return (int)(((float)PlayFabStatManager.GetStatValue(TrackedStat.TotalScore) / (float)AccountLevelController.GetRequiredTotalScore(requiredAccountLevel)) * 100);
+            // 1500 of 2000 gives 75, and a score past the requirement 100.
+            return (int)(Mathf.Clamp01((float)PlayFabStatManager.GetStatValue(TrackedStat.TotalScore) / (float)AccountLevelController.GetRequiredTotalScore(requiredAccountLevel)) * 100);
         }
 
         public override int MaximumProgress()

@@ -142,8 +142,8 @@ namespace Calnetra {
                 if (OnStatsUpdated!=null) OnStatsUpdated();
 
                 if (!retrievedHighscore) {
-                    //no highscore retrieved... so reset it
-                    statValues[TrackedStat.Highscore].Value = 0;
+                    //no highscore retrieved... so reset it, saved and told as any change
+                    SetStat(TrackedStat.Highscore, 0);
                 }
             }, PlayFabManager.UnhandledPlayFabError);
         }

@@ -233,14 +233,16 @@ namespace Calnetra
                 // work out what the players current rank should be
                 RankData newRankData = GetRankData(scorePosition, PlayFabStatManager.GetStatValue(TrackedStat.Highscore));
 
+                // progress inside the same tier is kept too, without an event
+                int oldLevel = currentRankData.Level;
+                currentRankData = newRankData;
+
                 // if the rank level is different to the current level
-                if (currentRankData.Level != newRankData.Level)
+                if (oldLevel != newRankData.Level)
                 {
                     // send an event with the new rank
-                    currentRankData = newRankData;
-
                     // currentRankData starts at level 0, so a first result of level 0 raises
-                    // nothing. Progress is stored only along with a level change.
+                    // nothing.
                     if (OnUpdated != null)
                     {
                         OnUpdated(); 
