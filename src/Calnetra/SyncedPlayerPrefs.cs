@@ -16,9 +16,9 @@ namespace Calnetra
 		private const string fileExtention = ".sav";
 
 		/// <summary>
-		/// Stored inside the application data folder rather than beside PlayerPrefs.
+		/// Stored in the persistent data folder, which the application may write on every platform.
 		/// </summary>
-		private static readonly string fileDirectory = Application.dataPath + "/" + fileName;
+		private static readonly string fileDirectory = Application.persistentDataPath + "/" + fileName;
 
 		private static readonly string filePath = fileDirectory + "/" + fileName + fileExtention;
 
