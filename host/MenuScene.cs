@@ -227,8 +227,7 @@ namespace Host
 
 		// The menu sound and the mixer with its snapshots (one per kind of screen, one for pause,
 		// three for the phases of a game, one for near death), built once and kept across scene
-		// loads: the game's static events keep calling the handlers of whatever subscribed, and a
-		// menu sound controller left from an unloaded scene would pool its unloaded prefab.
+		// loads, as one audio object for the whole run.
 		static void BuildAudio()
 		{
 			if (mixer != null)

@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -11,6 +14,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using AudioSettings = Calnetra.AudioSettings;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -231,10 +235,45 @@ namespace Tests
 		[Fact]
 		public void BackdropMaterialTakesTheProxysValues()
 		{
-			Menus();
+			var run = Menus();
 			Material material = GameObject.Find("Menu Backdrop").GetComponent<CanvasRenderer>().GetMaterial();
 			Assert.Equal("Menu Glow", material.name);
 			Assert.Equal((new Color(0, 0.8f, 1, 1), 0.6f), (material.GetColor("_GlowColor"), material.GetFloat("_Glow")));
+
+			GameObject copy = Object.Instantiate(GameObject.Find("Menu Backdrop"), GameScene.Canvas);
+			run.Type("wait 0.1");
+			Material copied = copy.GetComponent<CanvasRenderer>().GetMaterial();
+			Assert.NotSame(material, copied);
+			Object.Destroy(copy);
+			run.Type("wait 0.1");
+			Assert.True(copied == null);
+		}
+
+		/// <summary>The object behind a handler: its target, or the component a closure was made in.</summary>
+		static object Owner(object target) => target == null || !target.GetType().Name.StartsWith("<>c__DisplayClass") ? target
+			: target.GetType().GetFields().Select(f => Owner(f.GetValue(target))).FirstOrDefault(o => o is Object);
+
+		[Fact]
+		public void ScreensOfAnUnloadedSceneLeaveTheGamesEventsAndStats()
+		{
+			var run = Menus();
+			run.Type("click Settings", "click Back", "click Stats", "click Back", "click Start", "press A_1", "wait 0.5", "press Start_1", "press Start_1", "wait 0.1");
+			// A second menu audio object, as a scene holding one would bring.
+			GameObject audio = Object.Instantiate(GameObject.Find("Menu Audio"));
+			run.Type("wait 0.1");
+			Object.Destroy(audio);
+			run.Type("wait 0.1");
+			Engine.Reset();
+
+			var events = typeof(GameManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+				.Where(f => !f.IsLiteral && !f.DeclaringType.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(f.FieldType)).Select(f => (Delegate)f.GetValue(null));
+			var stats = ((IDictionary)typeof(PlayFabStatManager).GetField("statValues", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Values.Cast<object>()
+				.Select(stat => (Delegate)stat.GetType().GetField("OnChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stat));
+			var screens = new HashSet<Type> { typeof(AudioSnapshotController), typeof(MenuSoundController), typeof(DefaultSelectionController), typeof(DynamicNavigation), typeof(OptionsMenu),
+				typeof(MotionBlurToggle), typeof(BloomQualitySwap), typeof(IntroCreditsController), typeof(RandomPlayText), typeof(Calnetra.Skybox), typeof(StatsDetailDisplay),
+				typeof(NotificationBox), typeof(PostGameCelebrationText), typeof(ChallengeCompletionIconController) };
+			Assert.Empty(events.Concat(stats).Where(d => d != null).SelectMany(d => d.GetInvocationList()).Select(h => Owner(h.Target)).OfType<Object>()
+				.Where(o => o == null && screens.Contains(o.GetType())).Select(o => o.GetType().Name));
 		}
 
 		[Fact]

@@ -49,6 +49,12 @@ namespace Calnetra
 
         }
 
+        private void OnDestroy()
+        {
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+            GameManager.OnPauseChanged -= GameManager_OnPauseChanged;
+        }
+
         private void GameManager_OnPauseChanged()
         {
             if (GameManager.Paused)

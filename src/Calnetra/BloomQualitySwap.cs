@@ -40,6 +40,12 @@ namespace Calnetra
             BloomChanged(GraphicsSettings.BloomLevel);
         }
 
+        private void OnDestroy()
+        {
+            GraphicsSettings.OnBloomChanged -= BloomChanged;
+            GraphicsSettings.OnResolutionChanged -= ResolutionChanged;
+        }
+
         private void OnValidate()
         {
             BloomChanged(GraphicsSettings.BloomLevel);

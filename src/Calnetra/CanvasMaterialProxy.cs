@@ -118,8 +118,8 @@ namespace Calnetra
         private CanvasRenderer canvasRenderer;
 
         /// <summary>
-        /// The caches are keyed by CanvasRenderer and shared across all instances; entries are
-        /// never removed.
+        /// The caches are keyed by CanvasRenderer and shared across all instances; a proxy's entries
+        /// are removed when it is destroyed.
         /// </summary>
         private static Dictionary<CanvasRenderer, Material> baseMaterialCache = new Dictionary<CanvasRenderer, Material>();
 
@@ -215,6 +215,26 @@ namespace Calnetra
             {
                 canvasRenderer = GetComponent<CanvasRenderer>();
             }
+        }
+
+        private void OnDestroy()
+        {
+            // Only a proxy that has found its renderer has a copy and cache entries. The renderer
+            // may be destroyed with this object, so the reference already found is used.
+            if (ReferenceEquals(canvasRenderer, null))
+            {
+                return;
+            }
+
+            // The copy is this proxy's own, so it goes with it, and so do its cache entries.
+            Material modified;
+            if (modifiedMaterialCache.TryGetValue(canvasRenderer, out modified) && modified)
+            {
+                Destroy(modified);
+            }
+
+            baseMaterialCache.Remove(canvasRenderer);
+            modifiedMaterialCache.Remove(canvasRenderer);
         }
 
         private void LateUpdate()

@@ -24,6 +24,11 @@ namespace Calnetra
             OnGameStateChanged += GameManager_OnGameStateChanged;
         }
 
+        private void OnDestroy()
+        {
+            OnGameStateChanged -= GameManager_OnGameStateChanged;
+        }
+
         /// <summary>
         /// Any state change other than to PostGame clears the icons; entering PostGame repeatedly
         /// without leaving would spawn duplicates.

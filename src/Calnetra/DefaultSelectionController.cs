@@ -65,6 +65,12 @@ namespace Calnetra
             GameManager.OnPauseChanged += GameManager_OnPauseChanged;
         }
 
+        private void OnDestroy()
+        {
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+            GameManager.OnPauseChanged -= GameManager_OnPauseChanged;
+        }
+
         private void GameManager_OnPauseChanged()
         {
             if (GameManager.Paused)

@@ -42,6 +42,11 @@ namespace Calnetra
 			GameManager.OnGameStateChanged += GameManager_OnGameStateChanged;
 		}
 
+		void OnDestroy()
+		{
+			GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+		}
+
 		/// <summary>
 		/// The first entry matching the state wins; with no match the existing navigation is left
 		/// unchanged.

@@ -31,6 +31,11 @@ namespace Calnetra
             GameManager.OnGameStateChanged += GameManager_OnGameStateChanged;
         }
 
+        private void OnDestroy()
+        {
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+        }
+
         private void GameManager_OnGameStateChanged(GameManager.GameState oldState)
         {
             if (GameManager.CurrentGameState == GameManager.GameState.MainMenu &&

@@ -16,6 +16,11 @@ namespace Calnetra
             GraphicsSettings_OnMotionBlurChanged(GraphicsSettings.MotionBlur);
         }
 
+        void OnDestroy()
+        {
+            GraphicsSettings.OnMotionBlurChanged -= GraphicsSettings_OnMotionBlurChanged;
+        }
+
         private void GraphicsSettings_OnMotionBlurChanged(bool enabled)
         {
             // The profile is copied before editing so the shared profile asset is not modified;

@@ -34,11 +34,23 @@ namespace Calnetra
 
         [SerializeField]
         private float minimumTimeBeforeRecords = 60;
+
+        /// <summary>
+        /// Removes the stat handlers that HookupChange added, as the stats outlive this box.
+        /// </summary>
+        private Action removeStatHandlers;
         
        void Awake()
         {         
             MacroChallengeManager.OnChallengeComplete += MacroChallengeManager_OnChallengeComplete;
             EventRecorder.Instance.OnEventRecorded += Instance_OnEventRecorded;           
+        }
+
+        private void OnDestroy()
+        {
+            MacroChallengeManager.OnChallengeComplete -= MacroChallengeManager_OnChallengeComplete;
+            EventRecorder.Instance.OnEventRecorded -= Instance_OnEventRecorded;
+            removeStatHandlers?.Invoke();
         }
 
         private void Instance_OnEventRecorded(RecordedEvent obj)
@@ -80,9 +92,10 @@ namespace Calnetra
                         }
                     };
 
+                    Action<Aurora.TrackedValue<int>.ChangeInfo> changed;
                     if (stat == TrackedStat.Highscore)
                     {
-                        tracker.OnChanged += (x) =>
+                        changed = (x) =>
                         {
                             if (!performedThisGame)
                             { 
@@ -100,7 +113,7 @@ namespace Calnetra
                     }
                     else
                     {
-                        tracker.OnChanged += (x) =>
+                        changed = (x) =>
                         {
                             if (!performedThisGame)
                             { 
@@ -113,6 +126,8 @@ namespace Calnetra
                             }
                         };
                     }
+                    tracker.OnChanged += changed;
+                    removeStatHandlers += () => tracker.OnChanged -= changed;
                 }
             }
         }

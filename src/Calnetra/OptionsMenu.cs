@@ -115,6 +115,12 @@ namespace Calnetra
             GameManager.OnGameStateChanged += GameManager_OnGameStateChanged;
         }
 
+        void OnDestroy()
+        {
+            GraphicsSettings.OnResolutionListChanged -= GraphicsSettings_OnResolutionListChanged;
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+        }
+
         private void GameManager_OnGameStateChanged(GameManager.GameState oldState)
         {
             // Leaving the settings screen tears down any open dropdown list immediately, skipping

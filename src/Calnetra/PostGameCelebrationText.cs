@@ -46,6 +46,11 @@ namespace Calnetra
         int startingWorldRank = -1;
         int startingFriendPosition = -1;
 
+        /// <summary>
+        /// Removes the stat handlers that Awake added, as the stats outlive this component.
+        /// </summary>
+        Action removeStatHandlers;
+
         void Awake()
         {
             EventRecorder.Instance.OnEventRecorded += Instance_OnEventRecorded;
@@ -57,16 +62,28 @@ namespace Calnetra
             {
                 if ((int)stat >= 3000 && (int)stat <= 3999)
                 {
-                    PlayFabStatManager.GetStat(stat).OnChanged += (x) => RecordStatWasChanged(stat, x);
+                    Action<TrackedValue<int>.ChangeInfo> changed = (x) => RecordStatWasChanged(stat, x);
+                    PlayFabStatManager.GetStat(stat).OnChanged += changed;
+                    removeStatHandlers += () => PlayFabStatManager.GetStat(stat).OnChanged -= changed;
                 }
                 else
                 {
                     if (stat == TrackedStat.Highscore)
                     {
-                        PlayFabStatManager.GetStat(stat).OnChanged += (x) => NewHighScore();
+                        Action<TrackedValue<int>.ChangeInfo> changed = (x) => NewHighScore();
+                        PlayFabStatManager.GetStat(stat).OnChanged += changed;
+                        removeStatHandlers += () => PlayFabStatManager.GetStat(stat).OnChanged -= changed;
                     }
                 }
             }
+        }
+
+        void OnDestroy()
+        {
+            EventRecorder.Instance.OnEventRecorded -= Instance_OnEventRecorded;
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+            WorldLevelController.OnUpdated -= WorldLevelController_OnUpdated;
+            removeStatHandlers();
         }
 
         void Update()

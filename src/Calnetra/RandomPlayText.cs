@@ -62,6 +62,12 @@ namespace Calnetra
             NextText();
         }
 
+        void OnDestroy()
+        {
+            GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+            GameManager.OnPauseChanged -= GameManager_OnPauseChanged;
+        }
+
         private void GameManager_OnPauseChanged()
         {
             if (GameManager.Paused)

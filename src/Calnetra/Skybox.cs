@@ -12,6 +12,11 @@ namespace Calnetra
 			GameManager.OnGameStateChanged += GameManager_OnGameStateChanged;
 		}
 
+		void OnDestroy()
+		{
+			GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+		}
+
 		private void GameManager_OnGameStateChanged(GameManager.GameState obj)
 		{
 			// The animator receives the state as its enum's integer value, so reordering the enum

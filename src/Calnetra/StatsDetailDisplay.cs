@@ -32,15 +32,24 @@ namespace Calnetra
 
 		private bool queuedRebuild;
 
+		private Action worldLevelUpdated;
+
 		private void Awake()
 		{
 			GameManager.OnGameStateChanged += GameManager_OnGameStateChanged;
 
-			WorldLevelController.OnUpdated += () =>
+			worldLevelUpdated = () =>
 			{
 				queuedRebuild = true;
 			};
+			WorldLevelController.OnUpdated += worldLevelUpdated;
 			queuedRebuild = true;
+		}
+
+		private void OnDestroy()
+		{
+			GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
+			WorldLevelController.OnUpdated -= worldLevelUpdated;
 		}
 
 		private void GameManager_OnGameStateChanged(GameManager.GameState obj)
