@@ -113,6 +113,13 @@ namespace Tests
 			Assert.DoesNotContain((2560, 1440), sizes);
 			Assert.Contains((Screen.width, Screen.height), sizes);
 
+			var settings = Object.FindObjectOfType<GraphicsSettings>();
+			TextAsset custom = Scene.GetField<TextAsset>(settings, "customResolutionList");
+			Scene.Set(settings, "customResolutionList", new TextAsset("1366x768\r\n1440x900\n"));
+			typeof(GraphicsSettings).GetMethod("RebuildAvailableResolutionList", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			Scene.Set(settings, "customResolutionList", custom);
+			Assert.Contains(GraphicsSettings.AvailableResolutions, r => (r.width, r.height) == (1440, 900));
+
 			Int2 resolution = GraphicsSettings.Resolution;
 			GraphicsSettings.Resolution = new Int2(20000, -5);
 			Assert.Equal((15360, 0), (Screen.width, Screen.height));
@@ -143,6 +150,19 @@ namespace Tests
 			Assert.Contains("[Menu Sound] plays Menu Swap", screen);
 			Assert.Equal("Start", Selected());
 			Assert.Contains("[Selected] none", run.Type("press Start_1", "wait 0.1"));
+		}
+
+		[Fact]
+		public void ASelectionMadeAsAMenuOpensStaysOnceTheMenuShows()
+		{
+			var run = Menus();
+			run.Type("click Settings");
+			GameObject master = GameObject.Find("Master Volume");
+			run.Type("click Back", "wait 0.1");
+			GameManager.Instance.OpenSettings();
+			EventSystem.current.SetSelectedGameObject(master);
+			run.Type("wait 0.1");
+			Assert.Equal("Master Volume", Selected());
 		}
 
 		[Fact]

@@ -331,9 +331,9 @@ namespace Calnetra
 
             if (instance != null && instance.customResolutionList != null)
             {
-                // Expects one "WIDTHxHEIGHT" entry per line. int.Parse throws on a blank or
-                // malformed line, such as a trailing newline.
-                string[] splitResList = instance.customResolutionList.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                // Expects one "WIDTHxHEIGHT" entry per line, with any line endings; blank lines are
+                // skipped. int.Parse throws on a malformed line.
+                string[] splitResList = instance.customResolutionList.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < splitResList.Length; i++)
                 {
                     Resolution res = new Resolution();

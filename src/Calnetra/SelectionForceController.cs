@@ -181,12 +181,12 @@ namespace Calnetra
 			// later.
 			lastSelectedGameObject = EventSystem.current.currentSelectedGameObject;
 
-			// An inactive selection that is only kept by the state grace period gets cleared
+			// An inactive selection that the state grace period no longer keeps gets cleared
 			currObjectIsActive = EventSystem.current.currentSelectedGameObject != null && EventSystem.current.currentSelectedGameObject.activeInHierarchy;
 			currObjectIsValid = EventSystem.current.currentSelectedGameObject != null && (currObjectIsActive || GameManager.StateTimer < 0.5f);
-			// Once the grace period lets an inactive object through, it is cleared so it is
-			// neither kept nor restored.
-			if (currObjectIsValid && !currObjectIsActive)
+			// Once the grace period is over, an inactive object is cleared so it is neither kept
+			// nor restored.
+			if (!currObjectIsValid && !currObjectIsActive)
 			{
 				EventSystem.current.SetSelectedGameObject(null);
 				lastSelectedGameObject = null;
