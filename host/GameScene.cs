@@ -262,6 +262,7 @@ namespace Host
 			var playText = prompt.AddComponent<RandomPlayText>();
 			Set(playText, "text", prompt.AddComponent<TextMeshProUGUI>());
 			Set(playText, "textOptions", new[] { "Press A to launch", "Click to serve", "Go!" });
+			Set(playText, "displayDefaultText", true);
 			Set(playText, "defaultText", "Press A or click to launch the ball");
 			Set(playText, "pauseText", "Paused");
 			Set(playText, "trackingID", "PlayPromptShown");

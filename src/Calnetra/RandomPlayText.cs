@@ -51,9 +51,8 @@ namespace Calnetra
             // default shows on the first launch only.
             int newValue = PlayerPrefs.GetInt(trackingID, 0) + 1;
 
-            // Appears only when displayDefaultText is set, which is never read here; the default
-            // is chosen by the launch count alone.
-            if (newValue <= defaultTextAppearences)
+            // Appears only when displayDefaultText is set.
+            if (displayDefaultText && newValue <= defaultTextAppearences)
             {
                 PlayerPrefs.SetInt(trackingID, newValue);
                 lockedDefaultAppearance = true;

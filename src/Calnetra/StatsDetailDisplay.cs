@@ -123,7 +123,7 @@ namespace Calnetra
 				{
 					// The stored value is read as milliseconds; 3,725,000 shows as "1h 2m 5s".
 					var timePassed = new TimeSpan(0, 0, 0, 0, value);
-					if (timePassed.Hours > 0)
+					if (timePassed.TotalHours >= 1)
 					{
 						// Total hours keeps a run of over a day from wrapping, so 25 hours shows
 						// as "25h".
