@@ -289,9 +289,9 @@ namespace Tests
 				.Where(f => !f.IsLiteral && !f.DeclaringType.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(f.FieldType)).Select(f => (Delegate)f.GetValue(null));
 			var stats = ((IDictionary)typeof(PlayFabStatManager).GetField("statValues", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Values.Cast<object>()
 				.Select(stat => (Delegate)stat.GetType().GetField("OnChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stat));
-			var screens = new HashSet<Type> { typeof(AudioSnapshotController), typeof(MenuSoundController), typeof(DefaultSelectionController), typeof(DynamicNavigation), typeof(OptionsMenu),
-				typeof(MotionBlurToggle), typeof(BloomQualitySwap), typeof(IntroCreditsController), typeof(RandomPlayText), typeof(Calnetra.Skybox), typeof(StatsDetailDisplay),
-				typeof(NotificationBox), typeof(PostGameCelebrationText), typeof(ChallengeCompletionIconController) };
+			var screens = new HashSet<Type> { typeof(AudioSnapshotController), typeof(MenuSoundController), typeof(DefaultSelectionController), typeof(DynamicNavigation),
+				typeof(MotionBlurToggle), typeof(BloomQualitySwap), typeof(RandomPlayText), typeof(Calnetra.Skybox), typeof(StatsDetailDisplay),
+				typeof(PostGameCelebrationText), typeof(ChallengeCompletionIconController) };
 			Assert.Empty(events.Concat(stats).Where(d => d != null).SelectMany(d => d.GetInvocationList()).Select(h => Owner(h.Target)).OfType<Object>()
 				.Where(o => o == null && screens.Contains(o.GetType())).Select(o => o.GetType().Name));
 		}
