@@ -83,7 +83,7 @@ namespace Calnetra
             EventRecorder.Instance.OnEventRecorded -= Instance_OnEventRecorded;
             GameManager.OnGameStateChanged -= GameManager_OnGameStateChanged;
             WorldLevelController.OnUpdated -= WorldLevelController_OnUpdated;
-            removeStatHandlers();
+            removeStatHandlers?.Invoke();
         }
 
         void Update()
