@@ -77,6 +77,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LosingTheLastBallEndsTheRoundAtTheScoreItRecorded()
+		{
+			var run = Round(launch: true);
+			int slot = Enumerable.Range(0, 20).OrderBy(i => Stat(TrackedStat.AverageScoreHistoricalTimeStamp + i)).First();
+			foreach (Ball ball in Ball.allBalls.ToList())
+				Object.DestroyImmediate(ball.gameObject);
+			// A time point falls due on the frame the round ends.
+			typeof(GameManager).GetField("timePointTimer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0.099f);
+			run.Type("wait 0.02");
+			Assert.Equal(GameManager.GameState.EndGame, GameManager.CurrentGameState);
+			Assert.Equal(GameManager.CurrentScore, Stat(TrackedStat.AverageScoreHistorical + slot));
+		}
+
+		[Fact]
 		public void BricksBreakForPointsAndExplosionsSpareTheirOwnBrick()
 		{
 			var run = Round(launch: false);

@@ -718,8 +718,9 @@ namespace Calnetra
                 timePointTimer += Time.deltaTime;
                 // One silent point is given for each 0.1 s of scaled time, which is 10 points per
                 // second. At most one point is given per frame, so a long frame keeps the
-                // remainder in the timer.
-                if (timePointTimer > 0.1f)
+                // remainder in the timer. A round that ended above on this frame gets none, so the
+                // score stays the one it recorded.
+                if (timePointTimer > 0.1f && gameState == GameState.Ingame)
                 {
                     timePointTimer -= 0.1f;
                     AddPoints(1, silent: true, getsComboBonus: false);
