@@ -1,6 +1,7 @@
 // Shared test harness: the host's session on a fresh scene, its printed screen captured.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,11 +44,16 @@ namespace Tests
 		// challenge flags each manager registers once.
 		static void ForgetUnloadedScene()
 		{
-			foreach (FieldInfo field in typeof(Calnetra.GameManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)))
-				if (!field.IsLiteral && !field.DeclaringType.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
+			foreach (FieldInfo field in StaticEvents())
+				if (field.GetValue(null) is Delegate handlers)
 					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
 			((IDictionary)typeof(Calnetra.MacroChallengeManager).GetField("macroChallengeFlags", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		}
+
+		/// <summary>The game's static events: every static delegate field of its classes.</summary>
+		public static IEnumerable<FieldInfo> StaticEvents() =>
+			typeof(Calnetra.GameManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+				.Where(field => !field.IsLiteral && !field.DeclaringType.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType));
 
 		/// <summary>A fresh game scene at the main menu. The game keeps static state between scenes,
 		/// as it does in one run of the player, so a scene loaded after another starts from the

@@ -285,8 +285,7 @@ namespace Tests
 			run.Type("wait 0.1");
 			Engine.Reset();
 
-			var events = typeof(GameManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-				.Where(f => !f.IsLiteral && !f.DeclaringType.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(f.FieldType)).Select(f => (Delegate)f.GetValue(null));
+			var events = Run.StaticEvents().Select(f => (Delegate)f.GetValue(null));
 			var stats = ((IDictionary)typeof(PlayFabStatManager).GetField("statValues", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Values.Cast<object>()
 				.Select(stat => (Delegate)stat.GetType().GetField("OnChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stat));
 			var screens = new HashSet<Type> { typeof(AudioSnapshotController), typeof(MenuSoundController), typeof(DefaultSelectionController), typeof(DynamicNavigation),
