@@ -181,22 +181,22 @@ namespace Aurora.ConsoleSystem
                 }
                 else
                 {
-                    int nextCharToCheck = 0;
+                    int chunkLength = 0;
                     if (match.Success)
                     {
-                        nextCharToCheck = match.Index; //stop at the next separator, which gets its own context
+                        chunkLength = match.Index; //stop at the next separator, which gets its own context
                     }
                     else
-                        nextCharToCheck = (endIndex + 1) - i; //just grab the whole thing
+                        chunkLength = (endIndex + 1) - i; //just grab the whole thing
 
-                    string theString = text.Substring(i, nextCharToCheck);
-                    CommandInputContext context = new CommandInputContext(theString, i);
+                    string chunk = text.Substring(i, chunkLength);
+                    CommandInputContext context = new CommandInputContext(chunk, i);
 
                     contexts.Add(context);
 
                     // The loop adds one more, so i lands on the first character after the chunk
                     // just added.
-                    i += theString.Length - 1;
+                    i += chunk.Length - 1;
                 }
             }
 

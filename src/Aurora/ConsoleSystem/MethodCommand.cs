@@ -50,30 +50,30 @@ namespace Aurora.ConsoleSystem
         /// </summary>
         public override object Invoke(IEnumerable<string> arguments)
         {
-            var parameterInfo = ((MethodBase)method).GetParameters();
+            var parameterInfo = method.GetParameters();
 
-            int argumentI = 0;
+            int argumentIndex = 0;
             foreach (string argument in arguments)
             {
                 // Extra arguments beyond the parameter count are not validated here;
                 // ConvertArguments warns about them and drops them.
-                if (parameterInfo.Length <= argumentI)
+                if (parameterInfo.Length <= argumentIndex)
                     break;
 
-                Type parameterType = parameterInfo[argumentI].ParameterType;
+                Type parameterType = parameterInfo[argumentIndex].ParameterType;
                 if (!IsArgumentConversionValid(argument, parameterType))
                 {
-                    Console.PrintError($"Argument {argumentI + 1} ({argument}) is an invalid format for required type ({parameterType})!");
+                    Console.PrintError($"Argument {argumentIndex + 1} ({argument}) is an invalid format for required type ({parameterType})!");
                     return null;
                 }
 
-                argumentI++;
+                argumentIndex++;
             }
 
             object[] invokeArguments = ConvertArguments(arguments.ToList());
             if (invokeArguments != null)
             {
-                var returnVal = ((MethodBase)method).Invoke(null, invokeArguments);
+                var returnVal = method.Invoke(null, invokeArguments);
                 if (method.ReturnType != typeof(void))
                     return returnVal;
                 else return null;
@@ -86,7 +86,7 @@ namespace Aurora.ConsoleSystem
         {
             var stringBuilder = new StringBuilder();
             stringBuilder.Append(FullIdentifier);
-            foreach (ParameterInfo parameter in ((MethodBase)method).GetParameters())
+            foreach (ParameterInfo parameter in method.GetParameters())
             {
                 stringBuilder.Append(' ');
                 stringBuilder.Append(parameter.ParameterType);
@@ -96,7 +96,7 @@ namespace Aurora.ConsoleSystem
 
         private object[] ConvertArguments(IEnumerable<string> argumentStrings)
         {
-            var parameterInfo = ((MethodBase)method).GetParameters();
+            var parameterInfo = method.GetParameters();
 
             // Only non-optional parameters are counted, so omitted trailing optional parameters
             // are allowed and filled with defaults below.
@@ -145,7 +145,7 @@ namespace Aurora.ConsoleSystem
             if (descAttribute != null)
                 description = descAttribute.CommandDescription;
             Console.PrintCommandHelp($"Description: {description}");
-            var parameters = ((MethodBase)method).GetParameters();
+            var parameters = method.GetParameters();
             for (int i = 0; i < parameters.Length; i++)
             {
                 Console.PrintCommandHelp($"\tParameter {i + 1}: \"{parameters[i].Name}\" Type: \"{parameters[i].ParameterType}\"");

@@ -43,8 +43,6 @@ namespace Aurora.ConsoleSystem
 
         public override object Invoke(IEnumerable<string> arguments)
         {
-            object returnVal = null;
-
             if(arguments.Count() > 0)
             {
                 var firstParameter = arguments.First();
@@ -76,8 +74,7 @@ namespace Aurora.ConsoleSystem
 
             // The getter is read even after a failed conversion or a read-only warning, so the
             // console always shows the current value.
-            returnVal = property.GetGetMethod().Invoke(null, null);
-            return returnVal;
+            return property.GetGetMethod().Invoke(null, null);
         }
 
         private object ConvertArgument(string argument)

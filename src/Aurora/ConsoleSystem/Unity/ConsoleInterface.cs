@@ -218,7 +218,7 @@ namespace Aurora.ConsoleSystem.Unity
 			{
 				if (EventSystem.current != null)
 				{
-					this.lastSelectedObject = EventSystem.current.currentSelectedGameObject;
+					lastSelectedObject = EventSystem.current.currentSelectedGameObject;
 					inputField.Select();
 					inputField.text = string.Empty;
 					inputField.MoveTextEnd(shift: false);
@@ -297,9 +297,9 @@ namespace Aurora.ConsoleSystem.Unity
 			}
 
 			//Command Highlighting
-			int i = currentContext?.SelectionIndex ?? 0;
+			int selectionIndex = currentContext?.SelectionIndex ?? 0;
 
-			userInputHighlighter.SetActive(i == 0);
+			userInputHighlighter.SetActive(selectionIndex == 0);
 
 			//History Scrolling
 			CommandHistoryItemDisplay focusedHistoryItem = null;
@@ -307,10 +307,10 @@ namespace Aurora.ConsoleSystem.Unity
 			foreach (CommandHistoryItemDisplay itemDisplay in commandHistoryObjects)
 			{
 				// History is indexed from the end, so -1 highlights the last row. For example,
-				// with 5 rows and i = -2, row 3 is highlighted.
-				bool s = historyItemIndex++ == commandHistoryObjects.Count + i;
-				itemDisplay.SetHighlight(s);
-				if (s)
+				// with 5 rows and a selection index of -2, row 3 is highlighted.
+				bool highlighted = historyItemIndex++ == commandHistoryObjects.Count + selectionIndex;
+				itemDisplay.SetHighlight(highlighted);
+				if (highlighted)
 					focusedHistoryItem = itemDisplay;
 			}
 
@@ -337,18 +337,15 @@ namespace Aurora.ConsoleSystem.Unity
 			// Prediction numbering starts at 1 and skips namespace rows, matching the index into
 			// PredictedCommands.
 			int predictionItemIndex = 1;
-			int predictionItemCount = 0;
 			foreach (CommandPredictionItemDisplay itemDisplay in commandPredictionObjects)
 			{
 				if (itemDisplay.EntryType == CommandPredictionItemDisplay.Type.Command)
 				{
-					bool s = predictionItemIndex++ == i;
-					itemDisplay.SetHighlight(s);
-					if (s)
+					bool highlighted = predictionItemIndex++ == selectionIndex;
+					itemDisplay.SetHighlight(highlighted);
+					if (highlighted)
 						focusedPredictionItem = itemDisplay;
 				}
-
-				predictionItemCount++;
 			}
 
 			if (focusedPredictionItem != null)
@@ -442,7 +439,6 @@ namespace Aurora.ConsoleSystem.Unity
 			}
 			commandHistoryObjects.Clear();
 
-			Transform historyTextObjectParent = commandHistoryTemplate.transform.parent;
 			foreach (string historyCommand in historyCommands)
 			{
 				GameObject historyCommandObject = GameObjectPool.Withdraw(commandHistoryTemplate);
@@ -451,9 +447,9 @@ namespace Aurora.ConsoleSystem.Unity
 				Transform historyCommandTransform = historyCommandObject.transform;
 				historyCommandTransform.SetParent(commandHistoryTemplate.transform.parent);
 
-				CommandHistoryItemDisplay commandPredictionDisplay = historyCommandTransform.GetComponent<CommandHistoryItemDisplay>();
-				commandPredictionDisplay.Initialise(historyCommand);
-				commandHistoryObjects.Add(commandPredictionDisplay);
+				CommandHistoryItemDisplay commandHistoryDisplay = historyCommandTransform.GetComponent<CommandHistoryItemDisplay>();
+				commandHistoryDisplay.Initialise(historyCommand);
+				commandHistoryObjects.Add(commandHistoryDisplay);
 			}
 
 			//Command Predictions
