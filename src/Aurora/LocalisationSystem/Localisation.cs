@@ -148,8 +148,8 @@ namespace Aurora.LocalisationSystem
 
             string languageCode     = string.Empty;
             string languageName     = string.Empty;
-            string testCode         = string.Empty;
-            string testValue        = string.Empty;
+            string stringKey        = string.Empty;
+            string stringValue      = string.Empty;
 
             ExtractQuotedString( ref dataString, ref languageCode );
             ExtractSeperator( ':', ref dataString ); // Assert ':'
@@ -179,12 +179,12 @@ namespace Aurora.LocalisationSystem
 
             while ( true )
             {
-                testCode  = string.Empty;
-                testValue = string.Empty;
-                ExtractQuotedString( ref dataString, ref testCode );
+                stringKey   = string.Empty;
+                stringValue = string.Empty;
+                ExtractQuotedString( ref dataString, ref stringKey );
                 ExtractSeperator( ':', ref dataString ); // Assert ':'
-                ExtractQuotedString( ref dataString, ref testValue );
-                dictionary.Add( testCode, testValue );
+                ExtractQuotedString( ref dataString, ref stringValue );
+                dictionary.Add( stringKey, stringValue );
                 ExtractSeperator( ',', ref dataString ); // Assume ','
 
                 // Input is trimmed after each comma, so trailing whitespace also ends the loop.

@@ -89,8 +89,8 @@ namespace Aurora.TimeSystem
         {
             UnityFrameTimeTransform = ScriptableObject.CreateInstance<Unity.TimeTransformWrapper>();
             UnityFixedTimeTransform = ScriptableObject.CreateInstance<Unity.TimeTransformWrapper>();
-            UnityFrameTimeTransform.name = $"Unity Default Frame Time Transform";
-            UnityFixedTimeTransform.name = $"Unity Default Fixed Time Transform";
+            UnityFrameTimeTransform.name = "Unity Default Frame Time Transform";
+            UnityFixedTimeTransform.name = "Unity Default Fixed Time Transform";
             UnityFrameTimeTransform.hideFlags = HideFlags.NotEditable;
             UnityFixedTimeTransform.hideFlags = HideFlags.NotEditable;
         }

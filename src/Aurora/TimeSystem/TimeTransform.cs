@@ -34,7 +34,7 @@ namespace Aurora.TimeSystem
         {
             if ( value < 0.0 )
             {
-                throw new System.ArgumentOutOfRangeException( $"{variableName} {"must be positive!"}" );
+                throw new System.ArgumentOutOfRangeException( $"{variableName} must be positive!" );
             }
         }
 

@@ -17,9 +17,7 @@ namespace Aurora.LocalisationSystem.Unity
             
             for(int i = 0; i < languageFiles.Length; i++)
             {
-                string languageFile = languageFiles[i].text;
-                
-                Localisation.LoadLanguage( languageFile );
+                Localisation.LoadLanguage( languageFiles[i].text );
             }
             
         }
