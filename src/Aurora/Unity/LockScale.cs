@@ -50,10 +50,10 @@ namespace Aurora.Unity
 
         private void Update()
         {
-            ResetPosition();
+            ResetScale();
         }
 
-        private void ResetPosition()
+        private void ResetScale()
         {
             UpdateScaleValues();
 
@@ -83,7 +83,7 @@ namespace Aurora.Unity
 
         private void LateUpdate()
         {
-            ResetPosition();
+            ResetScale();
         }
     }
 }

@@ -127,17 +127,17 @@ namespace Aurora.Unity
 
             if (pitchDirection == PitchDirection.PitchUp)
             {
-                double exp = Math.Pow((double)(pitchRange.Maximum / pitchRange.Minimum), 
-                    (double)(1f / totalPitchSteps));
+                double stepRatio = Math.Pow(pitchRange.Maximum / pitchRange.Minimum, 
+                    1f / totalPitchSteps);
 
-                audioSource.pitch = pitchRange.Minimum * (float)Math.Pow(exp, (double)pitchStepsTaken);
+                audioSource.pitch = pitchRange.Minimum * (float)Math.Pow(stepRatio, pitchStepsTaken);
             }
             else if (pitchDirection == PitchDirection.PitchDown)
             {
-                double exp = Math.Pow((double)(pitchRange.Minimum / pitchRange.Maximum),
-                    (double)(1f / totalPitchSteps));
+                double stepRatio = Math.Pow(pitchRange.Minimum / pitchRange.Maximum,
+                    1f / totalPitchSteps);
 
-                audioSource.pitch = pitchRange.Maximum * (float)Math.Pow(exp, (double)pitchStepsTaken);
+                audioSource.pitch = pitchRange.Maximum * (float)Math.Pow(stepRatio, pitchStepsTaken);
             }
             else
             {

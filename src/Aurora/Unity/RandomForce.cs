@@ -79,26 +79,26 @@ namespace Aurora.Unity
         {
             forceToApply = UnityEngine.Random.Range(forceAmount.Minimum, forceAmount.Maximum);
 
-            float value = 0f;
+            float smoothedSpread = 0f;
 
             // Maps spread in [0,1] to a smoothed value in [0,1]: 0 gives 0, 0.5 gives 0.5, 1 gives
             // 1.
             if (spread < 0.5f)
             {
-                value = 1f - Mathf.Cos(spread * Mathf.PI);
+                smoothedSpread = 1f - Mathf.Cos(spread * Mathf.PI);
             }
             else
             {
-                value = 2f - (1f - Mathf.Cos((1f - spread) * Mathf.PI));
+                smoothedSpread = 2f - (1f - Mathf.Cos((1f - spread) * Mathf.PI));
             }
 
-            value *= 0.5f;
+            smoothedSpread *= 0.5f;
 
             offset = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-180f, 180f));
-            // A random value in [0, spread value], mapped through acos, becomes a tilt from
+            // A random value in [0, smoothed spread], mapped through acos, becomes a tilt from
             // forward; this spreads directions evenly over the cone's surface instead of bunching
             // them at its centre. The random roll first spins the tilt around the forward axis.
-            offset *= Quaternion.Euler(180f - Mathf.Acos(UnityEngine.Random.Range(0f, value) * 2f - 1f) * Mathf.Rad2Deg, 0f, 0f);
+            offset *= Quaternion.Euler(180f - Mathf.Acos(UnityEngine.Random.Range(0f, smoothedSpread) * 2f - 1f) * Mathf.Rad2Deg, 0f, 0f);
         }
 
         private void ApplyForce()

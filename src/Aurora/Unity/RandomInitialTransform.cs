@@ -139,18 +139,18 @@ namespace Aurora.Unity
             var randomAngle = UnityEngine.Random.Range(0f, 360f);
             // Falls back to identity, which leaves only the space's rotation, for a zero custom
             // axis.
-            var randomRotation = Quaternion.identity;
+            var axisRotation = Quaternion.identity;
 
             switch (rotationType)
             {
                 case Axes.XAxis:
-                    randomRotation = Quaternion.AngleAxis(randomAngle, Vector3.right);
+                    axisRotation = Quaternion.AngleAxis(randomAngle, Vector3.right);
                     break;
                 case Axes.YAxis:
-                    randomRotation = Quaternion.AngleAxis(randomAngle, Vector3.up);
+                    axisRotation = Quaternion.AngleAxis(randomAngle, Vector3.up);
                     break;
                 case Axes.ZAxis:
-                    randomRotation = Quaternion.AngleAxis(randomAngle, Vector3.forward);
+                    axisRotation = Quaternion.AngleAxis(randomAngle, Vector3.forward);
                     break;
                 case Axes.CustomAxis:
                     if (rotationAxis == Vector3.zero)
@@ -159,7 +159,7 @@ namespace Aurora.Unity
                     }
                     else
                     {
-                        randomRotation = Quaternion.AngleAxis(randomAngle, rotationAxis.normalized);
+                        axisRotation = Quaternion.AngleAxis(randomAngle, rotationAxis.normalized);
                     }
                     break;
                 default:
@@ -170,11 +170,11 @@ namespace Aurora.Unity
             // it compounds the current rotation.
             if (rotationSpace == null)
             {
-                transform.rotation = randomRotation;
+                transform.rotation = axisRotation;
             }
             else
             {
-                transform.rotation = rotationSpace.rotation * randomRotation;
+                transform.rotation = rotationSpace.rotation * axisRotation;
             }
         }
     }

@@ -50,10 +50,8 @@ namespace Aurora.Unity
             // The ray starts detectionSourceOffset along the direction and its length is shortened
             // by the same amount, so the far end stays at detectionDistance.
             var origin = detectionOrigin.transform.position + (direction * detectionSourceOffset);
-            bool result = Physics.Raycast(origin, direction, out hit,
-                detectionDistance - detectionSourceOffset, targetLayers);
-
-            if (result)
+            if (Physics.Raycast(origin, direction, out hit,
+                detectionDistance - detectionSourceOffset, targetLayers))
             {
                 // snapOffset is along the ray direction, so a positive value pushes into the
                 // surface for a downward ray.
