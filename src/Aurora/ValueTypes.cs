@@ -125,7 +125,7 @@ namespace Aurora
 	{
 	}
 
-	// Placeholders for the 32-bit fixed-point types named by NoiseMethodTypesFixed32.cs.
+	// The 32-bit fixed-point types that the noise delegates in NoiseMethodTypesFixed32.cs take.
 	public struct Fixed
 	{
 	}

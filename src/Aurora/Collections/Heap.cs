@@ -73,8 +73,8 @@ namespace Aurora.Collections
         public void Push(T key, U element)
         {
             // Count is bumped before the capacity check, so the array must hold Count slots once
-            // the new node is placed at nindex.
-            int nindex = Count++;
+            // the new node is placed at nodeIndex.
+            int nodeIndex = Count++;
 
             if (heapArray.Length < Count)
             {
@@ -83,31 +83,31 @@ namespace Aurora.Collections
 
             HeapNode node = new(key, element);
 
-            if (nindex == 0)
+            if (nodeIndex == 0)
             {
-                heapArray[nindex] = node;
+                heapArray[nodeIndex] = node;
                 return;
             }
 
             bool done = false;
 
-            for (; !done; )
+            while (!done)
             {
                 // The new node is written into each slot as it climbs; when a parent is larger,
                 // the two trade places and the climb goes on from the parent's slot.
-                heapArray[nindex] = node;
+                heapArray[nodeIndex] = node;
 
-                int pindex = CalculateParentArrayIndex(nindex);
-                HeapNode pnode = heapArray[pindex];
+                int parentIndex = CalculateParentArrayIndex(nodeIndex);
+                HeapNode parentNode = heapArray[parentIndex];
                 // Strictly greater, so a node never climbs past a parent with an equal key.
-                if (pnode.Key.CompareTo(key) > 0)
+                if (parentNode.Key.CompareTo(key) > 0)
                 {
-                    heapArray[nindex] = pnode;
+                    heapArray[nodeIndex] = parentNode;
 
-                    heapArray[pindex] = node;
+                    heapArray[parentIndex] = node;
 
-                    nindex = pindex;
-                    if (nindex == 0)
+                    nodeIndex = parentIndex;
+                    if (nodeIndex == 0)
                     {
                         done = true;
                     }
@@ -148,25 +148,25 @@ namespace Aurora.Collections
 
             HeapNode rootNode = heapArray[0];
 
-            int lindex = --Count;
+            int lastIndex = --Count;
             // The last node moves into the root slot and sinks. With one element, Count drops to
             // 0, no child is found, and the loop ends right away.
-            var nnode = heapArray[lindex];
+            var lastNode = heapArray[lastIndex];
 
-            heapArray[0] = nnode;
+            heapArray[0] = lastNode;
 
-            int nindex = 0;
+            int nodeIndex = 0;
 
             for (bool done = false; !done;)
             {
                 // 0 marks "no smaller child", which is safe because the root is never anyone's
                 // child index.
                 int smallestIndex = 0;
-                HeapNode smallestNode = nnode;
+                HeapNode smallestNode = lastNode;
 
                 for (int i = 0; i < dimensions; i++)
                 {
-                    int childIndex = CalculateChildArrayIndex(nindex, i);
+                    int childIndex = CalculateChildArrayIndex(nodeIndex, i);
 
                     // Children of a node are consecutive, so the first out-of-range one means the
                     // rest are too.
@@ -185,11 +185,10 @@ namespace Aurora.Collections
 
                 if (smallestIndex > 0)
                 {
-                    var swap = heapArray[smallestIndex];
-                    heapArray[nindex] = swap;
-                    heapArray[smallestIndex] = nnode;
+                    heapArray[nodeIndex] = heapArray[smallestIndex];
+                    heapArray[smallestIndex] = lastNode;
 
-                    nindex = smallestIndex;
+                    nodeIndex = smallestIndex;
                 }
                 else 
                 { 
@@ -253,15 +252,13 @@ namespace Aurora.Collections
         {
             // Inverse of CalculateChildArrayIndex. With dimensions 3, slots 1 to 3 map to 0 and
             // slots 4 to 6 map to 1.
-            int parentIndex = (index - 1) / dimensions;
-            return parentIndex;
+            return (index - 1) / dimensions;
         }
 
         private int CalculateChildArrayIndex(int index, int childLocalIndex)
         {
             // With dimensions 3, node 1's children sit at slots 4, 5 and 6.
-            int childIndex = dimensions * index + (1 + childLocalIndex);
-            return childIndex;
+            return dimensions * index + (1 + childLocalIndex);
         }
     }
 }

@@ -246,7 +246,7 @@ namespace Aurora.Collections
         {
             // Also trims when the queue is empty, leaving length 0. Enqueue's minimum of 4
             // recovers from that.
-            if ((float)count / (float)array.Length < 0.9f)
+            if ((float)count / array.Length < 0.9f)
             {
                 Resize(count);
             }
