@@ -9,16 +9,16 @@ namespace Torvalia
     public static class GameObjectExt
     {
         [System.Obsolete("GetComponents now returns interface types.")]
-        public static T[] GetInterfaces<T>(this GameObject comp) where T : class
+        public static T[] GetInterfaces<T>(this GameObject target) where T : class
         {
-            return comp.GetComponents<T>();
+            return target.GetComponents<T>();
         }
 
         [System.Obsolete("GetComponentsInChildren now returns interface types.")]
-        public static T[] GetInterfacesInChildren<T>(this GameObject comp, bool includeInactive = false)
+        public static T[] GetInterfacesInChildren<T>(this GameObject target, bool includeInactive = false)
             where T : class
         {
-            return comp.GetComponentsInChildren<T>(includeInactive);
+            return target.GetComponentsInChildren<T>(includeInactive);
         }
 
         /// <summary>
