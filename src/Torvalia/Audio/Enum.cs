@@ -1,7 +1,7 @@
 namespace Torvalia.Audio
 {
 	/// <summary>
-	/// 	<para>Use this to set the number of bins for an <see cref="TorvaliaAudioSpectrumResults"/>.</para>
+	/// 	<para>Use this to set the number of bins for an <see cref="AudioSpectrumInfo"/>.</para>
 	/// </summary>
 	public enum AudioSpectrumSampleCount
 	{
