@@ -65,23 +65,23 @@ namespace Calnetra
             }
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if ((obj.EventType & brickDestroyEvent) == brickDestroyEvent)
+            if ((newEvent.EventType & brickDestroyEvent) == brickDestroyEvent)
             {
-                AddBallEvent(obj);
+                AddBallEvent(newEvent);
                 // Reaching bricksToDestroy marks it achieved, as progress then reads 1.
                 if (GetDestroyedBrickCount() >= bricksToDestroy) MarkAsAcheived();
             }
             // Runs after the add step, so one event matching both flag sets is counted and then
             // cleared in the same call.
-            if ((obj.EventType & paddleHitEvent) == paddleHitEvent)
+            if ((newEvent.EventType & paddleHitEvent) == paddleHitEvent)
             {
                 if (combinationLogic == LogicComparison.AnySingular)
                 {
                     // The ball ID comes from the masked bits of Data shifted right by 16. The
                     // mask's top set bit is 27, so only 12 ID bits survive the shift.
-                    int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+                    int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
                 }
                 else if (combinationLogic == LogicComparison.AllCombined)
@@ -90,11 +90,11 @@ namespace Calnetra
                     ResetState();
                 }
             }
-            if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
+            if (newEvent.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
                 if (combinationLogic == LogicComparison.AnySingular)
                 {
-                    int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+                    int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
                 }
             }
@@ -126,11 +126,11 @@ namespace Calnetra
         /// Replaces this ball's earlier entry rather than adding to it. The newest event's count is
         /// taken as that ball's running total.
         /// </summary>
-        private void AddBallEvent(RecordedEvent obj)
+        private void AddBallEvent(RecordedEvent newEvent)
         {
-            int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+            int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
             RemoveBallEvents(ballID);
-            allEvents.Add(obj);
+            allEvents.Add(newEvent);
             FindNewBestEvent();
         }
 

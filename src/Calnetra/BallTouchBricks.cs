@@ -61,22 +61,22 @@ namespace Calnetra
             }
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if ((obj.EventType & brickTouchEvent) == brickTouchEvent)
+            if ((newEvent.EventType & brickTouchEvent) == brickTouchEvent)
             {
-                AddBallEvent(obj);
+                AddBallEvent(newEvent);
                 // Reaching bricksToTouch marks it achieved, as progress then reads 1.
                 if (GetDestroyedBrickCount() >= bricksToTouch) MarkAsAcheived();
             }
             // A paddle hit is itself Ball and Impacted, but it lacks the Brick flag, so it does
             // not pass the check above.
-            if ((obj.EventType & paddleHitEvent) == paddleHitEvent)
+            if ((newEvent.EventType & paddleHitEvent) == paddleHitEvent)
             {
                 if (combinationLogic == LogicComparison.AnySingular)
                 {
                     // The ball ID is bits 16 to 27 of Data.
-                    int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+                    int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
                 }
                 else if (combinationLogic == LogicComparison.AllCombined)
@@ -85,11 +85,11 @@ namespace Calnetra
                     ResetState();
                 }
             }
-            if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
+            if (newEvent.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
                 if (combinationLogic == LogicComparison.AnySingular)
                 {
-                    int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+                    int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
                 }
             }
@@ -120,11 +120,11 @@ namespace Calnetra
         /// The newest event for a ball replaces its older one, so it must hold that ball's running
         /// count.
         /// </summary>
-        private void AddBallEvent(RecordedEvent obj)
+        private void AddBallEvent(RecordedEvent newEvent)
         {
-            int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+            int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
             RemoveBallEvents(ballID);
-            allEvents.Add(obj);
+            allEvents.Add(newEvent);
             FindNewBestEvent();
         }
 

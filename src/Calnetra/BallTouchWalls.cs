@@ -59,21 +59,21 @@ namespace Calnetra
             }
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if ((obj.EventType & wallTouchEvent) == wallTouchEvent)
+            if ((newEvent.EventType & wallTouchEvent) == wallTouchEvent)
             {
-                AddBallEvent(obj);
+                AddBallEvent(newEvent);
                 // Reaching wallsToTouch marks it achieved, as progress then reads 1.
                 if (GetDestroyedBrickCount() >= wallsToTouch) MarkAsAcheived();
             }
             // Wall and paddle flag sets differ, so one event normally triggers only one branch.
-            if ((obj.EventType & paddleHitEvent) == paddleHitEvent)
+            if ((newEvent.EventType & paddleHitEvent) == paddleHitEvent)
             {
                 if (combinationLogic == LogicComparison.AnySingular)
                 {
                     // The ball ID is bits 16 to 27 of Data.
-                    int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+                    int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
                 }
                 else if (combinationLogic == LogicComparison.AllCombined)
@@ -84,11 +84,11 @@ namespace Calnetra
             }
             // A lost ball drops its progress in individual mode. In combined mode the remaining
             // balls keep theirs.
-            if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
+            if (newEvent.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
                 if (combinationLogic == LogicComparison.AnySingular)
                 {
-                    int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+                    int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
                     RemoveBallEvents(ballID);
                 }
             }
@@ -119,11 +119,11 @@ namespace Calnetra
         /// <summary>
         /// The newest event replaces the ball's earlier entry rather than being summed with it.
         /// </summary>
-        private void AddBallEvent(RecordedEvent obj)
+        private void AddBallEvent(RecordedEvent newEvent)
         {
-            int ballID = (obj.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
+            int ballID = (newEvent.Data & 0b1111111111111111000000000000 /* the max mask */) >> 16;
             RemoveBallEvents(ballID);
-            allEvents.Add(obj);
+            allEvents.Add(newEvent);
             FindNewBestEvent();
         }
 

@@ -37,17 +37,17 @@ namespace Calnetra
             return "Destroy " + bricksToDestroy + " bricks in a single explosion.";
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if ((obj.EventType & brickExplodeEvent) == brickExplodeEvent)
+            if ((newEvent.EventType & brickExplodeEvent) == brickExplodeEvent)
             {
-                if (!explosionDestructions.ContainsKey(obj.Data))
+                if (!explosionDestructions.ContainsKey(newEvent.Data))
                 {
-                    explosionDestructions.Add(obj.Data, new List<RecordedEvent>());
+                    explosionDestructions.Add(newEvent.Data, new List<RecordedEvent>());
                 }
 
-                List<RecordedEvent> list = explosionDestructions[obj.Data];
-                list.Add(obj);
+                List<RecordedEvent> list = explosionDestructions[newEvent.Data];
+                list.Add(newEvent);
                 // A target of 5 is met on the fifth brick.
                 if (list.Count >= bricksToDestroy)
                 {

@@ -37,17 +37,17 @@ namespace Calnetra
             return "Destroy " + bricksToDestroy + " bricks in any explosion chain.";
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if ((obj.EventType & brickExplodeEvent) == brickExplodeEvent)
+            if ((newEvent.EventType & brickExplodeEvent) == brickExplodeEvent)
             {
-                if (!explosionDestructions.ContainsKey(obj.TimeOccured))
+                if (!explosionDestructions.ContainsKey(newEvent.TimeOccured))
                 {
-                    explosionDestructions.Add(obj.TimeOccured, new List<RecordedEvent>());
+                    explosionDestructions.Add(newEvent.TimeOccured, new List<RecordedEvent>());
                 }
 
-                List<RecordedEvent> list = explosionDestructions[obj.TimeOccured];
-                list.Add(obj);
+                List<RecordedEvent> list = explosionDestructions[newEvent.TimeOccured];
+                list.Add(newEvent);
                 // Uses >= to mark achieved, so reaching the target count is enough.
                 if (list.Count >= bricksToDestroy)
                 {

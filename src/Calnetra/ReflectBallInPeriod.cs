@@ -21,11 +21,11 @@ namespace Calnetra
             return reflects.Count / (float)requiredReflects;
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if (obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Paddle | RecordedEvent.EventFlags.Impacted))
+            if (newEvent.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Paddle | RecordedEvent.EventFlags.Impacted))
             {
-                reflects.Add(obj);
+                reflects.Add(newEvent);
                 CleanList();
                 if (reflects.Count >= requiredReflects)
                 {

@@ -23,9 +23,9 @@ namespace Calnetra
             return "Gain " + requiredScore + " points without losing a ball.";
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if(obj.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
+            if(newEvent.EventType == (RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Destroyed))
             {
                 // Losing a ball restarts the gain from the current score.
                 scoreAtStart = GameManager.CurrentScore;

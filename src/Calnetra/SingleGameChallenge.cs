@@ -44,7 +44,7 @@ namespace Calnetra
 		/// <summary>
 		/// Check <see cref="RecordedEvent"/> implementors for type of object to expect.
 		/// </summary>
-		public abstract void OnEventRecorded(RecordedEvent obj);
+		public abstract void OnEventRecorded(RecordedEvent newEvent);
 
 		/// <summary>
 		/// Gets the auto generated text describing how to achieve the challenge.

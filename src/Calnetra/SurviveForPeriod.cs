@@ -24,14 +24,14 @@ namespace Calnetra
             return "Stay alive for " + timeToSurvive + " seconds.";
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
             // GameStart always restarts the timer. Otherwise the first event seen starts it.
-            if (firstEvent == null || obj.EventType == RecordedEvent.EventFlags.GameStart)
+            if (firstEvent == null || newEvent.EventType == RecordedEvent.EventFlags.GameStart)
             {
-                firstEvent = obj;
+                firstEvent = newEvent;
             }
-            if (firstEvent != null && obj.TimeOccured - firstEvent.TimeOccured > timeToSurvive)
+            if (firstEvent != null && newEvent.TimeOccured - firstEvent.TimeOccured > timeToSurvive)
             {
                 MarkAsAcheived();
             }

@@ -51,7 +51,7 @@ namespace Calnetra
             return sb.ToString();
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
             bool challengeActive = false;
             if (compareType == ValueComparison.Equal)
@@ -69,10 +69,10 @@ namespace Calnetra
 
             if (challengeActive)
             {
-                if(obj.EventType == RecordedEvent.EventFlags.ScoreIncreased || obj.EventType == RecordedEvent.EventFlags.ScoreComboBonus)
+                if(newEvent.EventType == RecordedEvent.EventFlags.ScoreIncreased || newEvent.EventType == RecordedEvent.EventFlags.ScoreComboBonus)
                 {
                     // Data holds the points added by this event.
-                    accumulatedScore += obj.Data;
+                    accumulatedScore += newEvent.Data;
                 }
             }
           

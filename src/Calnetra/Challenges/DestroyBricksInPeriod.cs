@@ -20,11 +20,11 @@ namespace Calnetra.Challenges
         /// </summary>
         List<RecordedEvent> events = new List<RecordedEvent>();
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
-            if ((obj.EventType & brickDestroyEvent) == brickDestroyEvent)
+            if ((newEvent.EventType & brickDestroyEvent) == brickDestroyEvent)
             {
-                events.Add(obj);
+                events.Add(newEvent);
                 // Old entries are pruned only once the count reaches the target. With enough
                 // events left, at least one remains, so events[0] is valid.
                 if (events.Count >= bricksToDestroy)

@@ -54,19 +54,19 @@ namespace Calnetra.Challenges
             return sb.ToString();
         }
 
-        public override void OnEventRecorded(RecordedEvent obj)
+        public override void OnEventRecorded(RecordedEvent newEvent)
         {
             if (valueComparison == ValueComparison.GreaterThanOrEqualTo && Ball.allBalls.Count >= ballsToJuggle)
             {
                 // Min keeps the start of an ongoing run, and the first event in a new run sets it.
-                timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, obj.TimeOccured);
+                timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, newEvent.TimeOccured);
             }else if(valueComparison == ValueComparison.LessThenOrEqualTo && Ball.allBalls.Count <= ballsToJuggle)
             {
-                timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, obj.TimeOccured);
+                timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, newEvent.TimeOccured);
             }
             else if (valueComparison == ValueComparison.Equal && Ball.allBalls.Count == ballsToJuggle)
             {
-                timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, obj.TimeOccured);
+                timeRequiredBallsAchieved = Mathf.Min(timeRequiredBallsAchieved, newEvent.TimeOccured);
             }
             else
             {
@@ -75,7 +75,7 @@ namespace Calnetra.Challenges
             }
 
             // Checked only when an event arrives, so a run with no events never completes.
-            if (obj.TimeOccured - timeRequiredBallsAchieved > timeToJuggle)
+            if (newEvent.TimeOccured - timeRequiredBallsAchieved > timeToJuggle)
             {
                 MarkAsAcheived();
             }
