@@ -36,7 +36,7 @@ namespace Calnetra
         }
 
         /// <summary>
-        /// The low 16 bits of Data hold the count. AnyIndivual returns the best single ball and
+        /// The low 16 bits of Data hold the count. AnySingular returns the best single ball and
         /// needs bestEvent to be non-null. AllCombined sums the count over every stored ball.
         /// </summary>
         private int GetDestroyedBrickCount()

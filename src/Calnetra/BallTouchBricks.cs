@@ -28,14 +28,14 @@ namespace Calnetra
         public override float CalculateProgress()
         {
             if (bestEvent == null) return 0;
-            return GetDestroyedBrickCount() / (float)bricksToTouch;
+            return GetTouchedBrickCount() / (float)bricksToTouch;
         }
 
         /// <summary>
-        /// The low 16 bits of Data are taken as a hit count. AnyIndivual needs bestEvent to be
+        /// The low 16 bits of Data are taken as a hit count. AnySingular needs bestEvent to be
         /// non-null.
         /// </summary>
-        private int GetDestroyedBrickCount()
+        private int GetTouchedBrickCount()
         {
             if (combinationLogic == LogicComparison.AnySingular)
             {
@@ -67,7 +67,7 @@ namespace Calnetra
             {
                 AddBallEvent(newEvent);
                 // Reaching bricksToTouch marks it achieved, as progress then reads 1.
-                if (GetDestroyedBrickCount() >= bricksToTouch) MarkAsAcheived();
+                if (GetTouchedBrickCount() >= bricksToTouch) MarkAsAcheived();
             }
             // A paddle hit is itself Ball and Impacted, but it lacks the Brick flag, so it does
             // not pass the check above.

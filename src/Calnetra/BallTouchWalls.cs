@@ -27,14 +27,14 @@ namespace Calnetra
         public override float CalculateProgress()
         {
             if (bestEvent == null) return 0;
-            return GetDestroyedBrickCount() / (float)wallsToTouch;
+            return GetTouchedWallCount() / (float)wallsToTouch;
         }
 
         /// <summary>
-        /// Counts wall touches from the low 16 bits of Data. AnyIndivual requires bestEvent to be
+        /// Counts wall touches from the low 16 bits of Data. AnySingular requires bestEvent to be
         /// non-null.
         /// </summary>
-        private int GetDestroyedBrickCount()
+        private int GetTouchedWallCount()
         {
             if (combinationLogic == LogicComparison.AnySingular)
             {
@@ -65,7 +65,7 @@ namespace Calnetra
             {
                 AddBallEvent(newEvent);
                 // Reaching wallsToTouch marks it achieved, as progress then reads 1.
-                if (GetDestroyedBrickCount() >= wallsToTouch) MarkAsAcheived();
+                if (GetTouchedWallCount() >= wallsToTouch) MarkAsAcheived();
             }
             // Wall and paddle flag sets differ, so one event normally triggers only one branch.
             if ((newEvent.EventType & paddleHitEvent) == paddleHitEvent)
