@@ -20,7 +20,7 @@ namespace Calnetra
         public override int CheckProgress()
         {
             // 1500 of 2000 gives 75, and a score past the requirement 100.
-            return (int)(Mathf.Clamp01((float)PlayFabStatManager.GetStatValue(TrackedStat.TotalScore) / (float)AccountLevelController.GetRequiredTotalScore(requiredAccountLevel)) * 100);
+            return (int)(Mathf.Clamp01((float)PlayFabStatManager.GetStatValue(TrackedStat.TotalScore) / AccountLevelController.GetRequiredTotalScore(requiredAccountLevel)) * 100);
         }
 
         public override int MaximumProgress()

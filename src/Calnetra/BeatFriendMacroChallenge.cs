@@ -39,7 +39,7 @@ namespace Calnetra
         {
             // Sentinel meaning no friend with a real score was found; the minimum nonzero friend
             // score replaces it.
-            var topFriendScore = 1000000000;
+            var lowestFriendScore = 1000000000;
             var playerScore = 0;
 
             var friendScores = Scoreboard.FriendScores;
@@ -59,7 +59,7 @@ namespace Calnetra
 
                 if (!isPlayer && haveRealScore)
                 {
-                    topFriendScore = Mathf.Min(topFriendScore, reportedPlayer.StatValue);
+                    lowestFriendScore = Mathf.Min(lowestFriendScore, reportedPlayer.StatValue);
                 }
 
                 if (isPlayer)
@@ -68,13 +68,13 @@ namespace Calnetra
                 }
             }
 
-            if (topFriendScore == 1000000000)
+            if (lowestFriendScore == 1000000000)
             {
                 return 0;
             }
             
             // Player 300 against a lowest friend score of 600 gives 50.
-            return (int)(Mathf.Clamp01(((float)playerScore / (float)topFriendScore)) * 100f);
+            return (int)(Mathf.Clamp01(((float)playerScore / lowestFriendScore)) * 100f);
         }
 
         public override int MaximumProgress()

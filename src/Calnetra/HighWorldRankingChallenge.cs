@@ -20,7 +20,7 @@ namespace Calnetra
         {
             // A rankTarget of 0 gives 0/0, which Clamp01 turns into 0 here while CheckCompletion
             // is already true.
-            return (int)(100 * (Mathf.Clamp01((float)(WorldLevelController.CurrentRankData.Level + WorldLevelController.CurrentRankData.Progress) / (float)rankTarget)));
+            return (int)(100 * (Mathf.Clamp01((WorldLevelController.CurrentRankData.Level + WorldLevelController.CurrentRankData.Progress) / rankTarget)));
         }
 
         public override int MaximumProgress()
