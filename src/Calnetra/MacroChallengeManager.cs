@@ -203,7 +203,7 @@ namespace Calnetra
             if (macroChallengeProgress.ContainsKey(progressAPIName))
             {
                 // Progress only rises, and is capped at MaximumProgress.
-                macroChallengeProgress[challenge.ChallengeAPIName + "_PROGRESS"] = Mathf.Min(challenge.MaximumProgress(), Mathf.Max(macroChallengeProgress[challenge.ChallengeAPIName + "_PROGRESS"], challenge.CheckProgress()));
+                macroChallengeProgress[progressAPIName] = Mathf.Min(challenge.MaximumProgress(), Mathf.Max(macroChallengeProgress[progressAPIName], challenge.CheckProgress()));
             }
             else
             {
@@ -286,8 +286,7 @@ namespace Calnetra
                             Math.Max(instance.challengeInstances[i].CheckProgress(), currentValue));
 
 
-                        bool result = Steamworks.SteamUserStats.SetStat(progressAPIName, toSet);
-                        if (!result)
+                        if (!Steamworks.SteamUserStats.SetStat(progressAPIName, toSet))
                         {
                             Debug.LogError("Settings Steam stat \"" + progressAPIName + "\" failed, perhaps stat is not defined in Steamworks?");
                         }
