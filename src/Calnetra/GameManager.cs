@@ -227,7 +227,7 @@ namespace Calnetra
             // timestamp.
             for (int i=0; i<20; ++i)
             {
-                int value = PlayFabStatManager.GetStatValue((TrackedStat)(TrackedStat.AverageScoreHistoricalTimeStamp + i));
+                int value = PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreHistoricalTimeStamp + i);
 
                 if (value < lowestOfTopTwentyScores)
                 {
@@ -237,8 +237,8 @@ namespace Calnetra
             }
 
             // Each rolling slot stores the score of this game.
-            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistorical + lowestOfTopTwentyIndex), currentScore);
-            PlayFabStatManager.SetStat((TrackedStat)(TrackedStat.AverageScoreHistoricalTimeStamp + lowestOfTopTwentyIndex), (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            PlayFabStatManager.SetStat(TrackedStat.AverageScoreHistorical + lowestOfTopTwentyIndex, currentScore);
+            PlayFabStatManager.SetStat(TrackedStat.AverageScoreHistoricalTimeStamp + lowestOfTopTwentyIndex, (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             // Also record to the total average score.
             if (PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreGameCount) < 100)

@@ -52,8 +52,8 @@ namespace Calnetra {
             // Each of the 20 slots is an offset from the base enum value, stored under the base
             // name plus its index, e.g. slot 3 is "AverageScoreHistorical3".
             for (int i = 0; i<20; ++i) {
-                statValues.Add((TrackedStat)(TrackedStat.AverageScoreHistorical + i), new TrackedValue<int>(PlayerPrefs.GetInt(TrackedStat.AverageScoreHistorical.ToString() + i.ToString(), 0)));
-                statValues.Add((TrackedStat)(TrackedStat.AverageScoreHistoricalTimeStamp + i), new TrackedValue<int>(PlayerPrefs.GetInt(TrackedStat.AverageScoreHistoricalTimeStamp.ToString()+i.ToString(), 0)));
+                statValues.Add(TrackedStat.AverageScoreHistorical + i, new TrackedValue<int>(PlayerPrefs.GetInt(TrackedStat.AverageScoreHistorical.ToString() + i.ToString(), 0)));
+                statValues.Add(TrackedStat.AverageScoreHistoricalTimeStamp + i, new TrackedValue<int>(PlayerPrefs.GetInt(TrackedStat.AverageScoreHistoricalTimeStamp.ToString()+i.ToString(), 0)));
             }
         }
         static TrackedStat[] GetLeaderboardEnums() {
@@ -263,7 +263,7 @@ namespace Calnetra {
                 for (int j = i; j < i + 10 && j < targetEnums.Count; ++j) {
                     // nameList[j] is the stored key for targetEnums[j]. Both lists come from
                     // methods that build them in the same order.
-                    currentData.Add(nameList[j].ToString(), statValues[targetEnums[j]].Value.ToString());
+                    currentData.Add(nameList[j], statValues[targetEnums[j]].Value.ToString());
                 }
 
                 var request = new UpdateUserDataRequest {
