@@ -219,26 +219,26 @@ namespace Calnetra
             int newAverage = (oldAverage * oldAverageGameCount + currentScore) / (oldAverageGameCount + 1);
 
             // Record into the rolling scores, replacing the entry with the oldest timestamp.
-            int lowestOfTopTwentyScores = int.MaxValue;
-            int lowestOfTopTwentyIndex = 0;
+            int oldestTimeStamp = int.MaxValue;
+            int oldestSlot = 0;
 
             // The slot with the smallest timestamp is the oldest, and it gets overwritten. Slots
             // that have never been set are chosen first, as long as they read lower than any real
             // timestamp.
             for (int i=0; i<20; ++i)
             {
-                int value = PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreHistoricalTimeStamp + i);
+                int timeStamp = PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreHistoricalTimeStamp + i);
 
-                if (value < lowestOfTopTwentyScores)
+                if (timeStamp < oldestTimeStamp)
                 {
-                    lowestOfTopTwentyScores = value;
-                    lowestOfTopTwentyIndex = i;
+                    oldestTimeStamp = timeStamp;
+                    oldestSlot = i;
                 }
             }
 
             // Each rolling slot stores the score of this game.
-            PlayFabStatManager.SetStat(TrackedStat.AverageScoreHistorical + lowestOfTopTwentyIndex, currentScore);
-            PlayFabStatManager.SetStat(TrackedStat.AverageScoreHistoricalTimeStamp + lowestOfTopTwentyIndex, (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            PlayFabStatManager.SetStat(TrackedStat.AverageScoreHistorical + oldestSlot, currentScore);
+            PlayFabStatManager.SetStat(TrackedStat.AverageScoreHistoricalTimeStamp + oldestSlot, (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             // Also record to the total average score.
             if (PlayFabStatManager.GetStatValue(TrackedStat.AverageScoreGameCount) < 100)
@@ -944,17 +944,17 @@ namespace Calnetra
             {
                 height += weight;
 
-                float r1 = Random.value;
+                float multiballRoll = Random.value;
                 // Multiball odds grow with the height laid down since the last multiball and
                 // shrink by 1/multiballBricksPerUnit per multiball already placed. At 0.5 per
                 // unit, each multiball cancels 2 units of height.
-                float bricksMinusExcessive1 = height - (1f/multiballBricksPerUnit) * multiballBrickCount;
+                float multiballHeightSurplus = height - (1f/multiballBricksPerUnit) * multiballBrickCount;
                 // The chance goes above 1 once the running height is more than
                 // 2/multiballBricksPerUnit past the spawned share, so the count tracks about
                 // multiballBricksPerUnit per unit of height. A deficit drives the chance to zero
                 // or below, and then no multiball can spawn.
-                float chance1 = multiballBricksPerUnit * bricksMinusExcessive1 * 0.5f;
-                if (r1 < chance1)
+                float multiballChance = multiballBricksPerUnit * multiballHeightSurplus * 0.5f;
+                if (multiballRoll < multiballChance)
                 {
                     ++multiballBrickCount;
                     newBrickGroup.ChangeBrickType(i, Brick.BrickType.MultiBall);
@@ -963,12 +963,12 @@ namespace Calnetra
                 {
                     // Explosive bricks are only rolled for bricks that did not just become
                     // multiball, so one brick never gets both types.
-                    float r2 = Random.value;
+                    float explosiveRoll = Random.value;
                     // Works the same way as the multiball budget, using explosiveBricksPerUnit and
                     // its own running count.
-                    float bricksMinusExcessive2 = height - (1f / explosiveBricksPerUnit) * explosiveBrickCount;
-                    float chance2 = explosiveBricksPerUnit * bricksMinusExcessive2 * 0.5f;
-                    if (r2 < chance2)
+                    float explosiveHeightSurplus = height - (1f / explosiveBricksPerUnit) * explosiveBrickCount;
+                    float explosiveChance = explosiveBricksPerUnit * explosiveHeightSurplus * 0.5f;
+                    if (explosiveRoll < explosiveChance)
                     {
                         ++explosiveBrickCount;
                         newBrickGroup.ChangeBrickType(i, Brick.BrickType.Explosive);
