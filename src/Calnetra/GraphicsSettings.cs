@@ -25,10 +25,10 @@ namespace Calnetra
                 bloomLevel = value;
                 // Saved before listeners run, so a listener that reads the pref sees the new
                 // value.
-                PlayerPrefs.SetInt(bloomQualityKey, (int)bloomLevel);
+                PlayerPrefs.SetInt(bloomQualityKey, bloomLevel);
                 if (OnBloomChanged != null)
                 {
-                    OnBloomChanged((int)bloomLevel);
+                    OnBloomChanged(bloomLevel);
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace Calnetra
                 // from QualitySettings, not the requested one.
                 value = Mathf.Clamp(value, 0, 16);
                 QualitySettings.antiAliasing = value;
-                PlayerPrefs.SetInt(antialiasingQualityKey, (int)AntialiasingLevel);
+                PlayerPrefs.SetInt(antialiasingQualityKey, AntialiasingLevel);
             }
         }
 
@@ -265,7 +265,7 @@ namespace Calnetra
             LoadSavedResolution();
             RebuildAvailableResolutionList();
             BloomLevel = PlayerPrefs.GetInt(bloomQualityKey, 2);
-            AntialiasingLevel = PlayerPrefs.GetInt(antialiasingQualityKey, (int)(16));
+            AntialiasingLevel = PlayerPrefs.GetInt(antialiasingQualityKey, 16);
             MotionBlur = PlayerPrefs.GetInt(motionBlurKey, 1) == 1;
             ScreenShake = SyncedPlayerPrefs.GetFloat(screenShakeKey, 1);
             ColourBlind = SyncedPlayerPrefs.GetInt(colourBlindKey, 0) == 1;
