@@ -118,7 +118,7 @@ namespace Calnetra
                 }
 
                 // calulating the percenatge becuase we are told off scoreboard positions
-                percentage = 1f - ((float)scoreboardPosition / (float)(totalPlayers - 1));
+                percentage = 1f - ((float)scoreboardPosition / (totalPlayers - 1));
                 
                 // no rank if we are not on the scoreboard
                 if (percentage <= 0)
@@ -284,7 +284,7 @@ namespace Calnetra
                         {
                             // Zero-based position over total - 1, e.g. position 10 of 101 gives
                             // 10.0. N1 uses the current culture's number format.
-                            percentText.text = string.Format("You are in the top {0}% of all players!", (((double)scorePosition / (double)(totalPlayers - 1)) * 100d).ToString("N1")); 
+                            percentText.text = string.Format("You are in the top {0}% of all players!", (((double)scorePosition / (totalPlayers - 1)) * 100d).ToString("N1")); 
                         }
                         
                     }
@@ -319,13 +319,12 @@ namespace Calnetra
                 for (int i = 0; i < 7; i++)
                 {
                     int value = 0;
-                    string l = levelString + i.ToString(); 
+                    string key = levelString + i.ToString(); 
 
-                    if (int.TryParse(titleData.Data[l], out value))
+                    if (int.TryParse(titleData.Data[key], out value))
                     {
                         // Stored as whole percentages, so 75 becomes 0.75.
-                        float v = value / 100f;
-                        positionThresholds.Add(v);
+                        positionThresholds.Add(value / 100f);
                     }
                 }
 
