@@ -125,8 +125,7 @@ namespace Calnetra
 			var playerPref = PlayerPrefs.GetInt(key, defaultValue: defaultValue);
 			// The dictionary value wins when the key exists; a stored value that is not an integer
 			// throws.
-			var result = int.Parse(ReadValueFromDictionary(key, playerPref.ToString()));
-			return result;
+			return int.Parse(ReadValueFromDictionary(key, playerPref.ToString()));
 		}
 
 		/// <summary>
@@ -147,10 +146,9 @@ namespace Calnetra
 		{
 			ValidateSettingsRead();
 
-			var playerPrefs = PlayerPrefs.GetFloat(key, defaultValue: defaultValue);
+			var playerPref = PlayerPrefs.GetFloat(key, defaultValue: defaultValue);
 			// Floats go through text using the current culture for both writing and parsing.
-			var result = float.Parse(ReadValueFromDictionary(key, playerPrefs.ToString()));
-			return result;
+			return float.Parse(ReadValueFromDictionary(key, playerPref.ToString()));
 		}
 
 		/// <summary>
@@ -171,9 +169,8 @@ namespace Calnetra
 		{
 			ValidateSettingsRead();
 
-			var playerPrefs = PlayerPrefs.GetString(key, defaultValue: defaultValue);
-			var result = ReadValueFromDictionary(key, playerPrefs);
-			return result;
+			var playerPref = PlayerPrefs.GetString(key, defaultValue: defaultValue);
+			return ReadValueFromDictionary(key, playerPref);
 		}
 
 		/// <summary>
