@@ -73,12 +73,12 @@ namespace Calnetra
             {
                 for (int i = 0; i < bloomSettings.Length; i++)
                 {
-                    var c = bloomSettings[i];
-                    c.BaseComponent.OverallIntensity = c.Intensity.Evaluate(Screen.height);
-                    c.BaseComponent.OverallThreshold = c.Threshold.Evaluate(Screen.height);
-                    c.BaseComponent.LensStarburstStrength = c.LensStarburstIntensity.Evaluate(Screen.height);
-                    c.BaseComponent.LensGlareInstance.Intensity = c.LensGlareIntensity.Evaluate(Screen.height);
-                    c.BaseComponent.LensGlareInstance.OverallStreakScale = c.LensGlareStreakScale.Evaluate(Screen.height);
+                    var settings = bloomSettings[i];
+                    settings.BaseComponent.OverallIntensity = settings.Intensity.Evaluate(Screen.height);
+                    settings.BaseComponent.OverallThreshold = settings.Threshold.Evaluate(Screen.height);
+                    settings.BaseComponent.LensStarburstStrength = settings.LensStarburstIntensity.Evaluate(Screen.height);
+                    settings.BaseComponent.LensGlareInstance.Intensity = settings.LensGlareIntensity.Evaluate(Screen.height);
+                    settings.BaseComponent.LensGlareInstance.OverallStreakScale = settings.LensGlareStreakScale.Evaluate(Screen.height);
                 }
 
             }
@@ -91,12 +91,12 @@ namespace Calnetra
                     bloomSettings[i].BaseComponent.enabled = i == level;
                 }
 
-                var a = bloomSettings[level];
-                a.BaseComponent.OverallIntensity = a.Intensity.Evaluate(Screen.height);
-                a.BaseComponent.OverallThreshold = a.Threshold.Evaluate(Screen.height);
-                a.BaseComponent.LensStarburstStrength = a.LensStarburstIntensity.Evaluate(Screen.height);
-                a.BaseComponent.LensGlareInstance.Intensity = a.LensGlareIntensity.Evaluate(Screen.height);
-                a.BaseComponent.LensGlareInstance.OverallStreakScale = a.LensGlareStreakScale.Evaluate(Screen.height);
+                var settings = bloomSettings[level];
+                settings.BaseComponent.OverallIntensity = settings.Intensity.Evaluate(Screen.height);
+                settings.BaseComponent.OverallThreshold = settings.Threshold.Evaluate(Screen.height);
+                settings.BaseComponent.LensStarburstStrength = settings.LensStarburstIntensity.Evaluate(Screen.height);
+                settings.BaseComponent.LensGlareInstance.Intensity = settings.LensGlareIntensity.Evaluate(Screen.height);
+                settings.BaseComponent.LensGlareInstance.OverallStreakScale = settings.LensGlareStreakScale.Evaluate(Screen.height);
             }
         }
 

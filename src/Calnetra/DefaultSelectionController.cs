@@ -93,11 +93,11 @@ namespace Calnetra
         {
             // The first entry matching the current state wins. An entry without a Selectable
             // clears focus. No match leaves the selection unchanged.
-            foreach (SelectionInfo i in defaults)
+            foreach (SelectionInfo selectionInfo in defaults)
             {
-                if(i.GameState == GameManager.CurrentGameState)
+                if(selectionInfo.GameState == GameManager.CurrentGameState)
                 {
-                    EventSystem.current.SetSelectedGameObject(i.Selection != null ? i.Selection.gameObject : null);
+                    EventSystem.current.SetSelectedGameObject(selectionInfo.Selection != null ? selectionInfo.Selection.gameObject : null);
                     return;
                 }
             }

@@ -149,11 +149,11 @@ namespace Calnetra
             // The open list and click blocker are private fields of TMP_Dropdown, reached by
             // reflection; renaming them there breaks this.
             var flags = BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.NonPublic;
-            FieldInfo dd = typeof(TMP_Dropdown).GetField("m_Dropdown", flags);
-            FieldInfo blocker = typeof(TMP_Dropdown).GetField("m_Blocker", flags);
+            FieldInfo listField = typeof(TMP_Dropdown).GetField("m_Dropdown", flags);
+            FieldInfo blockerField = typeof(TMP_Dropdown).GetField("m_Blocker", flags);
 
-            Destroy((GameObject)dd.GetValue(dropdown));
-            Destroy((GameObject)blocker.GetValue(dropdown));
+            Destroy((GameObject)listField.GetValue(dropdown));
+            Destroy((GameObject)blockerField.GetValue(dropdown));
         }
         
        
@@ -184,8 +184,8 @@ namespace Calnetra
                 }
 
                 var flags = BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.NonPublic;
-                FieldInfo dd = typeof(TMP_Dropdown).GetField("m_Dropdown", flags);
-                GameObject rootObject = (GameObject)dd.GetValue(dropdown);
+                FieldInfo listField = typeof(TMP_Dropdown).GetField("m_Dropdown", flags);
+                GameObject rootObject = (GameObject)listField.GetValue(dropdown);
                 // Scrolls the open list to follow the pad selection, with 10 passed as the margin.
                 UnityEngine.UI.ScrollRect scrollRect = rootObject.GetComponent<ScrollRect>();
                 if (!Mouse.Active)

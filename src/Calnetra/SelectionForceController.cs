@@ -31,8 +31,8 @@ namespace Calnetra
 			// Created before the first scene loads and kept across loads, so selection is enforced
 			// in every scene.
 			var go = new GameObject("Selection Force Controller");
-			var sfc = go.AddComponent<SelectionForceController>();
-			DontDestroyOnLoad(sfc.gameObject);
+			var controller = go.AddComponent<SelectionForceController>();
+			DontDestroyOnLoad(controller.gameObject);
 		}
 
 		private void Awake()

@@ -107,15 +107,15 @@ namespace Calnetra
 					continue;
 				}
 
-				PlayerStatItemDisplay userHighScoreItem = Instantiate(statDisplayTemplate);
-				userHighScoreItem.transform.SetParent(statItemParent);
-				userHighScoreItem.gameObject.SetActive(true);
-				userHighScoreItem.transform.localScale = Vector3.one;
+				PlayerStatItemDisplay statDisplayItem = Instantiate(statDisplayTemplate);
+				statDisplayItem.transform.SetParent(statItemParent);
+				statDisplayItem.gameObject.SetActive(true);
+				statDisplayItem.transform.localScale = Vector3.one;
 				// Renames the clone, for example "Stat (Template)(Clone)" becomes "Stat (Kills)".
-				userHighScoreItem.name = userHighScoreItem.name.Replace("(Template)(Clone)", $"({stat})");
-				Vector3 pos = userHighScoreItem.transform.localPosition;
+				statDisplayItem.name = statDisplayItem.name.Replace("(Template)(Clone)", $"({stat})");
+				Vector3 pos = statDisplayItem.transform.localPosition;
 				pos.z = 0;
-				userHighScoreItem.transform.localPosition = pos;
+				statDisplayItem.transform.localPosition = pos;
 				string descriptiveName = statDisplayData.DescriptiveName;
 				var value = PlayerPrefs.GetInt(stat.ToString());
 				var valueStr = value.ToString("n0");
@@ -134,12 +134,12 @@ namespace Calnetra
 						valueStr = $"{timePassed.Minutes}m {timePassed.Seconds}s";
 					}
 				}
-				userHighScoreItem.SetText(new PlayerStatItem
+				statDisplayItem.SetText(new PlayerStatItem
 				{
 					DescriptiveName = descriptiveName,
 					ValueString = valueStr
 				});
-				statDisplayItems.Add(userHighScoreItem);
+				statDisplayItems.Add(statDisplayItem);
 			}
 
 			//Create challenges
