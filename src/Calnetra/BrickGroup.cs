@@ -156,7 +156,7 @@ namespace Calnetra
                     // Each brick takes its share of what is left, rounded down, and is bumped up
                     // by one with a chance equal to the fraction; 2.3 gives 3 with 30% chance. The
                     // result is clamped to 1..3.
-                    float perBrickTotalHealth = totalHealth / (float)totalBricks;
+                    float perBrickTotalHealth = totalHealth / totalBricks;
                     int perBrickHitsToDestroy = Mathf.FloorToInt(perBrickTotalHealth);
 
                     float remaining = perBrickTotalHealth - perBrickHitsToDestroy;
@@ -194,7 +194,7 @@ namespace Calnetra
 
                     // Instantiating after SetHitsToDestroy copies the health already set onto the
                     // mirror.
-                    GameObject instance = Instantiate(brick, mirroredLocalPos, mirroredRotation, transform).gameObject;
+                    Instantiate(brick, mirroredLocalPos, mirroredRotation, transform);
                 }
             }
 

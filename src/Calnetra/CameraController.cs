@@ -129,17 +129,17 @@ namespace Calnetra
 
             for (int i = 0; i < GameManager.BrickGroups.Count; i++)
             {
-                BrickGroup brick = GameManager.BrickGroups[i];
-                Vector3 lastPoint = brick.CalculateLowestCurrentPoint();
+                BrickGroup brickGroup = GameManager.BrickGroups[i];
+                Vector3 groupLowestPoint = brickGroup.CalculateLowestCurrentPoint();
                 // Seconds until the group's lowest point descends to the same line; a zero descend
                 // speed divides by zero.
-                float heightOffset = (lastPoint + (Vector3.up * 3.285f)).y / GameManager.CurrentBrickDescendSpeed;
+                float heightOffset = (groupLowestPoint + (Vector3.up * 3.285f)).y / GameManager.CurrentBrickDescendSpeed;
                 // The 0.001 margin means a brick must be strictly closer than the ball candidate
                 // to take over the focus.
                 if (heightOffset < lowestHeightOffset - 0.001f)
                 {
                     lowestHeightOffset = heightOffset;
-                    lowestPoint = lastPoint;
+                    lowestPoint = groupLowestPoint;
                 }
             }
 

@@ -81,11 +81,11 @@ namespace Calnetra
 			if (currentChallenge == null)
 			{
 				// Refilling after taking the head keeps the queue at its set length.
-				SingleGameChallenge temp = challengeQueue[0];
+				SingleGameChallenge nextChallenge = challengeQueue[0];
 				challengeQueue.RemoveAt(0);
 				ValidateQueue();
-				temp.Reset();
-				currentChallenge = temp;
+				nextChallenge.Reset();
+				currentChallenge = nextChallenge;
 				challengeBar.SetDescription(currentChallenge.GetDisplayText());
 				challengeBar.SetReward(currentChallenge.ScoreWhenAchieved);
 			}

@@ -22,7 +22,7 @@ namespace Calnetra
                 // Centres a square of screen height horizontally, then maps it to -3..3. For
                 // example, the screen centre gives (0,0).
                 mouse.x -= ((Screen.width - Screen.height) * 0.5f);
-                mouse /= (float)Screen.height;
+                mouse /= Screen.height;
                 mouse *= 6.0f;
                 mouse -= new Vector2(3.0f, 3.0f);
 

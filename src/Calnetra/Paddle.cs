@@ -242,13 +242,13 @@ namespace Calnetra
             {
                 if (!GameManager.Paused)
                 {
-                    float axisY_Controller = Input.GetAxisRaw("XAxis_Controller");
-                    float axisY_Keyboard = Input.GetAxisRaw("XAxis_Keyboard");
+                    float controllerAxisX = Input.GetAxisRaw("XAxis_Controller");
+                    float keyboardAxisX = Input.GetAxisRaw("XAxis_Keyboard");
                     float dashAxis = Input.GetAxisRaw("TriggersL_1") + Input.GetAxisRaw("TriggersR_1");
 
                     // Any controller, keyboard or dash input takes priority over the mouse for
                     // this frame.
-                    if (axisY_Controller != 0 || axisY_Keyboard != 0 || dashAxis != 0)
+                    if (controllerAxisX != 0 || keyboardAxisX != 0 || dashAxis != 0)
                     {
                         // A trigger press adds or subtracts a full levelWidth to the target. The
                         // clamp below then sends the paddle to that wall.
@@ -266,7 +266,7 @@ namespace Calnetra
 
                         // Uses unscaled time so stick and key steering keep the same speed during
                         // slow motion.
-                        targetPosition.x += (axisY_Controller * ControlSettings.ControllerSensitivity + axisY_Keyboard * ControlSettings.KeyboardSensitivity) * nonMouseSensitivity * Time.unscaledDeltaTime;
+                        targetPosition.x += (controllerAxisX * ControlSettings.ControllerSensitivity + keyboardAxisX * ControlSettings.KeyboardSensitivity) * nonMouseSensitivity * Time.unscaledDeltaTime;
                     }
                     else
                     {
