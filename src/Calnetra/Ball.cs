@@ -178,13 +178,13 @@ namespace Calnetra
 
             if (GameManager.CurrentGameState == GameManager.GameState.EndGame || GameManager.CurrentGameState == GameManager.GameState.MainMenu)
             {
-                Destroy(this.gameObject);
+                Destroy(gameObject);
             }
 
             // Speed is re-imposed every physics step, so collisions only change direction and
             // never magnitude. A zero velocity stays zero because its normalized vector is zero.
             rigidbody.velocity = rigidbody.velocity.normalized* currentTravelSpeed;
-            this.velocity = rigidbody.velocity;
+            velocity = rigidbody.velocity;
 
             // Allows only one reflection per physics step. This stops two contacts in the same
             // step from flipping the velocity twice.
@@ -422,7 +422,7 @@ namespace Calnetra
             }
             if (bounceEffectPrefab != null)
             {
-                Instantiate(bounceEffectPrefab, this.transform.position, Quaternion.LookRotation(Vector3.forward, dir));
+                Instantiate(bounceEffectPrefab, transform.position, Quaternion.LookRotation(Vector3.forward, dir));
             }
             EventRecorder.Instance.RecordEvent(RecordedEvent.EventFlags.Ball | RecordedEvent.EventFlags.Paddle | RecordedEvent.EventFlags.Impacted, Time.time, (ballID & 0xFFF) << 16);
 
@@ -443,9 +443,9 @@ namespace Calnetra
 
             if (destructionEffectPrefab != null)
             {
-                Instantiate(destructionEffectPrefab, this.transform.position, destructionEffectPrefab.transform.rotation);
+                Instantiate(destructionEffectPrefab, transform.position, destructionEffectPrefab.transform.rotation);
             }
-            Destroy(this.gameObject);
+            Destroy(gameObject);
         }
     }
 

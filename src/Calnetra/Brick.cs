@@ -39,7 +39,7 @@ namespace Calnetra
 
         public void Despawn()
         {
-            GameObjectPool.Deposit(this.gameObject);
+            GameObjectPool.Deposit(gameObject);
         }
 
         public void PhaseOut()

@@ -65,7 +65,7 @@ namespace Calnetra
         private void OtherWorldEnded()
         {
             state = State.Completed;
-            this.enabled = false;
+            enabled = false;
 
             GameManager.Instance.ChangeState(GameManager.GameState.MainMenu);
         }
