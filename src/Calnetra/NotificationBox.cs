@@ -66,12 +66,12 @@ namespace Calnetra
         private void HookupChange()
         {
             var timePlayedStat = PlayFabStatManager.GetStat(TrackedStat.TimePlayed);
-            foreach (int t in Enum.GetValues(typeof(TrackedStat)))
+            foreach (int statNumber in Enum.GetValues(typeof(TrackedStat)))
             {
                 // Only stats numbered 1000-1999 or 3000-3999 trigger record pop-ups.
-                if ((t >= 3000 && t <= 3999) || (t >= 1000 && t <= 1999))
+                if ((statNumber >= 3000 && statNumber <= 3999) || (statNumber >= 1000 && statNumber <= 1999))
                 {
-                    TrackedStat stat = (TrackedStat)t;
+                    TrackedStat stat = (TrackedStat)statNumber;
                     string statName = statDisplayData.GetStatDisplayData(stat).DescriptiveName;
                     if (stat == TrackedStat.Highscore)
                     {
@@ -84,9 +84,9 @@ namespace Calnetra
                     // Limits each stat to one pop-up per game; reset by the next game start event.
                     bool performedThisGame = false;
 
-                    EventRecorder.Instance.OnEventRecorded += (x) =>
+                    EventRecorder.Instance.OnEventRecorded += (newEvent) =>
                     {
-                        if (x.EventType == RecordedEvent.EventFlags.GameStart)
+                        if (newEvent.EventType == RecordedEvent.EventFlags.GameStart)
                         {
                             performedThisGame = false;
                         }

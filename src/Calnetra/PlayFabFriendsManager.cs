@@ -91,7 +91,7 @@ namespace Calnetra {
                 attemptingRetrieval = false;
                 friendsRetrived = true;
                 if (OnFriendsRetrived != null) OnFriendsRetrived();
-            }, (x) => { attemptingRetrieval = false; PlayFabManager.UnhandledPlayFabError(x); }, null);
+            }, (error) => { attemptingRetrieval = false; PlayFabManager.UnhandledPlayFabError(error); }, null);
         }
     }
 

@@ -165,32 +165,32 @@ namespace Calnetra
 
             // CreateAccount is true, so a new PlayFab account is made if none is found for this
             // Steam user.
-            LoginWithSteamRequest s_request = new LoginWithSteamRequest()
+            LoginWithSteamRequest steamRequest = new LoginWithSteamRequest()
             {
                 CreateAccount = true,
                 SteamTicket = steamTicket,
                 TitleId = TitleID
             };
 
-            PlayFabClientAPI.LoginWithSteam(s_request, loginSteamResult =>
+            PlayFabClientAPI.LoginWithSteam(steamRequest, loginSteamResult =>
             {
                 LoggedIn(loginSteamResult.PlayFabId);
 
-                LinkCustomIDRequest mn_request = new LinkCustomIDRequest()
+                LinkCustomIDRequest machineLinkRequest = new LinkCustomIDRequest()
                 {
                     CustomId = machineUID,
                     ForceLink = true
                 };
 
-                PlayFabClientAPI.LinkCustomID(mn_request, null, linkCustomError => UnhandledPlayFabError(linkCustomError));
+                PlayFabClientAPI.LinkCustomID(machineLinkRequest, null, linkCustomError => UnhandledPlayFabError(linkCustomError));
 
-                LinkCustomIDRequest g_request = new LinkCustomIDRequest()
+                LinkCustomIDRequest guidLinkRequest = new LinkCustomIDRequest()
                 {
                     CustomId = customGUID,
                     ForceLink = true
                 };
 
-                PlayFabClientAPI.LinkCustomID(g_request, null, linkCustomError => UnhandledPlayFabError(linkCustomError));
+                PlayFabClientAPI.LinkCustomID(guidLinkRequest, null, linkCustomError => UnhandledPlayFabError(linkCustomError));
 
             }, loginSteamError =>
             {

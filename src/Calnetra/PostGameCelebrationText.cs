@@ -226,21 +226,21 @@ namespace Calnetra
             if(displayData.AsTime)
             {
                 // Time stats are kept in milliseconds; 3,725,000 ms shows as "1h 2m 5s".
-                TimeSpan t = new TimeSpan(0, 0, 0, 0, changeInfo.NewState);
+                TimeSpan timePassed = new TimeSpan(0, 0, 0, 0, changeInfo.NewState);
 
-                if (t.TotalHours >= 1)
+                if (timePassed.TotalHours >= 1)
                 {
                     // TotalHours keeps whole days inside the hour count, so 25 hours shows as
                     // "25h" rather than wrapping.
-                    newValue = string.Format("{0}h {1}m {2}s", (int)t.TotalHours, t.Minutes, t.Seconds);
+                    newValue = string.Format("{0}h {1}m {2}s", (int)timePassed.TotalHours, timePassed.Minutes, timePassed.Seconds);
                 }
-                else if (t.Minutes > 0)
+                else if (timePassed.Minutes > 0)
                 {
-                    newValue = string.Format("{0}m {1}s", t.Minutes, t.Seconds);
+                    newValue = string.Format("{0}m {1}s", timePassed.Minutes, timePassed.Seconds);
                 }
                 else
                 {
-                    newValue = string.Format("{0}s", t.Seconds);
+                    newValue = string.Format("{0}s", timePassed.Seconds);
                 }
             }
 
