@@ -52,12 +52,12 @@ namespace Calnetra
 			gameData = null;
 		}
 
-		public void RecordEvent(RecordedEvent.EventFlags _eventOccurring, float _timeOccurred, int data)
+		public void RecordEvent(RecordedEvent.EventFlags eventType, float timeOccurred, int data)
 		{
 			if (gameData == null)
 				return;
 
-			RecordedEvent recordedEvent = new RecordedEvent(_eventOccurring, _timeOccurred, data);
+			RecordedEvent recordedEvent = new RecordedEvent(eventType, timeOccurred, data);
 			gameData.AddEvent(recordedEvent);
 
 			eventQueue.Enqueue(recordedEvent);
@@ -176,19 +176,19 @@ namespace Calnetra
 			{
 				// Data carries the challenge difficulty as an integer: 1, 2 or 3 map to the three
 				// tiers; any other value counts only toward the totals.
-				if (targetEvent.Data == 1)
+				if (targetEvent.Data == (int)SingleGameChallenge.Difficulty.B_Cool)
 				{
 					gameData.easyChallengesCompleted++;
 					PlayFabStatManager.TrySetMaxStat(TrackedStat.MostCoolChallengesCompleted, gameData.easyChallengesCompleted);
 					PlayFabStatManager.IncrementStat(TrackedStat.CoolChallengesCompleted, 1);
 				}
-				if (targetEvent.Data == 2)
+				if (targetEvent.Data == (int)SingleGameChallenge.Difficulty.B_Mild)
 				{
 					gameData.mediumChallengesCompleted++;
 					PlayFabStatManager.TrySetMaxStat(TrackedStat.MostMildChallengesCompleted, gameData.mediumChallengesCompleted);
 					PlayFabStatManager.IncrementStat(TrackedStat.MildChallengesCompleted, 1);
 				}
-				if (targetEvent.Data == 3)
+				if (targetEvent.Data == (int)SingleGameChallenge.Difficulty.B_Spicy)
 				{
 					gameData.hardChallengesCompleted++;
 					PlayFabStatManager.TrySetMaxStat(TrackedStat.MostSpicyChallengesCompleted, gameData.hardChallengesCompleted);
