@@ -12,11 +12,11 @@ namespace Calnetra
 	public enum TrackedStat
     {
         // General ranking stats
-        Highscore                       = 1000,
         /// <summary>
         /// Highscore, at 1000, is the stat WorldLevelController reads to decide whether a player
         /// has scored.
         /// </summary>
+        Highscore                       = 1000,
         TimePlayed                      = 2000,
         BricksBroken                    = 2001,
         ExplosiveBricksBroken           = 2002,
